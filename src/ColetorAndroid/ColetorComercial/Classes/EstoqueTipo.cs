@@ -1,0 +1,18 @@
+using ColetorAndroid.Util;
+using ColetorAndroid.Dal;
+using System.Data.SqlClient;
+using SQLite;
+
+namespace ColetorAndroid.ColetorComercial.Classes
+{
+    /// <summary>
+    /// ToString returns Nome for display.
+    /// </summary>
+    public class EstoqueTipo
+    {
+        public int Codigo { get; set; }
+        public string Nome { get; set; }
+
+        public override string ToString() => Nome;
+    }
+}
