@@ -234,7 +234,7 @@ namespace ColetorAndroid.ColetorComercial.Formularios
                                                     new SqlParameter() { ParameterName = "@inEntrada", Value = false, DbType = DbType.Boolean },
                                                     new SqlParameter() { ParameterName = "@Historico", Value = editTextHistorico.Text, DbType = DbType.String },
                                                 }
-                                                , ref cdMovimentacaoSolicitacao
+                                                , out cdMovimentacaoSolicitacao
                                                 );
 
                                 // Items are reread from local SQLite on each retry attempt, so a

@@ -19,7 +19,7 @@ namespace ColetorAndroid.ValreBex.Entidades
             set
             {
                 this.usuarioOffLine = value;
-                ColetorAndroid.ValreBex.Global.UsuarioOffline = value;
+                ColetorAndroid.Global.UsuarioOffline = value;
 
 
             }

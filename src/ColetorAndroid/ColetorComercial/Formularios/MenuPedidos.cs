@@ -1,0 +1,17 @@
+using System;
+using Android.App;
+using Android.OS;
+using ColetorAndroid.Base;
+
+namespace ColetorAndroid.ColetorComercial.Formularios
+{
+    [Activity(Label = "Pedidos")]
+    public class MenuPedidos : BaseActivity
+    {
+        protected override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            throw new NotImplementedException("see issue 8: Comercial orders: MenuPedidos, PedidoItem, PedidoDetalhe and the local registers");
+        }
+    }
+}

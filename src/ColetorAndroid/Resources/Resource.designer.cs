@@ -1,0 +1,154 @@
+// Os ids de recurso do aplicativo, como o Xamarin.Android os gera a partir de Resources/layout.
+// Cada nome corresponde a um layout ou a um android:id="@+id/NOME" desses arquivos.
+namespace ColetorAndroid
+{
+    public partial class Resource
+    {
+        public partial class Id
+        {
+            public const int btn05 = 2131230720;
+            public const int btn06 = 2131230721;
+            public const int btn07 = 2131230722;
+            public const int btn08 = 2131230723;
+            public const int btn09 = 2131230724;
+            public const int btn10 = 2131230725;
+            public const int btn11 = 2131230726;
+            public const int btn12 = 2131230727;
+            public const int btn13 = 2131230728;
+            public const int btn14 = 2131230729;
+            public const int btn15 = 2131230730;
+            public const int btnAlterarFilial = 2131230731;
+            public const int btnApagarArquivos = 2131230732;
+            public const int btnCancela = 2131230733;
+            public const int btnColetorComercial = 2131230734;
+            public const int btnColetorConfig = 2131230735;
+            public const int btnColetorLoja = 2131230736;
+            public const int btnColetorWMS = 2131230737;
+            public const int btnConcorrencia = 2131230738;
+            public const int btnDesvincula = 2131230739;
+            public const int btnDorsal = 2131230740;
+            public const int btnEscolhe = 2131230741;
+            public const int btnFinaliza = 2131230742;
+            public const int btnFinalizaTransfEst = 2131230743;
+            public const int btnImprimirViaBlueTooh = 2131230744;
+            public const int btnMeio = 2131230745;
+            public const int btnNovo = 2131230746;
+            public const int btnOk = 2131230747;
+            public const int btnOkTransfEst = 2131230748;
+            public const int btnPedidos = 2131230749;
+            public const int btnProcuravel = 2131230750;
+            public const int btnProdutoPega = 2131230751;
+            public const int btnSair = 2131230752;
+            public const int btnSairTransfEst = 2131230753;
+            public const int btnSalvar = 2131230754;
+            public const int btnTirarFoto = 2131230755;
+            public const int btnVincula = 2131230756;
+            public const int buttonCancela = 2131230757;
+            public const int buttonCancelaConfiguracaoColetor = 2131230758;
+            public const int buttonEstoque = 2131230759;
+            public const int buttonFinaliza = 2131230760;
+            public const int buttonOk = 2131230761;
+            public const int buttonOkConfigColetor = 2131230762;
+            public const int buttonPreco = 2131230763;
+            public const int buttonRotinaCancela = 2131230764;
+            public const int buttonRotinaExecuta = 2131230765;
+            public const int buttonRotinaProximo = 2131230766;
+            public const int buttonSair = 2131230767;
+            public const int buttonSalvar = 2131230768;
+            public const int checkBoxClassificacoesSalvas = 2131230769;
+            public const int checkBoxColetorLoja = 2131230770;
+            public const int checkBoxColetorWMS = 2131230771;
+            public const int checkBoxValreBex = 2131230772;
+            public const int devicelist = 2131230773;
+            public const int editTeste = 2131230774;
+            public const int editTextCarga = 2131230775;
+            public const int editTextCodigoCaptador = 2131230776;
+            public const int editTextContEAN = 2131230777;
+            public const int editTextEAN = 2131230778;
+            public const int editTextEndereco = 2131230779;
+            public const int editTextEtiquetaEletronica = 2131230780;
+            public const int editTextIdColetor = 2131230781;
+            public const int editTextItemNumeroDocumento = 2131230782;
+            public const int editTextParametro1 = 2131230783;
+            public const int editTextParametro2 = 2131230784;
+            public const int editTextParametro3 = 2131230785;
+            public const int editTextPropedadeLayourAgregarDesconto = 2131230786;
+            public const int editTextPropedadeLayourAgregarQtde = 2131230787;
+            public const int editTextQtde = 2131230788;
+            public const int editTextTransfEstEAN = 2131230789;
+            public const int editTextTransfEstQtdeEmbalagem = 2131230790;
+            public const int editTextUma = 2131230791;
+            public const int edtEAN = 2131230792;
+            public const int edtEtiquetaEletronica = 2131230793;
+            public const int imageViewFoto = 2131230794;
+            public const int lblInfo = 2131230795;
+            public const int lblVersao = 2131230796;
+            public const int listViewItensTransfEst = 2131230797;
+            public const int listViewMenu = 2131230798;
+            public const int listViewPedidos = 2131230799;
+            public const int listViewProdutos = 2131230800;
+            public const int lvExp = 2131230801;
+            public const int number = 2131230802;
+            public const int SPN_CentroCusto = 2131230803;
+            public const int SPN_EstoqueDestino = 2131230804;
+            public const int SPN_EstoqueOrigem = 2131230805;
+            public const int spnClassificacoes = 2131230806;
+            public const int spnClientes = 2131230807;
+            public const int spnCondicao = 2131230808;
+            public const int spnTransfEstMotivo = 2131230809;
+            public const int spnVendedor = 2131230810;
+            public const int textViewAtacado = 2131230811;
+            public const int textViewAtacado2 = 2131230812;
+            public const int textViewAtacado3 = 2131230813;
+            public const int textViewCodigoEAN = 2131230814;
+            public const int textViewControleColetorVersao = 2131230815;
+            public const int textViewEstoque = 2131230816;
+            public const int textViewEtiquetaEletronica = 2131230817;
+            public const int textViewItem = 2131230818;
+            public const int textViewNmProduto = 2131230819;
+            public const int textViewOperador = 2131230820;
+            public const int TextViewOperador = 2131230821;
+            public const int textViewReabastecerQtdeId = 2131230822;
+            public const int textViewSetor = 2131230823;
+            public const int textViewTitulo = 2131230824;
+            public const int textViewUmasRestantes = 2131230825;
+            public const int textViewUsuario = 2131230826;
+            public const int textViewValorAtacado = 2131230827;
+            public const int textViewValorAtacado2 = 2131230828;
+            public const int textViewValorAtacado3 = 2131230829;
+            public const int textViewValorFidelidade = 2131230830;
+            public const int textViewValorNormal = 2131230831;
+            public const int textViewValorPromocao = 2131230832;
+            public const int textViewVersao = 2131230833;
+            public const int txtCliente = 2131230834;
+            public const int txtCodigoOperador = 2131230835;
+            public const int txtCodigoVersao = 2131230836;
+            public const int txtNomePedido = 2131230837;
+            public const int versaoColetor = 2131230838;
+            public const int lblListaGrupo = 2131230839;
+            public const int lblListaItem = 2131230840;
+        }
+
+        public partial class Layout
+        {
+            public const int BlueToothList = 2131427328;
+            public const int BuscaProduto = 2131427329;
+            public const int comercialtransferenciaestoque = 2131427330;
+            public const int configuracoescoletor = 2131427331;
+            public const int CriarPedidoComercial = 2131427332;
+            public const int EscolhaComercial = 2131427333;
+            public const int EtiquetaEletronica = 2131427334;
+            public const int ExcluirUmaPreArmazenada = 2131427335;
+            public const int layoutAuditoria = 2131427336;
+            public const int layoutAuditoriaPreco = 2131427337;
+            public const int lyPedidos = 2131427338;
+            public const int Menu = 2131427339;
+            public const int producaoPorLoteUmaEntrada = 2131427340;
+            public const int ProducaoPorSetorEntrada = 2131427341;
+            public const int TirarSalvaFoto = 2131427342;
+            public const int TransferenciaEstoqueItem = 2131427343;
+            public const int ListaGrupo = 2131427344;
+            public const int ListaItem = 2131427345;
+        }
+    }
+}
