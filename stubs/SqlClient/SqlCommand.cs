@@ -18,28 +18,29 @@ namespace System.Data.SqlClient
         public string CommandText { get; set; }
         public SqlConnection Connection { get; set; }
         public SqlTransaction Transaction { get; set; }
-        public SqlParameterCollection Parameters { get; } = new SqlParameterCollection();
+        public List<SqlParameter> Parameters { get; } = new List<SqlParameter>();
+
+        private MySqlCommand mariaDb;
 
         /// <summary>The MariaDB command for the text as it is now. OUTPUT parameters stay out, as EXEC leaves out their arguments.</summary>
         internal MySqlCommand ParaMariaDB()
         {
-            var comando = new MySqlCommand(TSql.ParaMariaDB(CommandText), Connection.Conexao, Transaction?.Transacao);
+            mariaDb?.Dispose();
+            mariaDb = new MySqlCommand(TSql.ParaMariaDB(CommandText), Connection.Conexao, Transaction?.Transacao);
             foreach (SqlParameter p in Parameters)
                 if (p.Direction == ParameterDirection.Input || p.Direction == ParameterDirection.InputOutput)
-                    comando.Parameters.AddWithValue(p.ParameterName, p.Value ?? DBNull.Value);
-            return comando;
+                    mariaDb.Parameters.AddWithValue(p.ParameterName, p.Value ?? DBNull.Value);
+            return mariaDb;
         }
 
-        public int ExecuteNonQuery() => SqlException.Traduz(() => { using var c = ParaMariaDB(); return c.ExecuteNonQuery(); });
+        public int ExecuteNonQuery() => SqlException.Traduz(() => ParaMariaDB().ExecuteNonQuery());
 
-        public object ExecuteScalar() => SqlException.Traduz(() => { using var c = ParaMariaDB(); return c.ExecuteScalar(); });
+        public object ExecuteScalar() => SqlException.Traduz(() => ParaMariaDB().ExecuteScalar());
 
-        public void Dispose() { }
+        public void Dispose() => mariaDb?.Dispose();
     }
 
-    public sealed class SqlParameterCollection : List<SqlParameter> { }
-
-    public sealed class SqlDataAdapter : IDisposable
+    public sealed class SqlDataAdapter
     {
         private readonly SqlCommand comando;
 
@@ -47,11 +48,8 @@ namespace System.Data.SqlClient
 
         public int Fill(DataTable dataTable) => SqlException.Traduz(() =>
         {
-            using var c = comando.ParaMariaDB();
-            using var adaptador = new MySqlDataAdapter(c);
+            using var adaptador = new MySqlDataAdapter(comando.ParaMariaDB());
             return adaptador.Fill(dataTable);
         });
-
-        public void Dispose() { }
     }
 }

@@ -7,9 +7,7 @@ namespace System.Data.SqlClient
 {
     public sealed class SqlParameter
     {
-        public SqlParameter() { }
-
-        public SqlParameter(string parameterName, object value)
+        public SqlParameter(string parameterName = null, object value = null)
         {
             ParameterName = parameterName;
             Value = value;

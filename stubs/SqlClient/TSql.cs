@@ -123,7 +123,10 @@ namespace System.Data.SqlClient
                 if ((x.E("dbo") || x.E("`dbo`")) && k + 1 < t.Count && t[k + 1].E("."))
                     k++;
                 else if (x.Tipo == Tipo.Nome && Funcoes.TryGetValue(x.Texto, out string nova) && Proximo(t, k) < t.Count && t[Proximo(t, k)].E("("))
-                    l.Add(new Token(Tipo.Nome, nova));
+                {
+                    l.Add(new Token(Tipo.Nome, nova)); // MariaDB wants the bracket right after a built-in function
+                    k = Proximo(t, k) - 1;
+                }
                 else
                     l.Add(x);
             }

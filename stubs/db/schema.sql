@@ -41,7 +41,7 @@ CREATE TABLE IF NOT EXISTS tbSolLog (
     iDocChave VARCHAR(50) NOT NULL,
     Obs VARCHAR(1000) NULL,
     cdUsuario INT NULL,
-    dtLog DATETIME NOT NULL
+    dtLog DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
 );
 CREATE TABLE IF NOT EXISTS tbSolLock (
     cdLock INT NOT NULL,
@@ -411,6 +411,12 @@ CREATE OR REPLACE FUNCTION fnPrecoSuperProdutoVendaPromocaoFidelidadeFilial(pcdS
     RETURNS DECIMAL(18,2) READS SQL DATA
     RETURN (SELECT vlPromocaoFidelidade FROM tbSuperProdutoVenda
             WHERE cdSuperProduto = pcdSuperProduto AND cdEmpresa = pcdEmpresa AND DATE(pData) BETWEEN dtInicioPromocao AND dtFimPromocao) //
+
+-- Price of a product today: the promotion when in force, else the normal price (Rotinas, scale labels with price).
+CREATE OR REPLACE FUNCTION fnPreco(pcdProduto INT, pcdEmpresa INT, pcdFilial INT) RETURNS DECIMAL(18,2) READS SQL DATA
+    RETURN (SELECT IFNULL(fnPrecoSuperProdutoVendaPromocaoFilial(p.cdSuperProduto, p.cdEmpresa, NOW(), pcdFilial),
+                          fnPrecoSuperProdutoVendaNormal(p.cdSuperProduto, p.cdEmpresa, p.cdEmpresa, NOW()))
+            FROM tbProduto p WHERE p.cdProduto = pcdProduto AND p.cdEmpresa = pcdEmpresa) //
 
 -- Code of the ancestor at level pNivel (1 = the top) of a classification; NULL past the depth of the tree.
 CREATE OR REPLACE FUNCTION fnCodigoHierarquiaNivel(pcdClassificacao INT, pcdEmpresa INT, pNivel INT) RETURNS INT READS SQL DATA

@@ -64,14 +64,12 @@ namespace ColetorAndroid.Dal
             if (conexaoMySql != null)
             {
                 using (MySqlCommand cmd = ComandoMySql(sql, null))
-                using (MySqlDataAdapter adaptador = new MySqlDataAdapter(cmd))
-                    adaptador.Fill(tabela);
+                    new MySqlDataAdapter(cmd).Fill(tabela);
             }
             else
             {
                 using (SqlCommand cmd = ComandoSqlServer(sql, null))
-                using (SqlDataAdapter adaptador = new SqlDataAdapter(cmd))
-                    adaptador.Fill(tabela);
+                    new SqlDataAdapter(cmd).Fill(tabela);
             }
             return tabela;
         }
@@ -86,11 +84,13 @@ namespace ColetorAndroid.Dal
                 return cmd.ExecuteScalar();
         }
 
+        /// <summary>Executa o comando (INSERT, UPDATE, DELETE, EXEC) sem parâmetros.</summary>
         public static void ComandoSQL(string sql)
         {
             ComandoSQL(sql, null);
         }
 
+        /// <summary>Executa o comando com os parâmetros dados (@nome); pars pode ser null.</summary>
         public static void ComandoSQL(string sql, SqlParameter[] pars)
         {
             if (conexaoMySql != null)
@@ -118,7 +118,7 @@ namespace ColetorAndroid.Dal
             }
             else
             {
-                using (SqlCommand cmd = ComandoSqlServer(sql.TrimEnd().TrimEnd(';') + "; SELECT SCOPE_IDENTITY()", pars))
+                using (SqlCommand cmd = ComandoSqlServer(sql.TrimEnd().TrimEnd(';') + "\n; SELECT SCOPE_IDENTITY()", pars))
                     identidade = cmd.ExecuteScalar();
             }
             id = identidade == null || identidade == DBNull.Value ? 0 : Convert.ToInt64(identidade);

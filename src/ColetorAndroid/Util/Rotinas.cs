@@ -306,14 +306,13 @@ namespace ColetorAndroid.Util
             Dados.TransSQL();
             try
             {
-                var pars = new[]
+                Dados.ComandoSQL("delete from tbColetor where cdColetor = @cdColetor", new[] { new SqlParameter("@cdColetor", cdColetor) });
+                Dados.ComandoSQL("insert into tbColetor (cdColetor, cdPessoaFilial, DeviceId) values (@cdColetor, @cdPessoaFilial, @DeviceId)", new[]
                 {
                     new SqlParameter("@cdColetor", cdColetor),
                     new SqlParameter("@cdPessoaFilial", Banco.CdEmpresaFilial),
                     new SqlParameter("@DeviceId", deviceId)
-                };
-                Dados.ComandoSQL("delete from tbColetor where cdColetor = @cdColetor", pars);
-                Dados.ComandoSQL("insert into tbColetor (cdColetor, cdPessoaFilial, DeviceId) values (@cdColetor, @cdPessoaFilial, @DeviceId)", pars);
+                });
                 Dados.CommitSQL();
             }
             catch
