@@ -308,7 +308,7 @@ namespace Android.App
         {
             bool eraTopo = Screens.Atual == this;
             Screens.Pilha.Remove(this);
-            Screens.Dialogos.RemoveAll(d => d.Dono == this);
+            Ui.Loop.Abandonados += Screens.Dialogos.RemoveAll(d => d.Dono == this);
             OnPause(); OnStop(); OnDestroy();
             var topo = Screens.Atual;
             if (!eraTopo || topo == null) return;

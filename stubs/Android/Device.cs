@@ -19,7 +19,12 @@ namespace Android.Host
         public static string Folder
         {
             get { Directory.CreateDirectory(pasta); return pasta; }
-            set { pasta = Path.GetFullPath(value); }
+            set
+            {
+                pasta = Path.GetFullPath(value);
+                // On the device the app's local data folder (LocalApplicationData) is its own.
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", Criar(Path.Combine(pasta, "data")));
+            }
         }
 
         /// <summary>What GetExternalFilesDir(null) gives.</summary>

@@ -27,6 +27,11 @@ namespace Android.Host
         /// <summary>Async handlers that have not ended yet.</summary>
         public int Pendentes => pendentes;
 
+        /// <summary>Handlers that wait for a dialog that went away unanswered (its activity finished): they never end.</summary>
+        public int Abandonados;
+
+        internal void Zerar() { pendentes = 0; Abandonados = 0; }
+
         internal bool Proximo(int esperaMs, out (SendOrPostCallback, object) item)
         {
             lock (fila)
@@ -70,14 +75,15 @@ namespace Android.Host
             DateTime limite = DateTime.Now.AddMilliseconds(EsperaMaximaMs);
             while (true)
             {
-                int espera = Loop.Pendentes == 0 || Screens.Dialogos.Count > 0 ? 50 : 200;
+                bool ocioso = Loop.Pendentes <= Loop.Abandonados || Screens.Dialogos.Count > 0;
+                int espera = ocioso ? 50 : 200;
                 if (Loop.Proximo(espera, out var item))
                 {
                     try { item.Item1(item.Item2); }
                     catch (Exception ex) { Erros.Add(ex); }
                     continue;
                 }
-                if (Loop.Pendentes == 0 || Screens.Dialogos.Count > 0 || DateTime.Now > limite) return;
+                if (ocioso || DateTime.Now > limite) return;
             }
         }
     }
@@ -95,7 +101,7 @@ namespace Android.Host
         /// <summary>Starts an app's launcher activity on an empty device.</summary>
         public static void Reset()
         {
-            Pilha.Clear(); Dialogos.Clear(); Toasts.Clear(); Ui.Erros.Clear();
+            Pilha.Clear(); Dialogos.Clear(); Toasts.Clear(); Ui.Erros.Clear(); Ui.Loop.Zerar();
         }
     }
 }

@@ -127,6 +127,18 @@ namespace ColetorAndroid
             public const int versaoColetor = 2131230838;
             public const int lblListaGrupo = 2131230839;
             public const int lblListaItem = 2131230840;
+            public const int editTextServidor = 2131231488;
+            public const int editTextBanco = 2131231489;
+            public const int editTextUsuario = 2131231490;
+            public const int editTextSenha = 2131231491;
+            public const int editTextEmpresa = 2131231492;
+            public const int editTextFilial = 2131231493;
+            public const int checkBoxMySQL = 2131231494;
+            public const int editTextConta = 2131231495;
+            public const int editTextSenhaOperador = 2131231496;
+            public const int btnAuditoria = 2131231497;
+            public const int btnAuditoriaPreco = 2131231498;
+            public const int btnEtiquetaEletronica = 2131231499;
         }
 
         public partial class Layout
@@ -149,6 +161,9 @@ namespace ColetorAndroid
             public const int TransferenciaEstoqueItem = 2131427343;
             public const int ListaGrupo = 2131427344;
             public const int ListaItem = 2131427345;
+            public const int ConfiguraBanco = 2131428096;
+            public const int Configuracoes = 2131428097;
+            public const int MenuLoja = 2131428098;
         }
     }
 }

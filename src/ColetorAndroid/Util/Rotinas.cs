@@ -102,9 +102,9 @@ namespace ColetorAndroid.Util
         /// <summary>O valor de um parâmetro de tbSolParametro; null quando não existe.</summary>
         public static string GetParametro(string nome, int cdEmpresa, int cdPessoaFilial)
         {
-            DataTable dt = Dados.SelectSQL(string.Format(
-                "select valor from tbSolParametro where nmParametro = '{0}' and cdEmpresa = {1} and cdPessoaFilial = {2}",
-                nome.Replace("'", "''"), cdEmpresa, cdPessoaFilial), "tbSolParametro");
+            DataTable dt = Dados.SelectSQL(
+                "select valor from tbSolParametro where nmParametro = @nome and cdEmpresa = @cdEmpresa and cdPessoaFilial = @cdPessoaFilial", "tbSolParametro",
+                new[] { new SqlParameter("@nome", nome), new SqlParameter("@cdEmpresa", cdEmpresa), new SqlParameter("@cdPessoaFilial", cdPessoaFilial) });
             return dt.Rows.Count == 0 ? null : NZ(dt.Rows[0]["valor"], null)?.ToString();
         }
 
@@ -219,10 +219,10 @@ namespace ColetorAndroid.Util
                 if (balancaPreco)
                 {
                     long cdEAN = ExtraiEanDaEtiqueta(etiqueta, tamanhoCodigo);
-                    object preco = Dados.SelectSQL(string.Format(
-                        "select dbo.fnPreco(cdProduto, cdEmpresa, {0}) from tbProdutoVenda where cdEmpresa = {1} and cdEAN = {2}",
-                        Banco.CdEmpresaFilial, Banco.CdEmpresa, cdEAN));
-                    decimal precoUnitario = Convert.ToDecimal(NZ(preco, 0m));
+                    DataTable preco = Dados.SelectSQL(
+                        "select dbo.fnPreco(cdProduto, cdEmpresa, @cdFilial) as preco from tbProdutoVenda where cdEmpresa = @cdEmpresa and cdEAN = @cdEAN", "tbProdutoVenda",
+                        new[] { new SqlParameter("@cdFilial", Banco.CdEmpresaFilial), new SqlParameter("@cdEmpresa", Banco.CdEmpresa), new SqlParameter("@cdEAN", cdEAN) });
+                    decimal precoUnitario = preco.Rows.Count == 0 ? 0 : Convert.ToDecimal(NZ(preco.Rows[0]["preco"], 0m));
                     if (precoUnitario <= 0)
                         throw new Exception("Produto sem preço para calcular o peso.");
                     peso = Math.Round(valor / 100m / precoUnitario, 3);
@@ -270,8 +270,8 @@ namespace ColetorAndroid.Util
         /// <summary>O usuário pode trabalhar na filial (tbSolUsuarioFilial).</summary>
         public static bool UsuarioTemAcessoFilial(int cdUsuario, int cdPessoaFilial)
         {
-            return Convert.ToInt32(Dados.SelectSQL(string.Format(
-                "select count(*) from tbSolUsuarioFilial where cdUsuario = {0} and cdPessoaFilial = {1}", cdUsuario, cdPessoaFilial))) > 0;
+            return Dados.SelectSQL("select cdUsuario from tbSolUsuarioFilial where cdUsuario = @cdUsuario and cdPessoaFilial = @cdPessoaFilial", "tbSolUsuarioFilial",
+                new[] { new SqlParameter("@cdUsuario", cdUsuario), new SqlParameter("@cdPessoaFilial", cdPessoaFilial) }).Rows.Count > 0;
         }
 
         /// <summary>Libera o documento bloqueado (tbSolLock).</summary>

@@ -1,17 +1,26 @@
 using System;
+using System.Data;
+using System.Threading.Tasks;
 using Android.App;
-using Android.OS;
 using ColetorAndroid.Base;
+using ColetorAndroid.ColetorLoja.DB;
 
 namespace ColetorAndroid.ColetorWMS.Formularios
 {
-    [Activity(Label = "WMS")]
-    public class ConfiguraBancoWMS : BaseActivity
+    /// <summary>Entrada do WMS (Banco.txt).</summary>
+    [Activity(Label = "WMS", Icon = "@drawable/LogoWMS")]
+    public class ConfiguraBancoWMS : ConfiguraBanco
     {
-        protected override void OnCreate(Bundle savedInstanceState)
+        protected override string Arquivo => "Banco.txt";
+        protected override string Modulo => "WMS";
+        protected override Type PrimeiraTela => typeof(ExcluirUMAPreArmazenada);
+
+        protected override Task<bool> Login(string conta, string senha)
         {
-            base.OnCreate(savedInstanceState);
-            throw new NotImplementedException("see issue 6: Shell and module entries: Configuracoes, ConfiguraBanco* with the operator's login, MenuLoja");
+            DataRow linha = DBUsuario.BuscarUsuario(conta, senha);
+            if (linha != null)
+                Operador(Convert.ToInt32(linha["cdUsuario"]), linha["nmUsuario"].ToString());
+            return Task.FromResult(linha != null);
         }
     }
 }

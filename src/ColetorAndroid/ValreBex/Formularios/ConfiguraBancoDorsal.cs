@@ -1,17 +1,25 @@
 using System;
+using System.Threading.Tasks;
 using Android.App;
-using Android.OS;
 using ColetorAndroid.Base;
+using ColetorAndroid.ValreBex.DB;
 
 namespace ColetorAndroid.ValreBex.Formularios
 {
+    /// <summary>Entrada do Dorsal (BancoDorsal.txt), em SQL Server ou MySQL.</summary>
     [Activity(Label = "Dorsal")]
-    public class ConfiguraBancoDorsal : BaseActivity
+    public class ConfiguraBancoDorsal : ConfiguraBanco
     {
-        protected override void OnCreate(Bundle savedInstanceState)
+        protected override string Arquivo => "BancoDorsal.txt";
+        protected override string Modulo => "DORSAL";
+        protected override Type PrimeiraTela => throw new NotImplementedException("see issue 11: Dorsal: the comanda screen, DBDAV and the entities, MySQL mode");
+
+        protected override Task<bool> Login(string conta, string senha)
         {
-            base.OnCreate(savedInstanceState);
-            throw new NotImplementedException("see issue 6: Shell and module entries: Configuracoes, ConfiguraBanco* with the operator's login, MenuLoja");
+            bool valido = new DBUsuario().UsuarioValido(conta, senha);
+            if (valido)
+                Operador(Global.UsuarioDorsal.Codigo, Global.UsuarioDorsal.Nome);
+            return Task.FromResult(valido);
         }
     }
 }
