@@ -127,6 +127,8 @@ namespace ColetorAndroid
             public const int versaoColetor = 2131230838;
             public const int lblListaGrupo = 2131230839;
             public const int lblListaItem = 2131230840;
+            public const int editTextComanda = 2131232768;
+            public const int btnBuscar = 2131232769;
         }
 
         public partial class Layout
@@ -149,6 +151,7 @@ namespace ColetorAndroid
             public const int TransferenciaEstoqueItem = 2131427343;
             public const int ListaGrupo = 2131427344;
             public const int ListaItem = 2131427345;
+            public const int ColetorComanda = 2131429376;
         }
     }
 }

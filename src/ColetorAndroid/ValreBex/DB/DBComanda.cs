@@ -267,8 +267,8 @@ namespace ColetorAndroid.ValreBex.DB
                 "tbSuperProduto.cdSuperProduto = tbPedidoItem.cdProdutoPedido " +
                 "WHERE tbPedido.cdFilial = " + cdFilial +
                 " AND tbPedido.ComandaFicha = " + comanda +
-                " AND ISNULL(tbPedido.inCancelado, 0) = 0 " +
-                "AND ISNULL(tbPedidoItem.inCancelado, 0) = 0 " +
+                " AND COALESCE(tbPedido.inCancelado, 0) = 0 " +
+                "AND COALESCE(tbPedidoItem.inCancelado, 0) = 0 " +
                 "AND tbPedido.hrRegistro IS NULL AND tbPedido.ComandaHrFechamento IS NULL ", "tb");
 
             foreach (DataRow dr in dt.Rows)
