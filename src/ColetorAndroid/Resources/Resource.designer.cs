@@ -139,6 +139,8 @@ namespace ColetorAndroid
             public const int btnAuditoria = 2131231497;
             public const int btnAuditoriaPreco = 2131231498;
             public const int btnEtiquetaEletronica = 2131231499;
+            public const int editTextComanda = 2131232768;
+            public const int btnBuscar = 2131232769;
         }
 
         public partial class Layout
@@ -164,6 +166,7 @@ namespace ColetorAndroid
             public const int ConfiguraBanco = 2131428096;
             public const int Configuracoes = 2131428097;
             public const int MenuLoja = 2131428098;
+            public const int ColetorComanda = 2131429376;
         }
     }
 }
