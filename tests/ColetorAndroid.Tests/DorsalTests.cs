@@ -24,10 +24,18 @@ namespace ColetorAndroid.Tests
             Dorsal(sgbd);
             BancoTeste.Usuario(1101, "GARCOM", "123");
             Global.UsuarioDorsal = null;
-            Assert.False(new DBUsuario().UsuarioValido("GARCOM", "124"));
+            Ui.Run(() => Android.App.Application.Context.StartActivity(typeof(ConfiguraBancoDorsal)));
+            Aparelho.Digitar(Resource.Id.editTextConta, "GARCOM");
+            Aparelho.Digitar(Resource.Id.editTextSenhaOperador, "124");
+            Aparelho.Tocar(Resource.Id.btnOk);
+            Assert.Equal("Conta ou senha inválida.", Aparelho.Dialogo);
             Assert.Null(Global.UsuarioDorsal);
-            Assert.True(new DBUsuario().UsuarioValido("garcom", "123"));
-            Assert.Equal(1101, Global.UsuarioDorsal.Codigo);
+            Aparelho.Responder("OK");
+            Aparelho.Digitar(Resource.Id.editTextConta, "garcom");
+            Aparelho.Digitar(Resource.Id.editTextSenhaOperador, "123");
+            Aparelho.Tocar(Resource.Id.btnOk);
+            Assert.IsType<ColetorComanda>(Screens.Atual);
+            Assert.Equal(1101, Global.cdOperador);
             Assert.Equal("LOJA DORSAL", Global.UsuarioDorsal.Filial.Nome);
         }
 

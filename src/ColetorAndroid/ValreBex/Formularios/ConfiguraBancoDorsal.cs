@@ -12,7 +12,7 @@ namespace ColetorAndroid.ValreBex.Formularios
     {
         protected override string Arquivo => "BancoDorsal.txt";
         protected override string Modulo => "DORSAL";
-        protected override Type PrimeiraTela => throw new NotImplementedException("see issue 11: Dorsal: the comanda screen, DBDAV and the entities, MySQL mode");
+        protected override Type PrimeiraTela => typeof(ColetorComanda);
 
         protected override Task<bool> Login(string conta, string senha)
         {
