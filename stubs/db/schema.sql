@@ -549,3 +549,56 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Issue 9: Loja scan sessions, store inventory counts, label and poster print requests, label data --------------
+CREATE TABLE IF NOT EXISTS tbColetorLeituraTipo (
+    cdColetorLeituraTipo INT NOT NULL PRIMARY KEY,
+    nmColetorLeituraTipo VARCHAR(60) NOT NULL,
+    inRepeteProduto TINYINT(1) NOT NULL DEFAULT 0,   -- a product may be read more than once
+    inData TINYINT(1) NOT NULL DEFAULT 0             -- each read asks for a date
+);
+CREATE TABLE IF NOT EXISTS tbColetorLeitura (
+    cdColetorLeitura BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    cdPessoaFilial INT NOT NULL,
+    Titulo VARCHAR(100) NOT NULL,
+    cdColetorLeituraTipo INT NOT NULL,
+    cdUsuario INT NOT NULL,
+    dtLeitura DATETIME NOT NULL
+);
+CREATE TABLE IF NOT EXISTS tbColetorLeituraItem (
+    cdColetorLeitura BIGINT NOT NULL,
+    cdColetorLeituraItem INT NOT NULL,
+    cdEAN BIGINT NOT NULL,
+    qtLeitura DECIMAL(18,4) NOT NULL,
+    dtInformada DATETIME NULL,
+    PRIMARY KEY (cdColetorLeitura, cdColetorLeituraItem)
+);
+-- One count per branch, mode (ModoInventario: 1 count, 2 check), local and EAN.
+CREATE TABLE IF NOT EXISTS tbInventarioLoja (
+    cdEmpresa INT NOT NULL,
+    cdPessoaFilial INT NOT NULL,
+    cdModoInventario INT NOT NULL,
+    cdLocal INT NOT NULL,
+    cdEAN BIGINT NOT NULL,
+    qtContagem DECIMAL(18,4) NOT NULL,
+    cdUsuario INT NOT NULL,
+    dtContagem DATETIME NOT NULL,
+    PRIMARY KEY (cdEmpresa, cdPessoaFilial, cdModoInventario, cdLocal, cdEAN)
+);
+CREATE TABLE IF NOT EXISTS tbImpressoSolicitacao (
+    cdImpressoSolicitacao BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    cdEmpresa INT NOT NULL,
+    cdPessoaFilial INT NOT NULL,
+    cdProduto INT NOT NULL,
+    cdEAN BIGINT NULL,
+    cdImpresso INT NOT NULL,                 -- Impresso: 1 label, 2 poster
+    cdUsuario INT NOT NULL,
+    dtSolicitacao DATETIME NOT NULL
+);
+-- What a shelf label shows besides names and prices.
+ALTER TABLE tbSuperProduto
+    ADD COLUMN IF NOT EXISTS cdUnidadeMedida VARCHAR(5) NULL,        -- unit of PesoLiquido on the label: G, ML, CM; NULL: UN
+    ADD COLUMN IF NOT EXISTS CodigoFabricante VARCHAR(30) NULL,
+    ADD COLUMN IF NOT EXISTS prTotalTributos DECIMAL(9,4) NULL,      -- percent of the price
+    ADD COLUMN IF NOT EXISTS qtEmbalagemExpedicao DECIMAL(18,4) NULL,
+    ADD COLUMN IF NOT EXISTS vlEmbalagemExpedicao DECIMAL(18,2) NULL;
