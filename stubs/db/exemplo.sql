@@ -105,3 +105,39 @@ REPLACE INTO tbLayOutCampo (cdLayOut, cdCampo, PosicaoX, PosicaoY, Largura, Altu
     (1, 3, 2, 30, 56, 8, 1, 'monospace', 8, 0, 0, 0, 0, NULL, '#000000', '#FFFFFF');
 
 REPLACE INTO tbNotaEmitida (cdPessoaFilial, cdNotaEmitida, Canhoto) VALUES (1, 123, NULL), (1, 124, NULL);
+
+-- Issue 9: scan-session kinds; the label parameters of branch 1 (Bluetooth label layout 1, layout 2 for
+-- products with wholesale prices; decimals with a dot); what the labels show of the products; the barcode
+-- on layout 1 and the wholesale layout 2 (cdCampo: 0 price, 1 product, 3 code, 4 barcode, 59 wholesale
+-- quantity, 61 wholesale price, 63 wholesale caption, 71 unit caption, 116 date of the price).
+REPLACE INTO tbColetorLeituraTipo (cdColetorLeituraTipo, nmColetorLeituraTipo, inRepeteProduto, inData) VALUES
+    (1, 'CONTAGEM', 0, 0), (2, 'VALIDADE', 1, 1), (3, 'RUPTURA', 0, 0);
+REPLACE INTO tbSolParametro (cdEmpresa, cdPessoaFilial, nmParametro, valor) VALUES
+    (10, 1, 'TipoImpressoraBlueTooth', 'BematechPP10B'),
+    (10, 1, 'LayoutEtiquetaBlueTooth', '1'),
+    (10, 1, 'LayoutEtiquetaBlueToothAtacado1', '2'),
+    (10, 1, 'LayoutEtiquetaBlueToothAtacado2', '2'),
+    (10, 1, 'LayoutEtiquetaBlueToothAtacado3', '2'),
+    (10, 1, 'EtiquetasGondolaPorPagina', '1'),
+    (10, 1, 'EtiquetasGondolaCarreiras', '1'),
+    (10, 1, 'EtiqCartazPrecoColoca100g', '30'),
+    (10, 1, 'PrecoColoca100gArred', 'NAO'),
+    (10, 1, 'PercentualDescontoPreco01', '0'),
+    (10, 1, 'PercentualDescontoPreco02', '0');
+UPDATE tbSuperProduto SET cdUnidadeMedida = 'G', prTotalTributos = 18.5 WHERE cdEmpresa = 10 AND cdSuperProduto IN (100, 103, 104);
+UPDATE tbSuperProduto SET cdUnidadeMedida = 'ML', prTotalTributos = 32.1 WHERE cdEmpresa = 10 AND cdSuperProduto = 101;
+REPLACE INTO tbLayOutCampo (cdLayOut, cdCampo, PosicaoX, PosicaoY, Largura, Altura, Alinhamento, nmFonte, TamanhoFonte,
+        inNegrito, inItalico, inBorda, inReverso, Texto, CorFonte, CorFundo) VALUES
+    (1, 4, 2, 18, 30, 9, 0, 'sans-serif', 8, 0, 0, 0, 0, NULL, '#000000', '#FFFFFF');
+REPLACE INTO tbLayOut (cdLayOut, nmLayOut, qtPorPagina, qtColunas, DistVertical, DistHorizontal) VALUES (2, 'GÔNDOLA ATACADO 60x40', 1, 1, 40, 60);
+REPLACE INTO tbLayOutCampo (cdLayOut, cdCampo, PosicaoX, PosicaoY, Largura, Altura, Alinhamento, nmFonte, TamanhoFonte,
+        inNegrito, inItalico, inBorda, inReverso, Texto, CorFonte, CorFundo) VALUES
+    (2, 1, 2, 2, 56, 8, 0, 'sans-serif', 10, 1, 0, 0, 0, NULL, '#000000', '#FFFFFF'),
+    (2, 0, 2, 12, 28, 10, 0, 'sans-serif', 24, 1, 0, 0, 0, NULL, '#000000', '#FFFFFF'),
+    (2, 63, 32, 8, 26, 4, 0, 'sans-serif', 10, 0, 0, 0, 0, 'A PARTIR DE', '#000000', '#FFFFFF'),
+    (2, 59, 32, 12, 8, 4, 0, 'sans-serif', 14, 1, 0, 0, 0, NULL, '#000000', '#FFFFFF'),
+    (2, 71, 40, 12, 18, 4, 0, 'sans-serif', 10, 0, 0, 0, 0, NULL, '#000000', '#FFFFFF'),
+    (2, 61, 32, 18, 26, 6, 0, 'sans-serif', 20, 1, 0, 0, 0, NULL, '#000000', '#FFFFFF'),
+    (2, 4, 2, 21, 30, 9, 0, 'sans-serif', 8, 0, 0, 0, 0, NULL, '#000000', '#FFFFFF'),
+    (2, 3, 2, 33, 30, 4, 0, 'monospace', 8, 0, 0, 0, 0, NULL, '#000000', '#FFFFFF'),
+    (2, 116, 40, 36, 18, 4, 0, 'sans-serif', 8, 0, 0, 0, 0, NULL, '#000000', '#FFFFFF');
