@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Host;
+using Android.Widget;
+using ColetorAndroid.ColetorLoja.Entidades;
+using ColetorAndroid.ColetorLoja.Formularios;
+using ColetorAndroid.ColetorLoja.Negocio;
+using ColetorAndroid.Dal;
+using ColetorLojaApp.Entidades;
+using ColetorLojaApp.Enumeradores;
+using Xunit;
+
+namespace ColetorAndroid.Tests
+{
+    public class LojaTests
+    {
+        public LojaTests()
+        {
+            Aparelho.Novo();
+            BancoTeste.Configurar("BancoLoja.txt");
+            Global.UsuarioLoja = new Usuario { Codigo = 7, Nome = "LOJISTA", Filial = new Filial { Codigo = BancoTeste.Filial } };
+        }
+
+        static object Valor(string sql) => Dados.SelectSQL(sql);
+
+        [Fact]
+        public void TiposDeLeituraAtualizadosNoArquivoELidos()
+        {
+            BancoTeste.Sql("replace into tbColetorLeituraTipo values (901, 'TESTE VALIDADE', 1, 1), (902, 'TESTE CONTAGEM', 0, 0)");
+            var negocio = new NColetorLeituraTipo();
+            Assert.Null(negocio.CarregarColetorLeituraTipo());
+            negocio.BuscaColetorLeituraTipo();
+            var tipos = negocio.CarregarColetorLeituraTipo();
+            var validade = tipos.Single(t => t.CdColetorLeituraTipo == 901);
+            Assert.Equal("TESTE VALIDADE", validade.NmColetorLeituraTipo);
+            Assert.True(validade.InRepeteProduto && validade.InData);
+            Assert.False(tipos.Single(t => t.CdColetorLeituraTipo == 902).InData);
+        }
+
+        [Fact]
+        public void LeituraGuardadaNoArquivoEEnviadaNumaTransacao()
+        {
+            var negocio = new NColetorLeitura();
+            var leitura = new ColetorLeitura { CdPessoaFilial = 1, Titulo = "GONDOLA " + Guid.NewGuid().ToString("N"), CdUsuario = 7 };
+            leitura.ColetorLeituraTipo = new ColetorLeituraTipo { CdColetorLeituraTipo = 901, NmColetorLeituraTipo = "TESTE VALIDADE", InData = true };
+            leitura.ColetorLeituraItem.Add(new ColetorLeituraItem { CdEAN = 7891000001004, NmProduto = "ARROZ", QtLeitura = 2, DtInformada = "2030-12-25" });
+            negocio.GravarArquivoColetorLeitura(leitura);
+            negocio.InserirItemNoArquivo(new ColetorLeituraItem { CdEAN = 7891000001011, NmProduto = "COLA", QtLeitura = 1 });
+            negocio.AlterarItemNoArquivo(new ColetorLeituraItem { CdEAN = 7891000001004, QtLeitura = 5 });
+
+            var lida = negocio.RecuperarColetorLeituraDoArquivo();
+            Assert.Equal(new[] { 5m, 1m }, lida.ColetorLeituraItem.Select(i => i.QtLeitura));
+            negocio.Adicionar(lida);
+
+            Assert.False(Dados.ExisteTrans());
+            string cabecalho = $"(select cdColetorLeitura from tbColetorLeitura where Titulo = '{leitura.Titulo}' and cdColetorLeituraTipo = 901 and cdUsuario = 7)";
+            var itens = Dados.SelectSQL($"select cdEAN, qtLeitura, dtInformada from tbColetorLeituraItem where cdColetorLeitura = {cabecalho} order by cdColetorLeituraItem", "t");
+            Assert.Equal(2, itens.Rows.Count);
+            Assert.Equal(5m, itens.Rows[0]["qtLeitura"]);
+            Assert.Equal(new DateTime(2030, 12, 25), itens.Rows[0]["dtInformada"]);
+            Assert.Equal(DBNull.Value, itens.Rows[1]["dtInformada"]);
+        }
+
+        [Fact]
+        public void InventarioInsereSomaESubstituiAContagem()
+        {
+            const long ean = 7890000099059;
+            BancoTeste.Produto(9905, ean, "SABAO TESTE", 3.5m);
+            BancoTeste.Sql($"delete from tbInventarioLoja where cdEAN = {ean}");
+            var negocio = new NInventarioLoja();
+            string descricao = null;
+            string contagem = $"select qtContagem from tbInventarioLoja where cdEAN = {ean} and cdLocal = 3 and cdModoInventario = 1";
+
+            Assert.False(negocio.JaExisteContagem(ModoInventario.Contagem, 3, ean));
+            negocio.Registrar(ModoInventario.Contagem, 3, 5, ean, InventarioRegistroTipo.Insere, ref descricao);
+            Assert.Equal("SABAO TESTE", descricao);
+            Assert.True(negocio.JaExisteContagem(ModoInventario.Contagem, 3, ean));
+            Assert.False(negocio.JaExisteContagem(ModoInventario.Conferencia, 3, ean));
+            negocio.Registrar(ModoInventario.Contagem, 3, 2.5m, ean, InventarioRegistroTipo.Soma, ref descricao);
+            Assert.Equal(7.5m, Valor(contagem));
+            negocio.Registrar(ModoInventario.Contagem, 3, 4, ean, InventarioRegistroTipo.Substitui, ref descricao);
+            Assert.Equal(4m, Valor(contagem));
+
+            var erro = Assert.Throws<Exception>(() => negocio.Registrar(ModoInventario.Contagem, 3, 1, 123, InventarioRegistroTipo.Insere, ref descricao));
+            Assert.Contains("Produto não encontrado", erro.Message);
+        }
+
+        [Fact]
+        public void AuditoriaDeEstoqueGuardaClassificacoesEProdutosEAtualizaOEstoque()
+        {
+            const long ean = 7890000099066;
+            BancoTeste.Produto(9906, ean, "VASSOURA TESTE", 20);
+            BancoTeste.Sql("replace into tbClassificacaoProduto values (10, 9911, 'TESTE LIMPEZA', NULL, 0), (10, 9912, 'TESTE VASSOURAS', 9911, 0)");
+            BancoTeste.Sql("update tbSuperProdutoVenda set AtacadoQtde = 3, AtacadoDesconto = 10 where cdEmpresa = 10 and cdSuperProduto = 9906");
+            BancoTeste.Sql("update tbSuperProduto set cdClassificacaoProduto = 9912 where cdEmpresa = 10 and cdSuperProduto = 9906");
+            BancoTeste.Sql("replace into tbEstoque (cdPessoaFilial, cdEstoqueTipo, cdEmpresa, cdProduto, qtEstoque) values (1, 1, 10, 9906, 12.5)");
+            var negocio = new NAuditoriaEstoque();
+
+            var filha = new Classificacao { Codigo = 9912, Nome = "TESTE VASSOURAS" };
+            negocio.GerarArquivo(new List<Classificacao> { new Classificacao { Codigo = 9911, Nome = "TESTE LIMPEZA", Classificacoes = new List<Classificacao> { filha } } });
+            var arvore = negocio.RecuperarClassificacoesDoArquivo().Single();
+            Assert.Equal("TESTE VASSOURAS", arvore.Classificacoes.Single().Nome);
+
+            negocio.SalvarArquivoProdutos(negocio.RecuperarProdutos(new[] { arvore }));
+            var produto = negocio.RecuperarProdutosDoArquivo().Single();
+            Assert.Equal((ean, 12.5m, 18m, 3), (produto.EAN, produto.Estoque, produto.AtacadoPreco1, produto.AtacadoQtde1));
+
+            BancoTeste.Sql("insert into tbMovimentacaoSolicitacao (cdPessoaFilial, cdCentroCusto, cdEstoqueTipo, cdEstoqueTipoDestino, dtMovimentacaoSolicitacao) values (1, 1, 1, 2, NOW())");
+            BancoTeste.Sql("insert into tbMovimentacaoSolicitacaoItem (cdPessoaFilial, cdMovimentacaoSolicitacao, cdMovimentacaoSolicitacaoItem, cdEmpresaProduto, cdProduto, cdEmbalagem, qtEmbalagem, qtItem, qtVolumes, qtLiberada) " +
+                           "values (1, LAST_INSERT_ID(), 1, 10, 9906, 'UN', 1, 2, 2, 2)");
+            negocio.AtualizarEstoque();
+            Assert.Equal(10.5m, Valor("select qtEstoque from tbEstoque where cdPessoaFilial = 1 and cdEstoqueTipo = 1 and cdProduto = 9906"));
+        }
+
+        [Fact]
+        public void AuditoriaListaAsClassificacoesDoTopo()
+        {
+            BancoTeste.Sql("replace into tbClassificacaoProduto values (10, 9921, 'TESTE HORTIFRUTI', NULL, 0), (10, 9922, 'TESTE FRUTAS', 9921, 0), (10, 9923, 'TESTE FLORES', NULL, 0)");
+            Aparelho.Iniciar(typeof(Auditoria));
+
+            var lista = Aparelho.View<ExpandableListView>(Resource.Id.lvExp);
+            var adapter = lista.ExpandableListAdapter;
+            var grupos = Enumerable.Range(0, adapter.GroupCount)
+                .Select(g => adapter.GetGroupView(g, false, null, lista).FindViewById<TextView>(Resource.Id.lblListaGrupo).Text).ToList();
+            Assert.Contains("TESTE HORTIFRUTI", grupos);
+            Assert.Contains("TESTE FLORES", grupos);
+            Assert.DoesNotContain("TESTE FRUTAS", grupos);
+            Assert.Equal(0, adapter.GetChildrenCount(grupos.IndexOf("TESTE HORTIFRUTI")));
+            Assert.Empty(Screens.Dialogos);
+        }
+    }
+}
