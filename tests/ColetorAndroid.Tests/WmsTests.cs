@@ -53,9 +53,9 @@ namespace ColetorAndroid.Tests
             Assert.Equal("SIM", Rotinas.GetParametro("TesteParametro", 10, 1));
             Assert.Null(Rotinas.GetParametro("TesteParametro", 10, 2));
 
-            // Balança de preço: 2 | 0123 | 0002500 (R$ 25,00) | dígito; o quilo custa R$ 10,00.
-            BancoTeste.Produto(9123, 123, "QUEIJO KG", 10);
-            Assert.Equal(2.5m, Rotinas.ExtraiPesoDaEtiqueta(null, "2012300025007", 4, true, 3, false, false).Result);
+            // Balança de preço: 2 | 9871 | 0002500 (R$ 25,00) | dígito; o quilo custa R$ 10,00.
+            BancoTeste.Produto(9123, 9871, "QUEIJO KG", 10);
+            Assert.Equal(2.5m, Rotinas.ExtraiPesoDaEtiqueta(null, "2987100025007", 4, true, 3, false, false).Result);
         }
     }
 }
