@@ -60,15 +60,21 @@ namespace ColetorAndroid.Dal
         /// <summary>Executa a consulta e devolve as linhas numa DataTable com o nome dado.</summary>
         public static DataTable SelectSQL(string sql, string nomeTabela)
         {
+            return SelectSQL(sql, nomeTabela, null);
+        }
+
+        /// <summary>A mesma consulta, com os valores em parâmetros.</summary>
+        public static DataTable SelectSQL(string sql, string nomeTabela, SqlParameter[] pars)
+        {
             DataTable tabela = new DataTable(nomeTabela);
             if (conexaoMySql != null)
             {
-                using (MySqlCommand cmd = ComandoMySql(sql, null))
+                using (MySqlCommand cmd = ComandoMySql(sql, pars))
                     new MySqlDataAdapter(cmd).Fill(tabela);
             }
             else
             {
-                using (SqlCommand cmd = ComandoSqlServer(sql, null))
+                using (SqlCommand cmd = ComandoSqlServer(sql, pars))
                     new SqlDataAdapter(cmd).Fill(tabela);
             }
             return tabela;
