@@ -105,3 +105,6 @@ REPLACE INTO tbLayOutCampo (cdLayOut, cdCampo, PosicaoX, PosicaoY, Largura, Altu
     (1, 3, 2, 30, 56, 8, 1, 'monospace', 8, 0, 0, 0, 0, NULL, '#000000', '#FFFFFF');
 
 REPLACE INTO tbNotaEmitida (cdPessoaFilial, cdNotaEmitida, Canhoto) VALUES (1, 123, NULL), (1, 124, NULL);
+
+-- Issue 7: production sectors belong to a branch.
+UPDATE tbSetorProducao SET cdPessoaFilial = 1 WHERE cdSetorProducao = 1;

@@ -549,3 +549,6 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Issue 7: production sectors belong to a branch (ProducaoPorSetor lists the branch's sectors).
+ALTER TABLE tbSetorProducao ADD COLUMN IF NOT EXISTS cdPessoaFilial INT NOT NULL DEFAULT 0;

@@ -127,6 +127,7 @@ namespace ColetorAndroid
             public const int versaoColetor = 2131230838;
             public const int lblListaGrupo = 2131230839;
             public const int lblListaItem = 2131230840;
+            public const int spnSetorProducao = 2131231744;
         }
 
         public partial class Layout
@@ -149,6 +150,10 @@ namespace ColetorAndroid
             public const int TransferenciaEstoqueItem = 2131427343;
             public const int ListaGrupo = 2131427344;
             public const int ListaItem = 2131427345;
+            public const int ProducaoPorSetor = 2131428352;
+            public const int ProducaoPorLoteUma = 2131428353;
+            public const int EscanearCanhoto = 2131428354;
+            public const int TelaComercial = 2131428355;
         }
     }
 }

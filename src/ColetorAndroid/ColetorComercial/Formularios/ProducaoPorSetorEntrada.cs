@@ -3,6 +3,7 @@ using System.Data;
 using System.Linq;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Threading.Tasks;
 using Android.App;
 using Android.OS;
 using Android.Views;
@@ -143,21 +144,7 @@ namespace ColetorAndroid.ColetorComercial.Formularios
                             }
                         }
 
-                        string consulta = string.Format(
-                            @"SELECT DISTINCT " +
-                                   "tbProduto.cdProduto, dbo.fnNomeProduto(tbProduto.cdProduto, tbProduto.cdEmpresa) as nmProduto, " +
-                                   "tbEmbalagemSuperProduto.cdEmbalagem, tbEmbalagemSuperProduto.qtEmbalagem, " +
-                                   "dbo.fnNomeEmbalagem(tbEmbalagemSuperProduto.cdEmbalagem , tbEmbalagemSuperProduto.qtEmbalagem) as Embalagem, " +
-                                   "tbSuperProduto.cdSetorProducao, tbSuperProduto.inSetorProducaoIngrediente, tbSuperProduto.inSetorProducaoProdutoFinal " +
-                            "FROM tbProduto " +
-                                      " INNER JOIN tbSuperProduto ON tbProduto.cdSuperProduto = tbSuperProduto.cdSuperProduto AND tbProduto.cdEmpresa = tbSuperProduto.cdEmpresa " +
-                                      " INNER JOIN tbProdutoVenda ON tbProduto.cdProduto = tbProdutoVenda.cdProduto AND tbProduto.cdEmpresa = tbProdutoVenda.cdEmpresa " +
-                                      " LEFT OUTER JOIN tbEmbalagemSuperProduto ON tbSuperProduto.cdSuperProduto = tbEmbalagemSuperProduto.cdSuperProduto AND tbSuperProduto.cdEmpresa = tbEmbalagemSuperProduto.cdEmpresa " +
-                            "WHERE tbProdutoVenda.cdEmpresa = {1} " +
-                                " AND tbProdutoVenda.cdEAN = {2} ",
-                            Banco.CdEmpresaFilial, Banco.CdEmpresa, ean);
-
-                        DataTable cDataTable = Dados.SelectSQL(consulta, "tbProdutoVenda");
+                        DataTable cDataTable = ConsultaProdutoPorEan(ean);
                         if (cDataTable.Rows.Count == 0)
                         {
                             await ShowDialog(this, "EAN não encontrado.", ShowDialogResult.OK, ShowDialogResult.NONE, "Coletor");
@@ -191,65 +178,7 @@ namespace ColetorAndroid.ColetorComercial.Formularios
                                 }
                                 else
                                 {
-                                    string tituloEmbalagem = "Digite a quantidade de itens na caixa.";
-
-                                    string cdEmbalagem = "UN";
-                                    string embalagem = "UN";
-                                    decimal qtEmbalagem = -1;
-
-                                    // Branches of type "L" always use a packaging of 1, so the
-                                    // loop below never runs. Other branch types ask until a
-                                    // positive amount is accepted.
-                                    if (this.cdFilialTipo == "L")
-                                    {
-                                        qtEmbalagem = 1;
-                                    }
-
-                                    while (qtEmbalagem <= 0)
-                                    {
-                                        qtEmbalagem = await PegaNumero(this, tituloEmbalagem, false, "Coletor");
-                                        // The filter expression needs a dot as the decimal
-                                        // separator whatever the device culture is, so invariant
-                                        // formatting is used. For example, 2.5 must not become
-                                        // "2,5".
-                                        string strqtEmbalagem = qtEmbalagem.ToString(CultureInfo.InvariantCulture);
-                                        DataRow[] drs = cDataTable.Select("qtEmbalagem = " + strqtEmbalagem);
-                                        if (drs.Length == 0)
-                                        {
-                                            // Answering No sets the amount back to 0, so the loop
-                                            // asks again. The only way past an unregistered
-                                            // packaging is to confirm it.
-                                            ShowDialogResult result = await ShowDialog(this, "Embalagem não cadastrada, deseja continuar?", ShowDialogResult.YES, ShowDialogResult.NO, "Coletor");
-                                            if (result == ShowDialogResult.YES)
-                                            {
-                                                // Unregistered packaging is named from its amount.
-                                                // For example, 12 gives code "CX" and name "CX-12",
-                                                // 5 gives "CX-05", and 1 gives "UN".
-                                                cdEmbalagem = qtEmbalagem > 1 ? "CX" : "UN";
-                                                embalagem = qtEmbalagem > 1 ? $"CX-{qtEmbalagem:00}" : "UN";
-                                            }
-                                            else
-                                            {
-                                                qtEmbalagem = 0;
-                                            }
-                                        }
-                                        else
-                                        {
-                                            // With several matching rows, the first one supplies
-                                            // the packaging code and name.
-                                            cdEmbalagem = drs[0]["cdEmbalagem"].ToString();
-                                            embalagem = drs[0]["Embalagem"].ToString();
-                                        }
-                                    }
-
-                                    solicitacao.ItemProduzido = new SetorProducaoItem
-                                    {
-                                        CdProduto = cdProduto,
-                                        CdEmbalagem = cdEmbalagem,
-                                        QtEmbalagem = qtEmbalagem,
-                                        Embalagem = embalagem,
-                                        NmProduto = cDataTable.Rows[0]["nmProduto"].ToString()
-                                    };
+                                    solicitacao.ItemProduzido = await PegaEmbalagem(this, cDataTable, cdFilialTipo);
 
                                     textViewItem.Text = $"{solicitacao.ItemProduzido.NmProduto}" +
                                         $"\nEmbalagem: {solicitacao.ItemProduzido.Embalagem}";
@@ -442,6 +371,95 @@ namespace ColetorAndroid.ColetorComercial.Formularios
             {
                 await ShowDialog(this, "Erro: " + ex.Message, ShowDialogResult.OK, ShowDialogResult.NONE, "Coletor");
             }
+        }
+
+        /// <summary>
+        /// The product of an EAN, with its packagings, as the produced item and ProducaoPorSetorSaida's
+        /// ingredients look it up.
+        /// </summary>
+        internal static DataTable ConsultaProdutoPorEan(long ean)
+        {
+            string consulta = string.Format(
+                @"SELECT DISTINCT " +
+                       "tbProduto.cdProduto, dbo.fnNomeProduto(tbProduto.cdProduto, tbProduto.cdEmpresa) as nmProduto, " +
+                       "tbEmbalagemSuperProduto.cdEmbalagem, tbEmbalagemSuperProduto.qtEmbalagem, " +
+                       "dbo.fnNomeEmbalagem(tbEmbalagemSuperProduto.cdEmbalagem , tbEmbalagemSuperProduto.qtEmbalagem) as Embalagem, " +
+                       "tbSuperProduto.cdSetorProducao, tbSuperProduto.inSetorProducaoIngrediente, tbSuperProduto.inSetorProducaoProdutoFinal " +
+                "FROM tbProduto " +
+                          " INNER JOIN tbSuperProduto ON tbProduto.cdSuperProduto = tbSuperProduto.cdSuperProduto AND tbProduto.cdEmpresa = tbSuperProduto.cdEmpresa " +
+                          " INNER JOIN tbProdutoVenda ON tbProduto.cdProduto = tbProdutoVenda.cdProduto AND tbProduto.cdEmpresa = tbProdutoVenda.cdEmpresa " +
+                          " LEFT OUTER JOIN tbEmbalagemSuperProduto ON tbSuperProduto.cdSuperProduto = tbEmbalagemSuperProduto.cdSuperProduto AND tbSuperProduto.cdEmpresa = tbEmbalagemSuperProduto.cdEmpresa " +
+                "WHERE tbProdutoVenda.cdEmpresa = {1} " +
+                    " AND tbProdutoVenda.cdEAN = {2} ",
+                Banco.CdEmpresaFilial, Banco.CdEmpresa, ean);
+
+            return Dados.SelectSQL(consulta, "tbProdutoVenda");
+        }
+
+        /// <summary>
+        /// The packaging of the product found by ConsultaProdutoPorEan, as a new item without quantity.
+        /// </summary>
+        internal static async Task<SetorProducaoItem> PegaEmbalagem(Activity activity, DataTable cDataTable, string cdFilialTipo)
+        {
+            string tituloEmbalagem = "Digite a quantidade de itens na caixa.";
+
+            string cdEmbalagem = "UN";
+            string embalagem = "UN";
+            decimal qtEmbalagem = -1;
+
+            // Branches of type "L" always use a packaging of 1, so the
+            // loop below never runs. Other branch types ask until a
+            // positive amount is accepted.
+            if (cdFilialTipo == "L")
+            {
+                qtEmbalagem = 1;
+            }
+
+            while (qtEmbalagem <= 0)
+            {
+                qtEmbalagem = await PegaNumero(activity, tituloEmbalagem, false, "Coletor");
+                // The filter expression needs a dot as the decimal
+                // separator whatever the device culture is, so invariant
+                // formatting is used. For example, 2.5 must not become
+                // "2,5".
+                string strqtEmbalagem = qtEmbalagem.ToString(CultureInfo.InvariantCulture);
+                DataRow[] drs = cDataTable.Select("qtEmbalagem = " + strqtEmbalagem);
+                if (drs.Length == 0)
+                {
+                    // Answering No sets the amount back to 0, so the loop
+                    // asks again. The only way past an unregistered
+                    // packaging is to confirm it.
+                    ShowDialogResult result = await ShowDialog(activity, "Embalagem não cadastrada, deseja continuar?", ShowDialogResult.YES, ShowDialogResult.NO, "Coletor");
+                    if (result == ShowDialogResult.YES)
+                    {
+                        // Unregistered packaging is named from its amount.
+                        // For example, 12 gives code "CX" and name "CX-12",
+                        // 5 gives "CX-05", and 1 gives "UN".
+                        cdEmbalagem = qtEmbalagem > 1 ? "CX" : "UN";
+                        embalagem = qtEmbalagem > 1 ? $"CX-{qtEmbalagem:00}" : "UN";
+                    }
+                    else
+                    {
+                        qtEmbalagem = 0;
+                    }
+                }
+                else
+                {
+                    // With several matching rows, the first one supplies
+                    // the packaging code and name.
+                    cdEmbalagem = drs[0]["cdEmbalagem"].ToString();
+                    embalagem = drs[0]["Embalagem"].ToString();
+                }
+            }
+
+            return new SetorProducaoItem
+            {
+                CdProduto = Convert.ToInt32(cDataTable.Rows[0]["cdProduto"]),
+                CdEmbalagem = cdEmbalagem,
+                QtEmbalagem = qtEmbalagem,
+                Embalagem = embalagem,
+                NmProduto = cDataTable.Rows[0]["nmProduto"].ToString()
+            };
         }
 
         private void LimpaDadosProduto()
