@@ -141,3 +141,5 @@ REPLACE INTO tbLayOutCampo (cdLayOut, cdCampo, PosicaoX, PosicaoY, Largura, Altu
     (2, 4, 2, 21, 30, 9, 0, 'sans-serif', 8, 0, 0, 0, 0, NULL, '#000000', '#FFFFFF'),
     (2, 3, 2, 33, 30, 4, 0, 'monospace', 8, 0, 0, 0, 0, NULL, '#000000', '#FFFFFF'),
     (2, 116, 40, 36, 18, 4, 0, 'sans-serif', 8, 0, 0, 0, 0, NULL, '#000000', '#FFFFFF');
+-- Issue 7: production sectors belong to a branch.
+UPDATE tbSetorProducao SET cdPessoaFilial = 1 WHERE cdSetorProducao = 1;

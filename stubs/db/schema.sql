@@ -602,3 +602,5 @@ ALTER TABLE tbSuperProduto
     ADD COLUMN IF NOT EXISTS prTotalTributos DECIMAL(9,4) NULL,      -- percent of the price
     ADD COLUMN IF NOT EXISTS qtEmbalagemExpedicao DECIMAL(18,4) NULL,
     ADD COLUMN IF NOT EXISTS vlEmbalagemExpedicao DECIMAL(18,2) NULL;
+-- Issue 7: production sectors belong to a branch (ProducaoPorSetor lists the branch's sectors).
+ALTER TABLE tbSetorProducao ADD COLUMN IF NOT EXISTS cdPessoaFilial INT NOT NULL DEFAULT 0;

@@ -141,6 +141,7 @@ namespace ColetorAndroid
             public const int btnEtiquetaEletronica = 2131231499;
             public const int editTextComanda = 2131232768;
             public const int btnBuscar = 2131232769;
+            public const int spnSetorProducao = 2131231744;
         }
 
         public partial class Layout
@@ -167,6 +168,10 @@ namespace ColetorAndroid
             public const int Configuracoes = 2131428097;
             public const int MenuLoja = 2131428098;
             public const int ColetorComanda = 2131429376;
+            public const int ProducaoPorSetor = 2131428352;
+            public const int ProducaoPorLoteUma = 2131428353;
+            public const int EscanearCanhoto = 2131428354;
+            public const int TelaComercial = 2131428355;
         }
     }
 }
