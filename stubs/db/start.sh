@@ -9,6 +9,7 @@
 # (3306), COLETOR_DB_NAME (coletor), COLETOR_DB_USER (coletor), COLETOR_DB_PASSWORD (coletor).
 # Running it again while the server runs only reloads the schema (tables are kept, routines replaced).
 set -eu
+export PATH="$PATH:/usr/sbin:/sbin"
 RESET=nao; EXEMPLO=nao
 for a in "$@"; do
     case $a in reset) RESET=sim ;; exemplo) EXEMPLO=sim ;; *) echo "usage: $0 [reset] [exemplo]" >&2; exit 2 ;; esac

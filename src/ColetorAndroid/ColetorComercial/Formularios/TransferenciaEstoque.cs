@@ -210,7 +210,7 @@ namespace ColetorAndroid.ColetorComercial.Formularios
                     {
                         var dbProd = new AcessoDados<ProdutoTransferenciaEstoque>();
 
-                        // Filled by the header insert through the ref argument and then used as
+                        // Filled by the header insert through the out argument and then used as
                         // the parent key of every item row. It is also shown in the success
                         // message.
                         long cdMovimentacaoSolicitacao = 0;
