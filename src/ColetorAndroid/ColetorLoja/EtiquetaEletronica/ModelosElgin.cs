@@ -9,6 +9,13 @@ namespace ColetorAndroid.Models
         public string password { get; set; }
     }
 
+    /// <summary>A resposta do login: o código (1001 é sucesso) e o token das chamadas seguintes.</summary>
+    public class RetornoLoginElgin
+    {
+        public int resultCode { get; set; }
+        public string token { get; set; }
+    }
+
     /// <summary>Uma etiqueta a vincular (ou desvincular) a um produto (goodsSku) na loja.</summary>
     public class EtiquetaEletronicaElgin
     {

@@ -510,9 +510,8 @@ namespace ColetorAndroid.ColetorLoja.Formularios
                     editTextEAN.Text = string.Empty;
                     editTextEtiquetaEletronica.RequestFocus();
                     // Linking starts straight after a successful search with whatever is in the
-                    // label box. The Task is not awaited, so its exceptions, including the
-                    // unknown-vendor one, are not caught here.
-                    VinculaEtiqueta();
+                    // label box. Its exceptions, including the unknown-vendor one, are caught here.
+                    await VinculaEtiqueta();
                     return;
                 }
                 editTextEAN.RequestFocus();
