@@ -57,8 +57,8 @@ namespace ColetorAndroid.Dal
             }
         }
 
-        /// <summary>Executa a consulta (com os parâmetros dados, @nome) e devolve as linhas numa DataTable com o nome dado.</summary>
-        public static DataTable SelectSQL(string sql, string nomeTabela, SqlParameter[] pars = null)
+        /// <summary>Executa a consulta e devolve as linhas numa DataTable com o nome dado.</summary>
+        public static DataTable SelectSQL(string sql, string nomeTabela)
         {
             return SelectSQL(sql, nomeTabela, null);
         }
