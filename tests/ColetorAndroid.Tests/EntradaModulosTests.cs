@@ -52,10 +52,12 @@ namespace ColetorAndroid.Tests
             Aparelho.Novo();
             BancoTeste.Configurar("BancoLoja.txt");
             BancoTeste.Usuario(801, "lojista", "s3nha");
+            BancoTeste.Sql("delete from tbSolUsuarioFuncao where cdUsuario = 801");
             Entrar(typeof(ConfiguraBancoLoja), "lojista", "s3nha");
             Assert.IsType<MenuLoja>(Screens.Atual);
             Assert.False(Global.UsuarioLoja.UsuarioOffLine);
             Assert.Equal(801, Global.cdOperador);
+            Assert.False(Aparelho.View<Button>(Resource.Id.btnEtiquetaEletronica).Enabled); // sem a função 906
             string xml = File.ReadAllText(Path.Combine(Device.FilesDir, "Usuario.xml"));
             Assert.Contains("<Conta>lojista</Conta>", xml);
             Assert.DoesNotContain("s3nha", xml);
@@ -68,6 +70,7 @@ namespace ColetorAndroid.Tests
             Aparelho.Tocar(Resource.Id.btnOk);
             Assert.IsType<MenuLoja>(Screens.Atual);
             Assert.True(Global.UsuarioLoja.UsuarioOffLine);
+            Assert.True(Aparelho.View<Button>(Resource.Id.btnEtiquetaEletronica).Enabled); // a própria tela recusa o offline
         }
 
         [Fact]

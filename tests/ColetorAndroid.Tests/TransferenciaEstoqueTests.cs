@@ -1,0 +1,47 @@
+using System;
+using System.Linq;
+using Android.App;
+using Android.Host;
+using Android.Widget;
+using ColetorAndroid.ColetorComercial.Classes;
+using ColetorAndroid.ColetorComercial.Formularios;
+using ColetorAndroid.Dal;
+using Xunit;
+
+namespace ColetorAndroid.Tests
+{
+    public class TransferenciaEstoqueTests
+    {
+        [Fact]
+        public void ItensColetadosSaoGravadosComOCabecalhoNumaTransacao()
+        {
+            Aparelho.Novo();
+            BancoTeste.Configurar();
+            Global.UsuarioLormetia = new Usuario { Codigo = 810 };
+            BancoTeste.Produto(9810, 7890000098103, "FEIJAO TESTE", 8);
+            BancoTeste.Sql("replace into tbEmbalagemSuperProduto (cdEmpresa, cdSuperProduto, cdEmbalagem, qtEmbalagem) values (10, 9810, 'UN', 1)");
+            BancoTeste.Sql("replace into tbCentroCusto (cdCentroCusto, nmCentroCusto, inMorto) values (981, '  TESTE CC', 0); replace into tbEstoqueTipo values (981, 'LOJA TESTE'), (982, 'AVARIA TESTE')");
+            BancoTeste.Sql("replace into tbEstoqueTipoCentroCustoTransferenciaSaida values (981, 981); replace into tbEstoqueTipoCentroCustoTransferencia values (981, 982)");
+            Ui.Run(() => Application.Context.StartActivity(typeof(TransferenciaEstoque)));
+            Assert.Equal("  TESTE CC", Aparelho.View<Spinner>(Resource.Id.SPN_CentroCusto).Linha(0).Todos().OfType<TextView>().First().Text);
+            Aparelho.Digitar(Resource.Id.editTeste, "para avaria");
+            Aparelho.Tocar(Resource.Id.buttonOk);
+            Assert.IsType<TransferenciaEstoqueItem>(Screens.Atual);
+
+            Aparelho.Digitar(Resource.Id.editTextTransfEstQtdeEmbalagem, "3");
+            Aparelho.Digitar(Resource.Id.editTextTransfEstEAN, "7890000098103");
+            Aparelho.Tocar(Resource.Id.btnOkTransfEst);
+            Ui.Run(() => ((EditText)Screens.Dialogos.Last().Conteudo).Text = "1");
+            Aparelho.Responder("OK");
+            Assert.Equal(1, Aparelho.View<ListView>(Resource.Id.listViewItensTransfEst).Adapter.Count);
+            Aparelho.Tocar(Resource.Id.btnFinalizaTransfEst);
+
+            Assert.StartsWith("Movimentação ", Aparelho.Dialogo);
+            long cd = long.Parse(Aparelho.Dialogo.Split(' ')[1]);
+            var cab = Dados.SelectSQL("select cdCentroCusto, cdEstoqueTipo, cdEstoqueTipoDestino, Historico from tbMovimentacaoSolicitacao where cdMovimentacaoSolicitacao = " + cd, "t").Rows[0];
+            Assert.Equal((981, 981, 982, "para avaria"), (Convert.ToInt32(cab[0]), Convert.ToInt32(cab[1]), Convert.ToInt32(cab[2]), cab[3]));
+            var item = Dados.SelectSQL("select cdProduto, qtItem, cdEmbalagem, inTravado from tbMovimentacaoSolicitacaoItem where cdMovimentacaoSolicitacao = " + cd, "t").Rows.Cast<System.Data.DataRow>().Single();
+            Assert.Equal((9810, 3m, "UN", true), (Convert.ToInt32(item[0]), Convert.ToDecimal(item[1]), item[2], Convert.ToBoolean(item[3])));
+        }
+    }
+}
