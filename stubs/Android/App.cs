@@ -80,12 +80,8 @@ namespace Android.OS
     {
         internal readonly Dictionary<string, object> Valores = new Dictionary<string, object>();
         public void PutString(string chave, string valor) => Valores[chave] = valor;
-        public void PutInt(string chave, int valor) => Valores[chave] = valor;
-        public void PutBoolean(string chave, bool valor) => Valores[chave] = valor;
-        public void PutLong(string chave, long valor) => Valores[chave] = valor;
         public string GetString(string chave) => Valores.TryGetValue(chave, out var v) ? v?.ToString() : null;
         public int GetInt(string chave, int padrao = 0) => Valores.TryGetValue(chave, out var v) ? Convert.ToInt32(v) : padrao;
-        public bool ContainsKey(string chave) => Valores.ContainsKey(chave);
         public object Get(string chave) => Valores.TryGetValue(chave, out var v) ? v : null;
     }
 }
@@ -98,7 +94,6 @@ namespace Android.Net
         readonly string texto;
         Uri(string texto) { this.texto = texto; }
         public static Uri Parse(string texto) => new Uri(texto);
-        public static Uri FromFile(Java.IO.File arquivo) => new Uri("file://" + arquivo.AbsolutePath);
         public string Path => texto.StartsWith("file://") ? texto.Substring(7) : texto;
         public override string ToString() => texto;
     }
@@ -150,7 +145,6 @@ namespace Android.Content
 {
     public class ContentValues : Java.Lang.Object
     {
-        public void Put(string chave, string valor) { }
     }
 
     /// <summary>The media store of the device: the device folder's DCIM.</summary>
@@ -194,7 +188,6 @@ namespace Android.Content
         public Intent PutExtra(string chave, bool valor) { Extras.Valores[chave] = valor; return this; }
         public Intent PutExtra(string chave, double valor) { Extras.Valores[chave] = valor; return this; }
         public Intent PutExtra(string chave, Java.Lang.Object valor) { Extras.Valores[chave] = valor; return this; }
-        public Intent SetData(Android.Net.Uri dados) { Data = dados; return this; }
 
         public string GetStringExtra(string chave) => Extras.GetString(chave);
         public int GetIntExtra(string chave, int padrao) => Extras.GetInt(chave, padrao);
@@ -240,7 +233,6 @@ namespace Android.App
         public string Theme { get; set; }
         public ConfigChanges ConfigurationChanges { get; set; }
         public ScreenOrientation ScreenOrientation { get; set; }
-        public bool NoHistory { get; set; }
     }
 
     public class Application : ContextWrapper
@@ -279,12 +271,7 @@ namespace Android.App
         protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { }
         public virtual void OnBackPressed() => Finish();
-        public virtual bool OnKeyDown(Keycode keyCode, KeyEvent e) => false;
-        public virtual bool DispatchKeyEvent(KeyEvent e)
-        {
-            if (e.Action == KeyEventActions.Down && OnKeyDown(e.KeyCode, e)) return true;
-            return CurrentFocus?.Tecla(e) ?? false;
-        }
+        public virtual bool DispatchKeyEvent(KeyEvent e) => CurrentFocus?.Tecla(e) ?? false;
 
         public void SetContentView(int layout) => SetContentView(LayoutInflater.Inflate(layout, null));
         public void SetContentView(View view) { conteudo = view; }

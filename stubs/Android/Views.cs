@@ -96,7 +96,6 @@ namespace Android.Views
     public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
     public enum KeyEventActions { Down = 0, Up = 1 }
     public enum Keycode { Enter = 66, Back = 4, Camera = 27, Focus = 80, Button1 = 188, F1 = 131 }
-    [Flags] public enum SoftInput { StateHidden = 2, StateAlwaysHidden = 3 }
 
     public class KeyEvent : Java.Lang.Object
     {
@@ -113,15 +112,10 @@ namespace Android.Views
         public ViewGroup Parent { get; internal set; }
         public ViewStates Visibility { get; set; }
         public virtual bool Enabled { get; set; } = true;
-        public bool Focusable { get; set; } = true;
-        public bool FocusableInTouchMode { get; set; } = true;
         public bool IsFocused { get; private set; }
-        public Java.Lang.Object Tag { get; set; }
 
         public event EventHandler Click;
-        public event EventHandler<LongClickEventArgs> LongClick;
         public event EventHandler<KeyEventArgs> KeyPress;
-        public event EventHandler<FocusChangeEventArgs> FocusChange;
 
         public virtual IEnumerable<View> Todos() { yield return this; }
 
@@ -129,16 +123,12 @@ namespace Android.Views
 
         public bool RequestFocus()
         {
-            if (!Focusable || Visibility != ViewStates.Visible) return false;
+            if (Visibility != ViewStates.Visible) return false;
             var raiz = this; while (raiz.Parent != null) raiz = raiz.Parent;
-            foreach (var v in raiz.Todos().Where(v => v.IsFocused && v != this))
-            {
-                v.IsFocused = false; v.FocusChange?.Invoke(v, new FocusChangeEventArgs(false));
-            }
-            if (!IsFocused) { IsFocused = true; FocusChange?.Invoke(this, new FocusChangeEventArgs(true)); }
+            foreach (var v in raiz.Todos()) v.IsFocused = false;
+            IsFocused = true;
             return true;
         }
-        public void ClearFocus() => IsFocused = false;
 
         /// <summary>A tap, as the person does it: only on an enabled, visible view.</summary>
         public bool PerformClick()
@@ -146,13 +136,6 @@ namespace Android.Views
             if (!Enabled || Visibility != ViewStates.Visible) return false;
             Click?.Invoke(this, EventArgs.Empty);
             return true;
-        }
-
-        public bool PerformLongClick()
-        {
-            var e = new LongClickEventArgs(true);
-            LongClick?.Invoke(this, e);
-            return e.Handled;
         }
 
         /// <summary>A key reaching this view: KeyPress gets it first.</summary>
@@ -164,14 +147,6 @@ namespace Android.Views
             return e.Handled;
         }
 
-        public void SetBackgroundColor(Android.Graphics.Color cor) { }
-
-        public class LongClickEventArgs : EventArgs
-        {
-            public LongClickEventArgs(bool handled) { Handled = handled; }
-            public bool Handled { get; set; }
-        }
-
         public class KeyEventArgs : EventArgs
         {
             public KeyEventArgs(bool handled, Keycode codigo, KeyEvent evento) { Handled = handled; KeyCode = codigo; Event = evento; }
@@ -179,22 +154,13 @@ namespace Android.Views
             public Keycode KeyCode { get; }
             public KeyEvent Event { get; }
         }
-
-        public class FocusChangeEventArgs : EventArgs
-        {
-            public FocusChangeEventArgs(bool foco) { HasFocus = foco; }
-            public bool HasFocus { get; }
-        }
     }
 
     public class ViewGroup : View
     {
         readonly List<View> filhos = new List<View>();
         public ViewGroup(Context contexto) : base(contexto) { }
-        public int ChildCount => filhos.Count;
-        public View GetChildAt(int i) => filhos[i];
         public void AddView(View filho) { filhos.Add(filho); filho.Parent = this; }
-        public void RemoveAllViews() => filhos.Clear();
         public override IEnumerable<View> Todos() => new[] { (View)this }.Concat(filhos.SelectMany(f => f.Todos()));
     }
 

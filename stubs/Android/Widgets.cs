@@ -36,45 +36,28 @@ namespace Android.Widget
         public string Text
         {
             get => texto;
-            set { texto = value ?? ""; TextChanged?.Invoke(this, EventArgs.Empty); }
+            set { texto = value ?? ""; }
         }
         public string Hint { get; set; }
         public float TextSize { get; set; }
         public Android.Text.InputTypes InputType { get; set; }
-        public event EventHandler TextChanged;
         public void Append(string mais) => Text += mais;
-        public void SetTextColor(Android.Graphics.Color cor) { }
-        public void SetTypeface(Android.Graphics.Typeface fonte, Android.Graphics.TypefaceStyle estilo) { }
+        /// <summary>The text colour set by the app (the device host shows it).</summary>
+        public Android.Graphics.Color? CorTexto { get; private set; }
+        public void SetTextColor(Android.Graphics.Color cor) => CorTexto = cor;
     }
 
     public class EditText : TextView
     {
         public EditText(Context c) : base(c) { }
-        public void SetSelection(int posicao) { }
-        public void SelectAll() { }
     }
 
     public class Button : TextView { public Button(Context c) : base(c) { } }
 
     public class CheckBox : Button
     {
-        bool marcado;
         public CheckBox(Context c) : base(c) { Click += (s, e) => Checked = !Checked; }
-        public bool Checked
-        {
-            get => marcado;
-            set { if (marcado == value) return; marcado = value; CheckedChange?.Invoke(this, new CompoundButton.CheckedChangeEventArgs(value)); }
-        }
-        public event EventHandler<CompoundButton.CheckedChangeEventArgs> CheckedChange;
-    }
-
-    public static class CompoundButton
-    {
-        public class CheckedChangeEventArgs : EventArgs
-        {
-            public CheckedChangeEventArgs(bool marcado) { IsChecked = marcado; }
-            public bool IsChecked { get; }
-        }
+        public bool Checked { get; set; }
     }
 
     public class ImageView : View
@@ -119,12 +102,10 @@ namespace Android.Widget
         public override int Count => itens.Count;
         public override T this[int position] => itens[position];
         public T GetItem(int position) => itens[position];
-        public int GetPosition(T item) => itens.IndexOf(item);
         public void Add(T item) { itens.Add(item); NotifyDataSetChanged(); }
         public void Insert(T item, int indice) { itens.Insert(indice, item); NotifyDataSetChanged(); }
         public void Remove(T item) { itens.Remove(item); NotifyDataSetChanged(); }
         public void Clear() { itens.Clear(); NotifyDataSetChanged(); }
-        public void SetDropDownViewResource(int layout) { }
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
             var v = LayoutInflater.From(contexto).Inflate(layout, parent);
