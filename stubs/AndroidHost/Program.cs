@@ -34,7 +34,7 @@ static class Program
         string pasta = args.SkipWhile(a => a != "--device").Skip(1).FirstOrDefault() ?? "device";
         Device.Folder = pasta;
         Directory.CreateDirectory(Device.Folder);
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Device.Folder, "data"));
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateDirectory(Path.Combine(Device.Folder, "data")).FullName);
         Assembly app = typeof(ColetorAndroid.Resource).Assembly;
         Recursos.AppAssembly = app;
         Type inicial = app.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);

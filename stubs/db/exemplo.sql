@@ -105,3 +105,12 @@ REPLACE INTO tbLayOutCampo (cdLayOut, cdCampo, PosicaoX, PosicaoY, Largura, Altu
     (1, 3, 2, 30, 56, 8, 1, 'monospace', 8, 0, 0, 0, 0, NULL, '#000000', '#FFFFFF');
 
 REPLACE INTO tbNotaEmitida (cdPessoaFilial, cdNotaEmitida, Canhoto) VALUES (1, 123, NULL), (1, 124, NULL);
+
+-- Issue 8: Comercial orders: price tables (the client's price is the product's times Fator), payment
+-- conditions, sellers and two clients (search by name, or by CPF/CNPJ with or without its punctuation).
+REPLACE INTO tbTabelaPreco (cdTabela, nmTabela, Fator) VALUES (1, 'VAREJO', 1), (2, 'ATACADO', 0.95);
+REPLACE INTO tbCondicaoPagamento (cdCondicao, nmCondicao) VALUES (1, 'À VISTA'), (2, '30 DIAS'), (3, '30/60 DIAS');
+REPLACE INTO tbVendedor (cdVendedor, Nome) VALUES (1, 'CARLOS'), (2, 'MARIA');
+REPLACE INTO tbPessoaComercial (cdPessoaComercial, nmPessoa, CpfCnpj, CpfCnpjFormatado, Endereco, cdTabela, cdCondicao) VALUES
+    (1, 'MERCADINHO BOA VISTA LTDA', 12345678000190, '12.345.678/0001-90', 'RUA DAS FLORES, 100', 2, 2),
+    (2, 'ANA SILVA', 12345678909, '123.456.789-09', 'AV. BRASIL, 50', 1, 1);

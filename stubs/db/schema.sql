@@ -549,3 +549,35 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Issue 8: Comercial orders: clients with their price table and payment condition, sellers; the orders
+-- the collector sends go to tbPedido/tbPedidoItem (cdPedido is given by the database; ComandaFicha 0;
+-- the item keeps the product code in cdProdutoEAN, as spPedidoComandaCardapio accepts it) ---------------------
+CREATE TABLE IF NOT EXISTS tbTabelaPreco (
+    cdTabela INT NOT NULL PRIMARY KEY,
+    nmTabela VARCHAR(60) NOT NULL,
+    Fator DECIMAL(9,4) NOT NULL DEFAULT 1      -- the client's price: the product's price times Fator
+);
+CREATE TABLE IF NOT EXISTS tbCondicaoPagamento (
+    cdCondicao INT NOT NULL PRIMARY KEY,
+    nmCondicao VARCHAR(60) NOT NULL
+);
+CREATE TABLE IF NOT EXISTS tbVendedor (
+    cdVendedor INT NOT NULL PRIMARY KEY,
+    Nome VARCHAR(60) NOT NULL
+);
+CREATE TABLE IF NOT EXISTS tbPessoaComercial (
+    cdPessoaComercial INT NOT NULL PRIMARY KEY,
+    nmPessoa VARCHAR(120) NOT NULL,
+    CpfCnpj BIGINT NOT NULL,
+    CpfCnpjFormatado VARCHAR(20) NOT NULL,
+    Endereco VARCHAR(200) NULL,
+    cdTabela INT NOT NULL,
+    cdCondicao INT NOT NULL
+);
+ALTER TABLE tbPedido ADD KEY IF NOT EXISTS ixPedidoCodigo (cdPedido), MODIFY cdPedido INT NOT NULL AUTO_INCREMENT,
+    ADD COLUMN IF NOT EXISTS cdPessoaComercial INT NULL, ADD COLUMN IF NOT EXISTS cdCondicao INT NULL,
+    ADD COLUMN IF NOT EXISTS cdVendedor INT NULL, ADD COLUMN IF NOT EXISTS nmPedido VARCHAR(100) NULL,
+    ADD COLUMN IF NOT EXISTS vlTotal DECIMAL(18,2) NULL;
+ALTER TABLE tbPedidoItem ADD COLUMN IF NOT EXISTS cdEmbalagem VARCHAR(10) NULL,
+    ADD COLUMN IF NOT EXISTS qtEmbalagem DECIMAL(18,4) NULL;

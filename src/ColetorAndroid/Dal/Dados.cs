@@ -57,18 +57,18 @@ namespace ColetorAndroid.Dal
             }
         }
 
-        /// <summary>Executa a consulta e devolve as linhas numa DataTable com o nome dado.</summary>
-        public static DataTable SelectSQL(string sql, string nomeTabela)
+        /// <summary>Executa a consulta (com os parâmetros dados, @nome) e devolve as linhas numa DataTable com o nome dado.</summary>
+        public static DataTable SelectSQL(string sql, string nomeTabela, SqlParameter[] pars = null)
         {
             DataTable tabela = new DataTable(nomeTabela);
             if (conexaoMySql != null)
             {
-                using (MySqlCommand cmd = ComandoMySql(sql, null))
+                using (MySqlCommand cmd = ComandoMySql(sql, pars))
                     new MySqlDataAdapter(cmd).Fill(tabela);
             }
             else
             {
-                using (SqlCommand cmd = ComandoSqlServer(sql, null))
+                using (SqlCommand cmd = ComandoSqlServer(sql, pars))
                     new SqlDataAdapter(cmd).Fill(tabela);
             }
             return tabela;

@@ -127,6 +127,8 @@ namespace ColetorAndroid
             public const int versaoColetor = 2131230838;
             public const int lblListaGrupo = 2131230839;
             public const int lblListaItem = 2131230840;
+            public const int btnAtualizaCadastros = 2131232000;
+            public const int btnEnviaPedidos = 2131232001;
         }
 
         public partial class Layout
@@ -149,6 +151,9 @@ namespace ColetorAndroid
             public const int TransferenciaEstoqueItem = 2131427343;
             public const int ListaGrupo = 2131427344;
             public const int ListaItem = 2131427345;
+            public const int lyMenuPedidos = 2131428608;
+            public const int lyPedidoItem = 2131428609;
+            public const int lyPedidoDetalhe = 2131428610;
         }
     }
 }
