@@ -40,7 +40,7 @@ namespace ColetorAndroid.Tests
             BancoTeste.Sql("delete from tbPessoaComercial where cdPessoaComercial in (8001, 8002); delete from tbTabelaPreco where cdTabela = 801; " +
                 "delete from tbCondicaoPagamento where cdCondicao = 801; delete from tbVendedor where cdVendedor = 801; delete from tbEmbalagemSuperProduto where cdSuperProduto = 8102");
             BancoTeste.Sql("insert into tbTabelaPreco values (801, 'ATACADO', 1.1); insert into tbCondicaoPagamento values (801, '30 DIAS'); insert into tbVendedor values (801, 'JOAO'); " +
-                "insert into tbPessoaComercial values (8001, 'MERCADO BOA VISTA', 12345678000190, '12.345.678/0001-90', 'RUA A', 801, 801), (8002, 'PADARIA SOL', 98765432100, '987.654.321-00', null, 801, 801)");
+                "insert into tbPessoaComercial values (8001, 'MERCADO PEDIDO TESTE', 11222333000181, '11.222.333/0001-81', 'RUA A', 801, 801), (8002, 'PADARIA SOL', 98765432100, '987.654.321-00', null, 801, 801)");
             BancoTeste.Produto(8101, Ean1, "ARROZ PEDIDO", 10);
             BancoTeste.Produto(8102, Ean2, "FEIJAO PEDIDO", 2.5m);
             BancoTeste.Sql("insert into tbEmbalagemSuperProduto values (10, 8102, 'CX', 12), (10, 8102, 'FD', 24)");
@@ -67,7 +67,7 @@ namespace ColetorAndroid.Tests
             Assert.Equal($"Cadastros atualizados!\nClientes: {clientes}\nProdutos: {produtos}", Aparelho.Dialogo);
             Assert.DoesNotContain(Local<Cliente>(), c => c.cdPessoaComercial == 99999);
             var cliente = Local<Cliente>().Single(c => c.cdPessoaComercial == 8001);
-            Assert.Equal((12345678000190L, "ATACADO", 1.1m, 801, "30 DIAS"), (cliente.CpfCnpj, cliente.nmTabela, cliente.Fator, cliente.cdCondicao, cliente.nmCondicao));
+            Assert.Equal((11222333000181L, "ATACADO", 1.1m, 801, "30 DIAS"), (cliente.CpfCnpj, cliente.nmTabela, cliente.Fator, cliente.cdCondicao, cliente.nmCondicao));
             Assert.Contains(Local<CondicoesPgto>(), c => c.CdCondicao == 801 && c.NmCondicao == "30 DIAS");
             Assert.Contains(Local<Vendedor>(), v => v.cdVendedor == 801 && v.Nome == "JOAO");
             var caixa = Local<Produto>().Single(p => p.cdProduto == 8102);
@@ -99,9 +99,9 @@ namespace ColetorAndroid.Tests
             Aparelho.Tocar(Resource.Id.btnNovo);
             Assert.IsType<PedidoCabecalho>(Screens.Atual);
 
-            Aparelho.Digitar(Resource.Id.txtCliente, "boa vista");
+            Aparelho.Digitar(Resource.Id.txtCliente, "pedido  teste.mercado");
             Aparelho.Tocar(Resource.Id.btnOk);
-            Assert.Contains("MERCADO BOA VISTA", Aparelho.View<TextView>(Resource.Id.lblInfo).Text);
+            Assert.Contains("MERCADO PEDIDO TESTE", Aparelho.View<TextView>(Resource.Id.lblInfo).Text);
             Aparelho.Digitar(Resource.Id.txtCliente, "987.654.321-00");
             Aparelho.Tocar(Resource.Id.btnOk);
             Assert.Contains("PADARIA SOL", Aparelho.View<TextView>(Resource.Id.lblInfo).Text);
