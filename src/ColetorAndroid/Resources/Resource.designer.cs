@@ -142,6 +142,8 @@ namespace ColetorAndroid
             public const int editTextComanda = 2131232768;
             public const int btnBuscar = 2131232769;
             public const int spnSetorProducao = 2131231744;
+            public const int btnAtualizaCadastros = 2131232000;
+            public const int btnEnviaPedidos = 2131232001;
         }
 
         public partial class Layout
@@ -172,6 +174,9 @@ namespace ColetorAndroid
             public const int ProducaoPorLoteUma = 2131428353;
             public const int EscanearCanhoto = 2131428354;
             public const int TelaComercial = 2131428355;
+            public const int lyMenuPedidos = 2131428608;
+            public const int lyPedidoItem = 2131428609;
+            public const int lyPedidoDetalhe = 2131428610;
         }
     }
 }
