@@ -184,16 +184,12 @@ namespace Android.Content
 
         public Intent PutExtra(string chave, string valor) { Extras.Valores[chave] = valor; return this; }
         public Intent PutExtra(string chave, int valor) { Extras.Valores[chave] = valor; return this; }
-        public Intent PutExtra(string chave, long valor) { Extras.Valores[chave] = valor; return this; }
         public Intent PutExtra(string chave, bool valor) { Extras.Valores[chave] = valor; return this; }
-        public Intent PutExtra(string chave, double valor) { Extras.Valores[chave] = valor; return this; }
         public Intent PutExtra(string chave, Java.Lang.Object valor) { Extras.Valores[chave] = valor; return this; }
 
         public string GetStringExtra(string chave) => Extras.GetString(chave);
         public int GetIntExtra(string chave, int padrao) => Extras.GetInt(chave, padrao);
-        public long GetLongExtra(string chave, long padrao) => Extras.Valores.TryGetValue(chave, out var v) ? Convert.ToInt64(v) : padrao;
         public bool GetBooleanExtra(string chave, bool padrao) => Extras.Valores.TryGetValue(chave, out var v) ? Convert.ToBoolean(v) : padrao;
-        public double GetDoubleExtra(string chave, double padrao) => Extras.Valores.TryGetValue(chave, out var v) ? Convert.ToDouble(v) : padrao;
     }
 
     public interface IDialogInterface { void Dismiss(); }
