@@ -28,13 +28,7 @@ namespace ColetorAndroid.Tests
             servidor = new ServidorEtiquetas(porta, "coletor", "segredo", new[] { "5001", "5002" }).Iniciar();
         }
 
-        /// <summary>Answers the last dialog, so that the screen's async handler ends (the UI loop outlives the test).</summary>
-        public void Dispose()
-        {
-            while (Screens.Dialogos.Count > 0)
-                Aparelho.Responder("OK");
-            servidor.Dispose();
-        }
+        public void Dispose() => servidor.Dispose();
 
         /// <summary>The label system's parameters of the branch, pointing at the stand-in server, and the screen opened by a Loja user.</summary>
         void Abrir(string sistema, string senha = "segredo", bool offline = false)
