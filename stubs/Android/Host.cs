@@ -2,6 +2,7 @@
 // Not an Android API: the device host (stubs/AndroidHost) and the tests drive the app through it.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using Android.App;
@@ -49,6 +50,15 @@ namespace Android.Host
     {
         public static readonly UiLoop Loop = new UiLoop();
 
+        /// <summary>The device's locale, as the store's handhelds are set: Portuguese (Brazil).</summary>
+        public static readonly CultureInfo Localidade = CultureInfo.GetCultureInfo("pt-BR");
+
+        static Ui()
+        {
+            // Work that runs elsewhere (sqlite-net, HttpClient) has the device's locale too.
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = Localidade;
+        }
+
         /// <summary>Exceptions that reached the looper (a crash on a device); the host prints them.</summary>
         public static readonly List<Exception> Erros = new List<Exception>();
 
@@ -72,6 +82,7 @@ namespace Android.Host
         public static void Settle()
         {
             SynchronizationContext.SetSynchronizationContext(Loop);
+            CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = Localidade;
             DateTime limite = DateTime.Now.AddMilliseconds(EsperaMaximaMs);
             while (true)
             {

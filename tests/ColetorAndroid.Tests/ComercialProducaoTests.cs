@@ -97,7 +97,7 @@ namespace ColetorAndroid.Tests
             Ler(Id.editTextEAN, EanFarinha.ToString()); Ler(Id.editTextQtde, "2");
             Tocar(Id.btnFinaliza);
             Ler(Id.editTextEAN, EanBolo.ToString()); Ler(Id.editTextQtde, "5");
-            Assert.Contains("Não é possível produzir quantidade maior (2,5", Dialogo.Replace('.', ','));
+            Assert.Contains("Não é possível produzir quantidade maior (2,5", Dialogo);
             Responder("OK");
             Assert.IsType<ProducaoPorSetorEntrada>(Screens.Atual);
         }

@@ -47,17 +47,17 @@ namespace ColetorAndroid.Tests
             leitura.ColetorLeituraItem.Add(new ColetorLeituraItem { CdEAN = 7891000001004, NmProduto = "ARROZ", QtLeitura = 2, DtInformada = "2030-12-25" });
             negocio.GravarArquivoColetorLeitura(leitura);
             negocio.InserirItemNoArquivo(new ColetorLeituraItem { CdEAN = 7891000001011, NmProduto = "COLA", QtLeitura = 1 });
-            negocio.AlterarItemNoArquivo(new ColetorLeituraItem { CdEAN = 7891000001004, QtLeitura = 5 });
+            negocio.AlterarItemNoArquivo(new ColetorLeituraItem { CdEAN = 7891000001004, QtLeitura = 2.5m });
 
             var lida = negocio.RecuperarColetorLeituraDoArquivo();
-            Assert.Equal(new[] { 5m, 1m }, lida.ColetorLeituraItem.Select(i => i.QtLeitura));
+            Assert.Equal(new[] { 2.5m, 1m }, lida.ColetorLeituraItem.Select(i => i.QtLeitura));
             negocio.Adicionar(lida);
 
             Assert.False(Dados.ExisteTrans());
             string cabecalho = $"(select cdColetorLeitura from tbColetorLeitura where Titulo = '{leitura.Titulo}' and cdColetorLeituraTipo = 901 and cdUsuario = 7)";
             var itens = Dados.SelectSQL($"select cdEAN, qtLeitura, dtInformada from tbColetorLeituraItem where cdColetorLeitura = {cabecalho} order by cdColetorLeituraItem", "t");
             Assert.Equal(2, itens.Rows.Count);
-            Assert.Equal(5m, itens.Rows[0]["qtLeitura"]);
+            Assert.Equal(2.5m, itens.Rows[0]["qtLeitura"]);
             Assert.Equal(new DateTime(2030, 12, 25), itens.Rows[0]["dtInformada"]);
             Assert.Equal(DBNull.Value, itens.Rows[1]["dtInformada"]);
         }
@@ -90,7 +90,7 @@ namespace ColetorAndroid.Tests
         public void AuditoriaDeEstoqueGuardaClassificacoesEProdutosEAtualizaOEstoque()
         {
             const long ean = 7890000099066;
-            BancoTeste.Produto(9906, ean, "VASSOURA TESTE", 20);
+            BancoTeste.Produto(9906, ean, "VASSOURA TESTE", 24.90m);
             BancoTeste.Sql("replace into tbClassificacaoProduto values (10, 9911, 'TESTE LIMPEZA', NULL, 0), (10, 9912, 'TESTE VASSOURAS', 9911, 0)");
             BancoTeste.Sql("update tbSuperProdutoVenda set AtacadoQtde = 3, AtacadoDesconto = 10 where cdEmpresa = 10 and cdSuperProduto = 9906");
             BancoTeste.Sql("update tbSuperProduto set cdClassificacaoProduto = 9912 where cdEmpresa = 10 and cdSuperProduto = 9906");
@@ -104,7 +104,8 @@ namespace ColetorAndroid.Tests
 
             negocio.SalvarArquivoProdutos(negocio.RecuperarProdutos(new[] { arvore }));
             var produto = negocio.RecuperarProdutosDoArquivo().Single();
-            Assert.Equal((ean, 12.5m, 18m, 3), (produto.EAN, produto.Estoque, produto.AtacadoPreco1, produto.AtacadoQtde1));
+            // O arquivo guarda os decimais com ponto e os lê de volta iguais no aparelho em pt-BR.
+            Assert.Equal((ean, 12.5m, 24.90m, 22.41m, 3), (produto.EAN, produto.Estoque, produto.Preco, produto.AtacadoPreco1, produto.AtacadoQtde1));
 
             BancoTeste.Sql("insert into tbMovimentacaoSolicitacao (cdPessoaFilial, cdCentroCusto, cdEstoqueTipo, cdEstoqueTipoDestino, dtMovimentacaoSolicitacao) values (1, 1, 1, 2, NOW())");
             BancoTeste.Sql("insert into tbMovimentacaoSolicitacaoItem (cdPessoaFilial, cdMovimentacaoSolicitacao, cdMovimentacaoSolicitacaoItem, cdEmpresaProduto, cdProduto, cdEmbalagem, qtEmbalagem, qtItem, qtVolumes, qtLiberada) " +

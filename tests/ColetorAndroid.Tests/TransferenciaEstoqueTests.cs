@@ -19,7 +19,8 @@ namespace ColetorAndroid.Tests
             BancoTeste.Configurar();
             Global.UsuarioLormetia = new Usuario { Codigo = 810 };
             BancoTeste.Produto(9810, 7890000098103, "FEIJAO TESTE", 8);
-            BancoTeste.Sql("replace into tbEmbalagemSuperProduto (cdEmpresa, cdSuperProduto, cdEmbalagem, qtEmbalagem) values (10, 9810, 'UN', 1)");
+            BancoTeste.Produto(9811, 7890000098110, "ARROZ TESTE", 5);
+            BancoTeste.Sql("replace into tbEmbalagemSuperProduto (cdEmpresa, cdSuperProduto, cdEmbalagem, qtEmbalagem) values (10, 9810, 'UN', 1), (10, 9811, 'UN', 1)");
             BancoTeste.Sql("replace into tbCentroCusto (cdCentroCusto, nmCentroCusto, inMorto) values (981, '  TESTE CC', 0); replace into tbEstoqueTipo values (981, 'LOJA TESTE'), (982, 'AVARIA TESTE')");
             BancoTeste.Sql("replace into tbEstoqueTipoCentroCustoTransferenciaSaida values (981, 981); replace into tbEstoqueTipoCentroCustoTransferencia values (981, 982)");
             Ui.Run(() => Application.Context.StartActivity(typeof(TransferenciaEstoque)));
@@ -28,20 +29,25 @@ namespace ColetorAndroid.Tests
             Aparelho.Tocar(Resource.Id.buttonOk);
             Assert.IsType<TransferenciaEstoqueItem>(Screens.Atual);
 
-            Aparelho.Digitar(Resource.Id.editTextTransfEstQtdeEmbalagem, "3");
-            Aparelho.Digitar(Resource.Id.editTextTransfEstEAN, "7890000098103");
-            Aparelho.Tocar(Resource.Id.btnOkTransfEst);
-            Ui.Run(() => ((EditText)Screens.Dialogos.Last().Conteudo).Text = "1");
-            Aparelho.Responder("OK");
-            Assert.Equal(1, Aparelho.View<ListView>(Resource.Id.listViewItensTransfEst).Adapter.Count);
+            // O aparelho está em pt-BR: "1.5" e "2,25" valem 1,5 e 2,25.
+            foreach (var (qtde, ean) in new[] { ("1.5", "7890000098103"), ("2,25", "7890000098110") })
+            {
+                Aparelho.Digitar(Resource.Id.editTextTransfEstQtdeEmbalagem, qtde);
+                Aparelho.Digitar(Resource.Id.editTextTransfEstEAN, ean);
+                Aparelho.Tocar(Resource.Id.btnOkTransfEst);
+                Ui.Run(() => ((EditText)Screens.Dialogos.Last().Conteudo).Text = "1");
+                Aparelho.Responder("OK");
+            }
+            Assert.Equal(2, Aparelho.View<ListView>(Resource.Id.listViewItensTransfEst).Adapter.Count);
             Aparelho.Tocar(Resource.Id.btnFinalizaTransfEst);
 
             Assert.StartsWith("Movimentação ", Aparelho.Dialogo);
             long cd = long.Parse(Aparelho.Dialogo.Split(' ')[1]);
             var cab = Dados.SelectSQL("select cdCentroCusto, cdEstoqueTipo, cdEstoqueTipoDestino, Historico from tbMovimentacaoSolicitacao where cdMovimentacaoSolicitacao = " + cd, "t").Rows[0];
             Assert.Equal((981, 981, 982, "para avaria"), (Convert.ToInt32(cab[0]), Convert.ToInt32(cab[1]), Convert.ToInt32(cab[2]), cab[3]));
-            var item = Dados.SelectSQL("select cdProduto, qtItem, cdEmbalagem, inTravado from tbMovimentacaoSolicitacaoItem where cdMovimentacaoSolicitacao = " + cd, "t").Rows.Cast<System.Data.DataRow>().Single();
-            Assert.Equal((9810, 3m, "UN", true), (Convert.ToInt32(item[0]), Convert.ToDecimal(item[1]), item[2], Convert.ToBoolean(item[3])));
+            var itens = Dados.SelectSQL("select cdProduto, qtItem, cdEmbalagem, inTravado from tbMovimentacaoSolicitacaoItem where cdMovimentacaoSolicitacao = " + cd + " order by cdProduto", "t").Rows.Cast<System.Data.DataRow>()
+                .Select(i => (Convert.ToInt32(i[0]), Convert.ToDecimal(i[1]), i[2], Convert.ToBoolean(i[3])));
+            Assert.Equal(new[] { (9810, 1.5m, (object)"UN", true), (9811, 2.25m, "UN", true) }, itens);
         }
     }
 }

@@ -6,6 +6,7 @@ using ColetorAndroid.ColetorLoja.DB;
 using ColetorLojaApp.Entidades;
 using ColetorAndroid.Util;
 using System.Data;
+using System.Globalization;
 using System.Xml.Linq;
 
 namespace ColetorAndroid.ColetorLoja.Negocio
@@ -134,13 +135,13 @@ namespace ColetorAndroid.ColetorLoja.Negocio
                                 {
                                     CodigoSuperProduto = Convert.ToInt32(x.Attribute("CodigoSuperProduto").Value),
                                     CodigoProduto = Convert.ToInt32(x.Attribute("CodigoProduto").Value),
-                                    Estoque = Convert.ToDecimal(x.Attribute("Estoque").Value),
+                                    Estoque = Convert.ToDecimal(x.Attribute("Estoque").Value, CultureInfo.InvariantCulture),
                                     EAN = Convert.ToInt64(x.Attribute("EAN").Value),
                                     NomeProduto = x.Attribute("NomeProduto").Value,
-                                    Preco = Convert.ToDecimal(x.Attribute("Preco").Value),
-                                    PrecoPromocao = Convert.ToDecimal(x.Attribute("PrecoPromocao").Value),
-                                    PromocaoFidelidade = Convert.ToDecimal(x.Attribute("PromocaoFidelidade").Value),
-                                    AtacadoPreco1 = Convert.ToDecimal(x.Attribute("PrecoAtacado").Value),
+                                    Preco = Convert.ToDecimal(x.Attribute("Preco").Value, CultureInfo.InvariantCulture),
+                                    PrecoPromocao = Convert.ToDecimal(x.Attribute("PrecoPromocao").Value, CultureInfo.InvariantCulture),
+                                    PromocaoFidelidade = Convert.ToDecimal(x.Attribute("PromocaoFidelidade").Value, CultureInfo.InvariantCulture),
+                                    AtacadoPreco1 = Convert.ToDecimal(x.Attribute("PrecoAtacado").Value, CultureInfo.InvariantCulture),
                                     AtacadoQtde1 = Convert.ToInt32(x.Attribute("QtdeAtacado").Value)
                                 }).ToList();
 
