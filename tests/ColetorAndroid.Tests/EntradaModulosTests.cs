@@ -70,7 +70,7 @@ namespace ColetorAndroid.Tests
             Aparelho.Tocar(Resource.Id.btnOk);
             Assert.IsType<MenuLoja>(Screens.Atual);
             Assert.True(Global.UsuarioLoja.UsuarioOffLine);
-            Assert.True(Aparelho.View<Button>(Resource.Id.btnEtiquetaEletronica).Enabled); // a própria tela recusa o offline
+            Assert.False(Aparelho.View<Button>(Resource.Id.btnEtiquetaEletronica).Enabled); // só online
         }
 
         [Fact]

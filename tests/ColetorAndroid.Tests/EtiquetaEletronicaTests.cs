@@ -79,10 +79,12 @@ namespace ColetorAndroid.Tests
         }
 
         [Fact]
-        public void HanshowVincula()
+        public void HanshowVinculaPeloEnterDoLeitor()
         {
             Abrir("HANSHOW");
-            Vincular("5002");
+            // O leitor digita o EAN e termina com Enter: busca e vincula, como o BUSCAR.
+            Aparelho.Digitar(Resource.Id.editTextEtiquetaEletronica, "5002");
+            Aparelho.Ler(Resource.Id.editTextEAN, Ean.ToString());
             Assert.Equal("Etiqueta vinculada com sucesso!", Aparelho.Dialogo);
             Assert.Equal(Ean.ToString(), servidor.Vinculos["5002"]);
         }

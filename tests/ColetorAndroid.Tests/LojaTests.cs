@@ -87,7 +87,7 @@ namespace ColetorAndroid.Tests
         }
 
         [Fact]
-        public void AuditoriaDeEstoqueGuardaClassificacoesEProdutosEAtualizaOEstoque()
+        public void AuditoriaMostraAsSubclassificacoesESalvaClassificacoesEProdutos()
         {
             const long ean = 7890000099066;
             BancoTeste.Produto(9906, ean, "VASSOURA TESTE", 24.90m);
@@ -95,40 +95,82 @@ namespace ColetorAndroid.Tests
             BancoTeste.Sql("update tbSuperProdutoVenda set AtacadoQtde = 3, AtacadoDesconto = 10 where cdEmpresa = 10 and cdSuperProduto = 9906");
             BancoTeste.Sql("update tbSuperProduto set cdClassificacaoProduto = 9912 where cdEmpresa = 10 and cdSuperProduto = 9906");
             BancoTeste.Sql("replace into tbEstoque (cdPessoaFilial, cdEstoqueTipo, cdEmpresa, cdProduto, qtEstoque) values (1, 1, 10, 9906, 12.5)");
-            var negocio = new NAuditoriaEstoque();
-
-            var filha = new Classificacao { Codigo = 9912, Nome = "TESTE VASSOURAS" };
-            negocio.GerarArquivo(new List<Classificacao> { new Classificacao { Codigo = 9911, Nome = "TESTE LIMPEZA", Classificacoes = new List<Classificacao> { filha } } });
-            var arvore = negocio.RecuperarClassificacoesDoArquivo().Single();
-            Assert.Equal("TESTE VASSOURAS", arvore.Classificacoes.Single().Nome);
-
-            negocio.SalvarArquivoProdutos(negocio.RecuperarProdutos(new[] { arvore }));
-            var produto = negocio.RecuperarProdutosDoArquivo().Single();
-            // O arquivo guarda os decimais com ponto e os lê de volta iguais no aparelho em pt-BR.
-            Assert.Equal((ean, 12.5m, 24.90m, 22.41m, 3), (produto.EAN, produto.Estoque, produto.Preco, produto.AtacadoPreco1, produto.AtacadoQtde1));
-
             BancoTeste.Sql("insert into tbMovimentacaoSolicitacao (cdPessoaFilial, cdCentroCusto, cdEstoqueTipo, cdEstoqueTipoDestino, dtMovimentacaoSolicitacao) values (1, 1, 1, 2, NOW())");
             BancoTeste.Sql("insert into tbMovimentacaoSolicitacaoItem (cdPessoaFilial, cdMovimentacaoSolicitacao, cdMovimentacaoSolicitacaoItem, cdEmpresaProduto, cdProduto, cdEmbalagem, qtEmbalagem, qtItem, qtVolumes, qtLiberada) " +
                            "values (1, LAST_INSERT_ID(), 1, 10, 9906, 'UN', 1, 2, 2, 2)");
-            negocio.AtualizarEstoque();
-            Assert.Equal(10.5m, Valor("select qtEstoque from tbEstoque where cdPessoaFilial = 1 and cdEstoqueTipo = 1 and cdProduto = 9906"));
+            Aparelho.Iniciar(typeof(Auditoria));
+            var negocio = new NAuditoriaEstoque();
+
+            var adapter = Aparelho.View<ExpandableListView>(Resource.Id.lvExp).ExpandableListAdapter;
+            var grupos = Enumerable.Range(0, adapter.GroupCount).Select(g => adapter.GetGroupView(g, false, null, null).FindViewById<TextView>(Resource.Id.lblListaGrupo).Text).ToList();
+            Assert.DoesNotContain("TESTE VASSOURAS", grupos);
+            int limpeza = grupos.IndexOf("TESTE LIMPEZA");
+            Assert.Equal("TESTE VASSOURAS", adapter.GetChildView(limpeza, 0, true, null, null).FindViewById<TextView>(Resource.Id.lblListaItem).Text);
+            Assert.Equal(1, adapter.GetChildrenCount(limpeza));
+
+            // Sem arquivo salvo: a caixa avisa e fica desmarcada; ESTOQUE avisa igual.
+            Aparelho.Tocar(Resource.Id.checkBoxClassificacoesSalvas);
+            Assert.StartsWith("Arquivo de Classificações não encontrado", Aparelho.Dialogo);
+            Assert.False(Aparelho.View<CheckBox>(Resource.Id.checkBoxClassificacoesSalvas).Checked);
+            Aparelho.Responder("OK");
+
+            Aparelho.Tocar(Resource.Id.buttonSalvar);
+            Assert.Empty(Screens.Dialogos);
+            Assert.Equal(new[] { "TESTE VASSOURAS" }, negocio.RecuperarClassificacoesDoArquivo().Single(c => c.Codigo == 9911).Classificacoes.Select(c => c.Nome));
+            Aparelho.Tocar(Resource.Id.checkBoxClassificacoesSalvas);
+            var salvas = Aparelho.View<Spinner>(Resource.Id.spnClassificacoes);
+            Assert.Contains("TESTE LIMPEZA", Enumerable.Range(0, salvas.Adapter.Count).Select(i => salvas.Linha(i).Todos().OfType<TextView>().First().Text));
+            Aparelho.Tocar(Resource.Id.checkBoxClassificacoesSalvas);
+            Assert.Equal(0, salvas.Adapter.Count);
+
+            // ESTOQUE atualiza o estoque (12,5 - 2) antes de gravar os produtos.
+            Aparelho.Tocar(Resource.Id.buttonEstoque);
+            Assert.StartsWith("Produtos salvos: ", Aparelho.Dialogo);
+            Aparelho.Responder("OK");
+            var produto = negocio.RecuperarProdutosDoArquivo().Single(p => p.EAN == ean);
+            Assert.Equal((10.5m, 24.90m, 22.41m, 3), (produto.Estoque, produto.Preco, produto.AtacadoPreco1, produto.AtacadoQtde1));
+
+            // O operador offline consulta o preço no arquivo salvo.
+            Global.UsuarioLoja.UsuarioOffLine = true;
+            Aparelho.Tocar(Resource.Id.buttonPreco);
+            Assert.IsType<AuditoriaPreco>(Screens.Atual);
+            Aparelho.Ler(Resource.Id.edtEAN, ean.ToString());
+            Assert.Equal(("VASSOURA TESTE", "R$ 24,90", "3 x R$ 22,41"), (Aparelho.View<TextView>(Resource.Id.textViewNmProduto).Text,
+                Aparelho.View<TextView>(Resource.Id.textViewValorNormal).Text, Aparelho.View<TextView>(Resource.Id.textViewValorAtacado).Text));
+            Aparelho.Tocar(Resource.Id.buttonCancela);
+
+            // Salvar de novo pergunta; SIM troca as classificações e apaga os produtos.
+            Aparelho.Tocar(Resource.Id.buttonSalvar);
+            Aparelho.Responder("NÃO");
+            Assert.True(negocio.ArquivoProdutosExiste());
+            Aparelho.Tocar(Resource.Id.buttonSalvar);
+            Aparelho.Responder("SIM");
+            Assert.False(negocio.ArquivoProdutosExiste());
         }
 
         [Fact]
-        public void AuditoriaListaAsClassificacoesDoTopo()
+        public void AuditoriaPrecoMostraOsPrecosDoEanERecusaODesconhecido()
         {
-            BancoTeste.Sql("replace into tbClassificacaoProduto values (10, 9921, 'TESTE HORTIFRUTI', NULL, 0), (10, 9922, 'TESTE FRUTAS', 9921, 0), (10, 9923, 'TESTE FLORES', NULL, 0)");
-            Aparelho.Iniciar(typeof(Auditoria));
+            const long ean = 7890000099073;
+            BancoTeste.Produto(9907, ean, "RODO TESTE", 12.30m);
+            BancoTeste.Sql("update tbSuperProdutoVenda set vlPromocao = 11.00, dtInicioPromocao = '2020-01-01', dtFimPromocao = '2099-12-31' where cdEmpresa = 10 and cdSuperProduto = 9907");
+            Aparelho.Iniciar(typeof(MenuLoja));
+            Aparelho.Tocar(Resource.Id.btnAuditoriaPreco);
 
-            var lista = Aparelho.View<ExpandableListView>(Resource.Id.lvExp);
-            var adapter = lista.ExpandableListAdapter;
-            var grupos = Enumerable.Range(0, adapter.GroupCount)
-                .Select(g => adapter.GetGroupView(g, false, null, lista).FindViewById<TextView>(Resource.Id.lblListaGrupo).Text).ToList();
-            Assert.Contains("TESTE HORTIFRUTI", grupos);
-            Assert.Contains("TESTE FLORES", grupos);
-            Assert.DoesNotContain("TESTE FRUTAS", grupos);
-            Assert.Equal(0, adapter.GetChildrenCount(grupos.IndexOf("TESTE HORTIFRUTI")));
-            Assert.Empty(Screens.Dialogos);
+            Aparelho.Tocar(Resource.Id.buttonSalvar);
+            Assert.Equal("Informe um produto.", Aparelho.Dialogo);
+            Aparelho.Responder("OK");
+            Aparelho.Ler(Resource.Id.edtEAN, "7890000099998");
+            Assert.Equal("Produto não encontrado.", Aparelho.Dialogo);
+            Aparelho.Responder("OK");
+
+            Aparelho.Digitar(Resource.Id.edtEAN, ean.ToString());
+            Aparelho.Tocar(Resource.Id.buttonSalvar);
+            Assert.Equal(("RODO TESTE", ean.ToString(), "R$ 12,30", "R$ 11,00 até 31/12/99"), (Aparelho.View<TextView>(Resource.Id.textViewNmProduto).Text,
+                Aparelho.View<TextView>(Resource.Id.textViewCodigoEAN).Text, Aparelho.View<TextView>(Resource.Id.textViewValorNormal).Text,
+                Aparelho.View<TextView>(Resource.Id.textViewValorPromocao).Text));
+            Aparelho.Tocar(Resource.Id.buttonCancela);
+            Assert.IsType<MenuLoja>(Screens.Atual);
         }
     }
 }

@@ -56,8 +56,14 @@ namespace ColetorAndroid.Base
                     LerCodigosDeBarras(true);
                     return true;
                 }
-                if (e.KeyCode == Keycode.Enter && CurrentFocus is EditText campo && listaEditText.Contains(campo))
+                // O Enter fica com o campo que tem o seu próprio tratamento (KeyPress); senão vai à
+                // leitura quando vem de um campo de etapa ou, numa tela sem etapas, de qualquer campo.
+                if (e.KeyCode == Keycode.Enter && CurrentFocus is EditText campo)
                 {
+                    if (base.DispatchKeyEvent(e))
+                        return true;
+                    if (listaEditText.Count > 0 && !listaEditText.Contains(campo))
+                        return false;
                     LerCodigosDeBarras(false);
                     return true;
                 }

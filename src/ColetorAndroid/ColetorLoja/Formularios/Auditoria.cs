@@ -14,6 +14,7 @@ using System.Data;
 using ColetorLojaApp.Entidades;
 using ColetorAndroid.Util;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Webkit;
 using ColetorAndroid.Enumeradores;
 
@@ -108,7 +109,6 @@ namespace ColetorAndroid.ColetorLoja.Formularios
                 
                 listDataHeader.Add(item.Nome);
 
-                // Groups with no Classificacoes get no entry in listDataChild.
                 if (item.Classificacoes != null)
                 {
                     List<string> listChild = new List<string>();
@@ -219,6 +219,11 @@ namespace ColetorAndroid.ColetorLoja.Formularios
                         oclass.Nome = item["nmClassificacaoProduto"].ToString();
                         listaClassificacoes.Add(oclass);
                     }
+                    // Each classification's children are those whose parent code is its code.
+                    foreach (var oclass in listaClassificacoes)
+                    {
+                        oclass.Classificacoes = listaClassificacoes.FindAll(x => x.CodigoPai == oclass.Codigo);
+                    }
                 }
 
                 
@@ -237,17 +242,60 @@ namespace ColetorAndroid.ColetorLoja.Formularios
             spnClassificacoes.Adapter = adapter;
         }
 
+        /// <summary>
+        /// Ticked, the spinner lists the saved classifications; unticked, it is emptied. With no
+        /// saved file the box is unticked and the message of NAuditoriaEstoque is shown.
+        /// </summary>
         private async void CheckBoxClassificacoesSalvas_Click(object sender, EventArgs e)
         {
-
+            try
+            {
+                if (checkBoxClassificacoesSalvas.Checked)
+                {
+                    PreencheAdapterClassificacao(Negocio.RecuperarClassificacoesDoArquivo().ToList());
+                }
+                else
+                {
+                    PreencheAdapterClassificacao(new List<Classificacao>());
+                }
+            }
+            catch (Exception ex)
+            {
+                checkBoxClassificacoesSalvas.Checked = false;
+                await Rotinas.ShowDialog(this, ex.Message, ShowDialogResult.OK, ShowDialogResult.NONE, "Coletor");
+            }
         }
 
         private async  void BtnPreco_Click(object sender, EventArgs e)
         {
+            try
+            {
+                StartActivity(typeof(AuditoriaPreco));
+            }
+            catch (Exception ex)
+            {
+                await Rotinas.ShowDialog(this, ex.Message, ShowDialogResult.OK, ShowDialogResult.NONE, "Coletor");
+            }
         }
 
+        /// <summary>
+        /// Updates the stock, then writes the products of the saved classifications to the
+        /// product file that the price audit reads offline.
+        /// </summary>
         private async void BtnEstoque_Click(object sender, EventArgs e)
         {
+            try
+            {
+                NAuditoriaEstoque negocio = Negocio;
+                negocio.AtualizarEstoque();
+                var produtos = negocio.RecuperarProdutos(negocio.RecuperarClassificacoesDoArquivo()).ToList();
+                negocio.SalvarArquivoProdutos(produtos);
+                await Rotinas.ShowDialog(this, "Produtos salvos: " + produtos.Count, ShowDialogResult.OK, ShowDialogResult.NONE, "Coletor");
+            }
+            catch (Exception ex)
+            {
+                await Rotinas.ShowDialog(this, ex.Message, ShowDialogResult.OK, ShowDialogResult.NONE, "Coletor");
+            }
         }
 
 
@@ -269,7 +317,8 @@ namespace ColetorAndroid.ColetorLoja.Formularios
         {
             try
             {
-                // Nothing happens when no classification file exists yet.
+                // A saved file is replaced only when the user confirms; with none yet it is written
+                // without asking.
                 if (Negocio.ArquivoClassificacaoExiste())
                 {
                     ShowDialogResult result = await Rotinas.ShowDialog(this, "Há classificações salvas. Salvando você também vai excluir os respectivos produtos. Deseja substituir?", ShowDialogResult.YES, ShowDialogResult.NO, "Coletor");
@@ -277,10 +326,10 @@ namespace ColetorAndroid.ColetorLoja.Formularios
                     {
                         SalvarArquivoClassificacoes();
                     }
-                    else
-                    {
-                        SalvarArquivoClassificacoes();
-                    }
+                }
+                else
+                {
+                    SalvarArquivoClassificacoes();
                 }
 
             }
@@ -291,9 +340,15 @@ namespace ColetorAndroid.ColetorLoja.Formularios
 
         }
 
+        /// <summary>
+        /// Writes the tree shown (the top-level classifications with their children) and deletes
+        /// the products saved for the previous one.
+        /// </summary>
         private void SalvarArquivoClassificacoes()
         {
-
+            NAuditoriaEstoque negocio = Negocio;
+            negocio.GerarArquivo(listaFiltrada);
+            negocio.ApagarArquivoProdutos();
         }
     }
 }

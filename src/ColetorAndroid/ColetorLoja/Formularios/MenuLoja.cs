@@ -12,7 +12,7 @@ namespace ColetorAndroid.ColetorLoja.Formularios
 {
     /// <summary>
     /// Menu do Loja. A Etiqueta Eletrônica só fica habilitada para o usuário online com a função
-    /// no tbSolUsuarioFuncao; o usuário offline é barrado pela própria tela.
+    /// no tbSolUsuarioFuncao; para o usuário offline ela fica desabilitada.
     /// </summary>
     [Activity(Label = "Loja", Icon = "@drawable/LogoLoja")]
     public class MenuLoja : BaseActivity
@@ -41,7 +41,10 @@ namespace ColetorAndroid.ColetorLoja.Formularios
             };
 
             if (Global.UsuarioLoja.UsuarioOffLine)
+            {
+                btnEtiquetaEletronica.Enabled = false;
                 return;
+            }
             try
             {
                 btnEtiquetaEletronica.Enabled = Dados.SelectSQL(
