@@ -516,8 +516,8 @@ BEGIN
     UPDATE tbPedido SET cdUsuario = IFNULL(cdUsuario, pcdUsuario) WHERE cdEmpresa = vEmpresa AND cdFilial = pcdFilial AND cdPedido = vPedido;
 END //
 
--- Cancels pQtde of the product on the open order of the tab, newest items first: an item wholly
--- covered is cancelled, the last one is reduced.
+-- Cancels pQtde of the product on the open order of the tab: the newest item of that very quantity,
+-- or, when none has it, newest items first: an item wholly covered is cancelled, the last one is reduced.
 CREATE OR REPLACE PROCEDURE spCancelaItemPedido(pcdFilial INT, pComandaFicha INT, pcdProduto BIGINT, pQtde DECIMAL(18,4)) MODIFIES SQL DATA
 BEGIN
     DECLARE resta DECIMAL(18,4) DEFAULT pQtde;
@@ -530,7 +530,7 @@ BEGIN
         WHERE p.cdFilial = pcdFilial AND p.ComandaFicha = pComandaFicha AND i.cdProdutoEAN = pcdProduto
           AND IFNULL(p.inCancelado, 0) = 0 AND IFNULL(i.inCancelado, 0) = 0
           AND p.hrRegistro IS NULL AND p.ComandaHrFechamento IS NULL
-        ORDER BY i.cdPedido DESC, i.cdItem DESC;
+        ORDER BY i.qtPedido = pQtde DESC, i.cdPedido DESC, i.cdItem DESC;
     DECLARE CONTINUE HANDLER FOR NOT FOUND SET fim = 1;
     OPEN itens;
     laco: LOOP

@@ -49,7 +49,8 @@ namespace ColetorAndroid.Tests
         /// <summary>
         /// Abre a comanda, lança um produto pelo EAN (3 alcançam a faixa de atacado) e outro pela
         /// BuscaProduto (todas as palavras, em qualquer dos dois nomes; só faixas com quantidade e
-        /// preço), recusa um EAN desconhecido e cancela o primeiro item.
+        /// preço), lança de novo o primeiro com 1, recusa um EAN desconhecido e cancela a linha
+        /// escolhida do produto que está duas vezes na comanda.
         /// </summary>
         [Theory]
         [InlineData(Global.TipoSGBD.SQLServer)]
@@ -84,8 +85,9 @@ namespace ColetorAndroid.Tests
             Aparelho.Tocar(Resource.Id.buttonRotinaProximo);
 
             Assert.IsType<ColetorComanda>(Screens.Atual);
-            Assert.Equal(new[] { string.Format("SUCO XT | {0:N3} x R$ {1:N2}", 3m, 5m), string.Format("PASTEL QJ XT | {0:N3} x R$ {1:N2}", 1m, 8.5m) },
-                Linhas(Resource.Id.listViewProdutos));
+            Aparelho.Ler(Resource.Id.editTextEAN, "7890000092017");
+            Assert.Equal(new[] { string.Format("SUCO XT | {0:N3} x R$ {1:N2}", 3m, 5m), string.Format("PASTEL QJ XT | {0:N3} x R$ {1:N2}", 1m, 8.5m),
+                string.Format("SUCO XT | {0:N3} x R$ {1:N2}", 1m, 6m) }, Linhas(Resource.Id.listViewProdutos));
 
             Aparelho.Ler(Resource.Id.editTextEAN, "7890000099999");
             Assert.Equal("Produto não encontrado ou sem preço!", Aparelho.Dialogo);
@@ -93,7 +95,11 @@ namespace ColetorAndroid.Tests
 
             Ui.Run(() => Aparelho.View<ListView>(Resource.Id.listViewProdutos).ClicarLinha(0, true));
             Aparelho.Responder("SIM");
-            Assert.Equal(new[] { string.Format("PASTEL QJ XT | {0:N3} x R$ {1:N2}", 1m, 8.5m) }, Linhas(Resource.Id.listViewProdutos));
+            Assert.Equal(new[] { string.Format("PASTEL QJ XT | {0:N3} x R$ {1:N2}", 1m, 8.5m), string.Format("SUCO XT | {0:N3} x R$ {1:N2}", 1m, 6m) },
+                Linhas(Resource.Id.listViewProdutos));
+            var itens = Dal.Dados.SelectSQL("select cdProdutoEAN, qtPedido, inCancelado from tbPedidoItem where cdFilial = 1 and cdComanda = 77 order by cdItem", "t");
+            Assert.Equal("7890000092017:3:True 9202:1:False 7890000092017:1:False",
+                string.Join(" ", itens.Rows.Cast<System.Data.DataRow>().Select(r => $"{r[0]}:{(decimal)r[1]:0}:{r[2]}")));
             Assert.Empty(Ui.Erros);
         }
     }
