@@ -109,11 +109,14 @@ namespace ColetorAndroid.Tests
             Aparelho.Tocar(Resource.Id.btnFinaliza);
             Assert.IsType<Telas.PedidoItem>(Screens.Atual);
 
-            // 2 x (10 x 1.1) + 1.5 x (12 x 2.5 x 1.1) = 22 + 49.5
+            // 2 x (10 x 1.1) + 1.5 x (12 x 2.5 x 1.1) = 22 + 49.5; a terceira linha (o arroz de novo) é a excluída.
             Aparelho.Digitar(Resource.Id.editTextQtde, "2");
             Aparelho.Ler(Resource.Id.editTextEAN, Ean1.ToString());
             Aparelho.Digitar(Resource.Id.editTextQtde, "1,5");
             Aparelho.Ler(Resource.Id.editTextEAN, Ean2.ToString());
+            Aparelho.Ler(Resource.Id.editTextEAN, Ean1.ToString());
+            Ui.Run(() => Aparelho.View<ListView>(Resource.Id.listViewProdutos).ClicarLinha(2, true));
+            Aparelho.Responder("SIM");
             Assert.Equal(2, Aparelho.View<ListView>(Resource.Id.listViewProdutos).Adapter.Count);
             Aparelho.Tocar(Resource.Id.btnFinaliza);
 

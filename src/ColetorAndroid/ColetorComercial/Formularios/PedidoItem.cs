@@ -118,7 +118,7 @@ namespace ColetorAndroid.ColetorComercial.Formularios
             var item = pedido.Itens[e.Position];
             if (await Rotinas.ShowDialog(this, $"Confirma a exclusão do item?\n({item.nmProduto})", ShowDialogResult.YES, ShowDialogResult.NO) == ShowDialogResult.YES)
             {
-                pedido.RemoveItem(item);
+                pedido.Itens = pedido.Itens.Where((i, n) => n != e.Position).ToList();
                 PreencheLista();
             }
         }
