@@ -61,6 +61,33 @@ namespace ColetorAndroid.Tests
             Assert.True(Escuros(etiqueta, 16, 160 - 24, 240, 161) > 100);   // "11,50"
         }
 
+        /// <summary>
+        /// Os tributos das faixas 1 e 3 (campos 110 e 112 do layout 9903) saem como o layout com os
+        /// textos esperados fixos nos mesmos lugares (campos Extra01 e Extra03) os desenha.
+        /// </summary>
+        [Fact]
+        public void TributosDasFaixasDeAtacadoTrazemValorEPercentual()
+        {
+            BancoTeste.Sql("update tbSuperProduto set AtacadoQtde = 6, AtacadoPreco = 11.5, AtacadoQtde2 = 12, AtacadoPreco2 = 11, AtacadoQtde3 = 24, AtacadoPreco3 = 10, " +
+                "prTotalTributos = 32.1 where cdEmpresa = 10 and cdSuperProduto = 9907");
+            BancoTeste.Sql($"replace into tbLayOut (cdLayOut, nmLayOut, DistVertical, DistHorizontal) values (9903, 'TESTE TRIBUTOS', 30, 50); " +
+                $"insert into tbSolParametro values (10, {Filial}, 'LayoutEtiquetaBlueToothAtacado3', '9903')");
+            Bitmap Etiqueta(string campos)
+            {
+                BancoTeste.Sql("delete from tbLayOutCampo where cdLayOut = 9903; insert into tbLayOutCampo (cdLayOut, cdCampo, PosicaoX, PosicaoY, Largura, Altura, " +
+                    "Alinhamento, nmFonte, TamanhoFonte, Texto) values " + campos);
+                Bitmap b = null;
+                Ui.Run(() => b = new NEtiquetaCartaz().GerarEtiqueta(Ean, 8, 8));
+                return b;
+            }
+            var etiqueta = Etiqueta("(9903, 110, 2, 10, 48, 5, 0, 'sans-serif', 16, null), (9903, 112, 2, 20, 48, 5, 0, 'sans-serif', 16, null)");
+            var esperada = Etiqueta("(9903, 49, 2, 10, 48, 5, 0, 'sans-serif', 16, 'Total de Tributos R$ 3,69 (32,10%)'), " +
+                "(9903, 51, 2, 20, 48, 5, 0, 'sans-serif', 16, 'Total de Tributos R$ 3,21 (32,10%)')");
+
+            Assert.True(Escuros(esperada, 0, 0, 400, 240) > 200);
+            Assert.Equal(0, Enumerable.Range(0, 240).Sum(y => Enumerable.Range(0, 400).Count(x => etiqueta.GetPixel(x, y) != esperada.GetPixel(x, y))));
+        }
+
         [Fact]
         public void PedidoDeImpressaoGravado()
         {

@@ -565,7 +565,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
 
                     if (vlPrecoAtacadoQtd1Tributos > 0)
                     {                        
-                        campos[(int)CamposEtiqueta.Atacado1TributosCampo].TextoCampo = string.Format("Total de Tributos R$ {0:N2} ({1: N2}%)", vlPrecoAtacadoQtd1Tributos / DivisorPreco, Rotinas.NZ(drw["prTotalTributos"], 0));
+                        campos[(int)CamposEtiqueta.Atacado1TributosCampo].TextoCampo = string.Format("Total de Tributos R$ {0:N2} ({1:N2}%)", vlPrecoAtacadoQtd1Tributos / DivisorPreco, Rotinas.NZ(drw["prTotalTributos"], 0));
                     }
 
                 }
@@ -626,7 +626,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
                     }
                     if (vlPrecoAtacadoQtd3Tributos > 0)
                     {
-                        campos[(int)CamposEtiqueta.Atacado3TributosCampo].TextoCampo = string.Format("Total de Tributos R$ {0: N2} ({1:N2}%)", vlPrecoAtacadoQtd3Tributos / DivisorPreco, Rotinas.NZ(drw["prTotalTributos"], 0));
+                        campos[(int)CamposEtiqueta.Atacado3TributosCampo].TextoCampo = string.Format("Total de Tributos R$ {0:N2} ({1:N2}%)", vlPrecoAtacadoQtd3Tributos / DivisorPreco, Rotinas.NZ(drw["prTotalTributos"], 0));
                     }
                 }
                 else
