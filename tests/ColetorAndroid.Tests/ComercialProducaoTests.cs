@@ -116,15 +116,29 @@ namespace ColetorAndroid.Tests
             Tocar(Id.btnNovo);
 
             Assert.IsType<ProducaoPorLoteUmaEntrada>(Screens.Atual);
+            // Outro coletor esvazia a UMA de saída e ela é lida também como entrada: a UMA repetida faz a
+            // primeira gravação falhar; o operador tira a linha e o lote, ainda novo, é gravado inteiro.
+            BancoTeste.Sql("update tbWmsCargaUma set cdProduto = null where cdWmsCargaUma = 9107001");
+            Ler(Id.editTextParametro1, "9107001");
+            Ler(Id.editTextParametro2, EanBolo.ToString());
+            Entrar("1");
+            Ler(Id.editTextParametro3, "2");
+            Tocar(Id.btnNovo);
+            Assert.StartsWith("Não foi possível salvar.", Dialogo);
+            Responder("OK");
+            Ui.Run(() => View<ListView>(Id.listViewProdutos).ClicarLinha(0, true));
+            Responder("SIM");
             Ler(Id.editTextParametro1, "9107010");
             Ler(Id.editTextParametro2, EanBolo.ToString());
             Entrar("1");
             Ler(Id.editTextParametro3, "6");
             Tocar(Id.btnNovo);
+            string salvo = Dialogo;
             Responder("OK");
             Assert.IsType<ProducaoPorLoteUma>(Screens.Atual);
 
             long lote = Convert.ToInt64(Valor("select max(cdWmsCargaUmaProducaoLote) from tbWmsCargaUmaProducaoLote where nmWmsCargaUmaProducaoLote = 'LOTE NOVO T71'"));
+            Assert.Equal($"Lote {lote} salvo com sucesso!", salvo);
             var itens = Dados.SelectSQL($"select cdWmsCargaUma, cdProduto, qtItem, inEntrada from tbWmsCargaUmaProducaoLoteItem where cdWmsCargaUmaProducaoLote = {lote} order by inEntrada", "t");
             Assert.Equal("9107001:7101:4:False 9107010:7103:6:True", string.Join(" ", itens.Rows.Cast<System.Data.DataRow>().Select(r => $"{r[0]}:{r[1]}:{(decimal)r[2]:0}:{r[3]}")));
         }

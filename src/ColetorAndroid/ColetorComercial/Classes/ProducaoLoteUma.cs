@@ -39,7 +39,7 @@ namespace ColetorAndroid.ColetorComercial.Classes
 
         /// <summary>
         /// Inserts the header, syncs items and writes the audit log in one transaction; any failure
-        /// rolls back all three.
+        /// rolls back all three and leaves the batch new again (code 0).
         /// </summary>
         public void Adiciona()
         {
@@ -66,6 +66,7 @@ namespace ColetorAndroid.ColetorComercial.Classes
             catch (Exception err)
             {
                 Dados.RollBackSQL();
+                this.CdWmsCargaUmaProducaoLote = 0;
                 throw err;
             }
         }
