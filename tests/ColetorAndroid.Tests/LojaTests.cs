@@ -92,7 +92,8 @@ namespace ColetorAndroid.Tests
             const long ean = 7890000099066;
             BancoTeste.Produto(9906, ean, "VASSOURA TESTE", 24.90m);
             BancoTeste.Sql("replace into tbClassificacaoProduto values (10, 9911, 'TESTE LIMPEZA', NULL, 0), (10, 9912, 'TESTE VASSOURAS', 9911, 0)");
-            BancoTeste.Sql("update tbSuperProdutoVenda set AtacadoQtde = 3, AtacadoDesconto = 10 where cdEmpresa = 10 and cdSuperProduto = 9906");
+            BancoTeste.Sql("update tbSuperProdutoVenda set AtacadoQtde = 3, AtacadoDesconto = 10, vlPromocao = 21.90, dtInicioPromocao = '2020-01-01', dtFimPromocao = '2099-12-31' " +
+                           "where cdEmpresa = 10 and cdSuperProduto = 9906");
             BancoTeste.Sql("update tbSuperProduto set cdClassificacaoProduto = 9912 where cdEmpresa = 10 and cdSuperProduto = 9906");
             BancoTeste.Sql("replace into tbEstoque (cdPessoaFilial, cdEstoqueTipo, cdEmpresa, cdProduto, qtEstoque) values (1, 1, 10, 9906, 12.5)");
             BancoTeste.Sql("insert into tbMovimentacaoSolicitacao (cdPessoaFilial, cdCentroCusto, cdEstoqueTipo, cdEstoqueTipoDestino, dtMovimentacaoSolicitacao) values (1, 1, 1, 2, NOW())");
@@ -135,8 +136,10 @@ namespace ColetorAndroid.Tests
             Aparelho.Tocar(Resource.Id.buttonPreco);
             Assert.IsType<AuditoriaPreco>(Screens.Atual);
             Aparelho.Ler(Resource.Id.edtEAN, ean.ToString());
-            Assert.Equal(("VASSOURA TESTE", "R$ 24,90", "3 x R$ 22,41"), (Aparelho.View<TextView>(Resource.Id.textViewNmProduto).Text,
-                Aparelho.View<TextView>(Resource.Id.textViewValorNormal).Text, Aparelho.View<TextView>(Resource.Id.textViewValorAtacado).Text));
+            // O arquivo não guarda o fim da promoção: a linha mostra só o preço.
+            Assert.Equal(("VASSOURA TESTE", "R$ 24,90", "R$ 21,90", "3 x R$ 22,41"), (Aparelho.View<TextView>(Resource.Id.textViewNmProduto).Text,
+                Aparelho.View<TextView>(Resource.Id.textViewValorNormal).Text, Aparelho.View<TextView>(Resource.Id.textViewValorPromocao).Text,
+                Aparelho.View<TextView>(Resource.Id.textViewValorAtacado).Text));
             Aparelho.Tocar(Resource.Id.buttonCancela);
 
             // Salvar de novo pergunta; SIM troca as classificações e apaga os produtos.

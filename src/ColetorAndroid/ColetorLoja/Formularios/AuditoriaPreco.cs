@@ -111,7 +111,7 @@ namespace ColetorAndroid.ColetorLoja.Formularios
                 textViewNmProduto.Text = produto.NomeProduto;
                 textViewCodigoEAN.Text = produto.EAN.ToString();
                 textViewValorNormal.Text = string.Format("{0:c}", produto.Preco);
-                textViewValorPromocao.Text = produto.PrecoPromocao > 0
+                textViewValorPromocao.Text = produto.PrecoPromocao > 0 && produto.FimPromocao != DateTime.MinValue
                     ? string.Format("{0:c} até {1:dd/MM/yy}", produto.PrecoPromocao, produto.FimPromocao)
                     : string.Format("{0:c}", produto.PrecoPromocao);
                 textViewValorFidelidade.Text = string.Format("{0:c}", produto.PromocaoFidelidadeFilial == 0 ? produto.PromocaoFidelidade : produto.PromocaoFidelidadeFilial);
