@@ -27,12 +27,6 @@ namespace ColetorAndroid.Base
         TaskCompletionSource<string> leituraCamera;
         Android.Net.Uri fotoLeitura;
 
-        protected override void OnCreate(Bundle savedInstanceState)
-        {
-            base.OnCreate(savedInstanceState);
-            Atual = this;
-        }
-
         protected override void OnResume()
         {
             base.OnResume();

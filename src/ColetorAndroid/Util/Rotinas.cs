@@ -54,33 +54,37 @@ namespace ColetorAndroid.Util
         static string Descricao(ShowDialogResult valor) =>
             typeof(ShowDialogResult).GetField(valor.ToString()).GetCustomAttribute<DescriptionAttribute>()?.Description ?? valor.ToString();
 
-        /// <summary>
-        /// Pede um número num diálogo. Devolve 0 quando cancelado ou quando o texto não é um número.
-        /// </summary>
-        /// <param name="aceitaDecimais">Aceita casas decimais; sem ele só números inteiros valem.</param>
-        /// <param name="ocultaDigitos">Esconde o que é digitado, como numa senha.</param>
-        public static Task<decimal> PegaNumero(Activity activity, string titulo, bool aceitaDecimais = false, string caption = "Coletor", string inicial = "", bool ocultaDigitos = false)
+        /// <summary>Pede um texto num diálogo. Devolve null quando cancelado.</summary>
+        public static Task<string> PegaTexto(Activity activity, string titulo, string caption = "Coletor", string inicial = "", InputTypes tipo = InputTypes.ClassText)
         {
-            var resultado = new TaskCompletionSource<decimal>();
-            var campo = new EditText(activity) { Text = inicial };
-            campo.InputType = InputTypes.ClassNumber
-                | (aceitaDecimais ? InputTypes.NumberFlagDecimal : 0)
-                | (ocultaDigitos ? InputTypes.NumberVariationPassword : 0);
+            var resultado = new TaskCompletionSource<string>();
+            var campo = new EditText(activity) { Text = inicial, InputType = tipo };
             new AlertDialog.Builder(activity)
                 .SetTitle(caption)
                 .SetMessage(titulo)
                 .SetView(campo)
                 .SetCancelable(false)
-                .SetPositiveButton(Descricao(ShowDialogResult.OK), (s, e) =>
-                {
-                    var estilo = aceitaDecimais ? NumberStyles.Number : NumberStyles.None;
-                    string texto = aceitaDecimais ? campo.Text.Replace(',', '.') : campo.Text;
-                    resultado.TrySetResult(decimal.TryParse(texto, estilo, CultureInfo.InvariantCulture, out decimal numero) ? numero : 0);
-                })
-                .SetNegativeButton(Descricao(ShowDialogResult.CANCEL), (s, e) => resultado.TrySetResult(0))
+                .SetPositiveButton(Descricao(ShowDialogResult.OK), (s, e) => resultado.TrySetResult(campo.Text))
+                .SetNegativeButton(Descricao(ShowDialogResult.CANCEL), (s, e) => resultado.TrySetResult(null))
                 .Show();
             campo.RequestFocus();
             return resultado.Task;
+        }
+
+        /// <summary>
+        /// Pede um número num diálogo. Devolve 0 quando cancelado ou quando o texto não é um número.
+        /// </summary>
+        /// <param name="aceitaDecimais">Aceita casas decimais; sem ele só números inteiros valem.</param>
+        /// <param name="ocultaDigitos">Esconde o que é digitado, como numa senha.</param>
+        public static async Task<decimal> PegaNumero(Activity activity, string titulo, bool aceitaDecimais = false, string caption = "Coletor", string inicial = "", bool ocultaDigitos = false)
+        {
+            string texto = await PegaTexto(activity, titulo, caption, inicial, InputTypes.ClassNumber
+                | (aceitaDecimais ? InputTypes.NumberFlagDecimal : 0)
+                | (ocultaDigitos ? InputTypes.NumberVariationPassword : 0));
+            if (texto == null)
+                return 0;
+            var estilo = aceitaDecimais ? NumberStyles.Number : NumberStyles.None;
+            return decimal.TryParse(aceitaDecimais ? texto.Replace(',', '.') : texto, estilo, CultureInfo.InvariantCulture, out decimal numero) ? numero : 0;
         }
 
         /// <summary>O valor padrão quando o valor é nulo ou DBNull.</summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq.Expressions;
 using System.Threading.Tasks;
 using SQLite;
 
@@ -31,6 +32,12 @@ namespace ColetorAndroid.ColetorComercial.DB
         public Task<T> GetItemAsync()
         {
             return _database.Table<T>().FirstOrDefaultAsync();
+        }
+
+        /// <summary>O primeiro registro que atende ao filtro (consultado no SQLite); null quando nenhum atende.</summary>
+        public Task<T> GetItemAsync(Expression<Func<T, bool>> filtro)
+        {
+            return _database.FindAsync(filtro);
         }
 
 

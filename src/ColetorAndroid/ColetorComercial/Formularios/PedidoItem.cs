@@ -87,8 +87,8 @@ namespace ColetorAndroid.ColetorComercial.Formularios
                 { Rotinas.ChamaFocoParaEditText(this, editTextEAN); return; }
 
                 Int64.TryParse(editTextEAN.Text, out long ean);
-                var codigo = (await new AcessoDados<EANs>().GetItemsAsync()).FirstOrDefault(x => x.cdEAN == ean);
-                var produto = codigo == null ? null : (await new AcessoDados<Produto>().GetItemsAsync()).FirstOrDefault(p => p.cdProduto == codigo.cdProduto);
+                var codigo = await new AcessoDados<EANs>().GetItemAsync(x => x.cdEAN == ean);
+                var produto = codigo == null ? null : await new AcessoDados<Produto>().GetItemAsync(p => p.cdProduto == codigo.cdProduto);
                 if (produto == null)
                 { await Rotinas.ShowDialog(this, "EAN não encontrado"); Rotinas.ChamaFocoParaEditText(this, editTextEAN, true); return; }
 

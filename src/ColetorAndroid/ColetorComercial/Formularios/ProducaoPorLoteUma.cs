@@ -71,28 +71,11 @@ namespace ColetorAndroid.ColetorComercial.Formularios
 
         private async void BtnNovo_Click(object sender, EventArgs e)
         {
-            string nome = await PegaNomeLote();
+            string nome = await Rotinas.PegaTexto(this, "Digite o nome do lote.");
             if (!string.IsNullOrWhiteSpace(nome))
             {
                 AbreSaida(new ProducaoLoteUma { NmWmsCargaUmaProducaoLote = nome.Trim() });
             }
-        }
-
-        /// <summary>The batch name typed in a dialog; null when cancelled.</summary>
-        private Task<string> PegaNomeLote()
-        {
-            var resultado = new TaskCompletionSource<string>();
-            var campo = new EditText(this);
-            new AlertDialog.Builder(this)
-                .SetTitle("Coletor")
-                .SetMessage("Digite o nome do lote.")
-                .SetView(campo)
-                .SetCancelable(false)
-                .SetPositiveButton("OK", (s, e) => resultado.TrySetResult(campo.Text))
-                .SetNegativeButton("CANCELAR", (s, e) => resultado.TrySetResult(null))
-                .Show();
-            campo.RequestFocus();
-            return resultado.Task;
         }
 
         /// <summary>

@@ -70,7 +70,7 @@ namespace ColetorAndroid.ColetorComercial.Formularios
             lote = (ProducaoLoteUma)Rotinas.Get_IntentGlobal("lote");
             textViewTitulo.Text = "Lote: " + lote?.NmWmsCargaUmaProducaoLote;
 
-            BuscaParametros();
+            BuscaParametros(out balancaPreco, out balancaTamanhoCodigo, out balancaDecimaisPeso);
 
             PreencheListView();
 
@@ -88,7 +88,7 @@ namespace ColetorAndroid.ColetorComercial.Formularios
         /// Reads the scale label settings per company and branch. A missing value or a conversion
         /// failure falls back to price labels, a 4-digit code and 3 weight decimals.
         /// </summary>
-        private void BuscaParametros()
+        internal static void BuscaParametros(out bool balancaPreco, out int balancaTamanhoCodigo, out int balancaDecimaisPeso)
         {
             try
             {

@@ -98,15 +98,7 @@ namespace ColetorAndroid.ColetorComercial.Formularios
                     CdUsuarioSolicitou = Global.UsuarioLormetia.Codigo
                 };
 
-                // The scale settings are read as ProducaoPorLoteUmaEntrada reads them, with its defaults.
-                bool balancaPreco;
-                int balancaTamanhoCodigo, balancaDecimaisPeso;
-                try { balancaPreco = string.Compare(Rotinas.NZ(Rotinas.GetParametro("BalancaPreco", Banco.CdEmpresa, Banco.CdEmpresaFilial), "SIM").ToString(), "SIM", true) == 0; }
-                catch (Exception) { balancaPreco = true; }
-                try { balancaTamanhoCodigo = Convert.ToInt32(Rotinas.NZ(Rotinas.GetParametro("BalancaTamanhoCodigo", Banco.CdEmpresa, Banco.CdEmpresaFilial), 4)); }
-                catch (Exception) { balancaTamanhoCodigo = 4; }
-                try { balancaDecimaisPeso = Convert.ToInt32(Rotinas.NZ(Rotinas.GetParametro("BalancaDecimaisPeso", Banco.CdEmpresa, Banco.CdEmpresaFilial), 3)); }
-                catch (Exception) { balancaDecimaisPeso = 3; }
+                ProducaoPorLoteUmaEntrada.BuscaParametros(out bool balancaPreco, out int balancaTamanhoCodigo, out int balancaDecimaisPeso);
 
                 DataTable dtFilial = Dados.SelectSQL("SELECT cdFilialTipo FROM tbFilial WHERE cdFilial = @cdFilial", "tbFilial",
                     new[] { new SqlParameter { ParameterName = "@cdFilial", Value = Banco.CdEmpresaFilial, DbType = DbType.Int32 } });

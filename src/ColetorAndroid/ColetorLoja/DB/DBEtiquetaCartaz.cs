@@ -70,17 +70,17 @@ namespace ColetorAndroid.ColetorLoja.DB
         /// </summary>
         public int LayoutEtiquetaBlueToothAtacado1()
         {
-            return Convert.ToInt32(Parametro("LayoutEtiquetaBlueToothAtacado1", LayoutEtiquetaBlueTooth()));
+            return Convert.ToInt32(Parametro("LayoutEtiquetaBlueToothAtacado1", null) ?? LayoutEtiquetaBlueTooth());
         }
 
         public int LayoutEtiquetaBlueToothAtacado2()
         {
-            return Convert.ToInt32(Parametro("LayoutEtiquetaBlueToothAtacado2", LayoutEtiquetaBlueTooth()));
+            return Convert.ToInt32(Parametro("LayoutEtiquetaBlueToothAtacado2", null) ?? LayoutEtiquetaBlueTooth());
         }
 
         public int LayoutEtiquetaBlueToothAtacado3()
         {
-            return Convert.ToInt32(Parametro("LayoutEtiquetaBlueToothAtacado3", LayoutEtiquetaBlueTooth()));
+            return Convert.ToInt32(Parametro("LayoutEtiquetaBlueToothAtacado3", null) ?? LayoutEtiquetaBlueTooth());
         }
 
         public int EtiquetasGondolaPorPagina()

@@ -27,6 +27,8 @@ namespace ColetorAndroid.ColetorLoja.Formularios
         TextView textViewValorNormal, textViewValorPromocao, textViewValorFidelidade, textViewValorAtacado, textViewQtdeAtacado;
         EditText editTextEAN, editTextEtiquetaEletronica;
         TextView textViewEtiquetaEletronica;
+        // Uma só para a tela: offline ela guarda o arquivo de produtos lido na primeira consulta.
+        readonly NAuditoriaPreco oNAuditoriaPreco = new NAuditoriaPreco();
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
@@ -100,7 +102,6 @@ namespace ColetorAndroid.ColetorLoja.Formularios
                     await Rotinas.ShowDialog(this, "Informe um produto.", ShowDialogResult.OK, ShowDialogResult.NONE, "Coletor");
                     return;
                 }
-                NAuditoriaPreco oNAuditoriaPreco = new NAuditoriaPreco();
                 long ean = Convert.ToInt64(editTextEAN.Text);
                 Produto produto = Global.UsuarioLoja.UsuarioOffLine ? oNAuditoriaPreco.RecuperarProdutoArquivo(ean) : oNAuditoriaPreco.RecuperarProduto(ean);
                 if (produto == null)
