@@ -17,25 +17,18 @@ namespace Java.Lang
     public class Object : IDisposable
     {
         public Object() { }
-        public IntPtr Handle => IntPtr.Zero;
         public void Dispose() { }
     }
     public class Exception : System.Exception
     {
-        public Exception() { }
         public Exception(string mensagem) : base(mensagem) { }
     }
-}
-
-namespace Java.IO
-{
-    public class IOException : Java.Lang.Exception
+    /// <summary>Thrown by the Graphics and Bluetooth stand-ins.</summary>
+    public class IllegalArgumentException : Exception
     {
-        public IOException(string mensagem) : base(mensagem) { }
+        public IllegalArgumentException(string mensagem) : base(mensagem) { }
     }
 }
-
-
 
 namespace Android
 {
@@ -101,6 +94,11 @@ namespace Android.Net
 
 namespace Java.IO
 {
+    public class IOException : Java.Lang.Exception
+    {
+        public IOException(string mensagem) : base(mensagem) { }
+    }
+
     public class File : Java.Lang.Object
     {
         public File(string caminho) { AbsolutePath = caminho; }
@@ -192,8 +190,6 @@ namespace Android.Content
         public bool GetBooleanExtra(string chave, bool padrao) => Extras.Valores.TryGetValue(chave, out var v) ? Convert.ToBoolean(v) : padrao;
     }
 
-    public interface IDialogInterface { void Dismiss(); }
-
     public class DialogClickEventArgs : EventArgs
     {
         public DialogClickEventArgs(int qual) { Which = qual; }
@@ -207,7 +203,6 @@ namespace Android.Content
         public virtual PackageManager PackageManager { get; } = new PackageManager();
         public virtual ContentResolver ContentResolver { get; } = new ContentResolver();
         public virtual Java.IO.File GetExternalFilesDir(string tipo) => new Java.IO.File(Device.FilesDir);
-        public virtual Java.IO.File FilesDir => new Java.IO.File(Device.FilesDir);
 
         public virtual void StartActivity(Type tipo) => StartActivity(new Intent(this, tipo));
         public virtual void StartActivity(Intent intent) => Android.App.Activity.Iniciar(intent, null, -1);
@@ -250,7 +245,6 @@ namespace Android.App
 
         public Intent Intent { get; set; }
         public bool IsFinishing { get; private set; }
-        public virtual string Title { get; set; }
         public LayoutInflater LayoutInflater => new LayoutInflater(this);
         public View CurrentFocus => Raiz?.Todos().FirstOrDefault(v => v.IsFocused);
 
@@ -260,9 +254,6 @@ namespace Android.App
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnStart() { }
         protected virtual void OnResume() { }
-        protected virtual void OnPause() { }
-        protected virtual void OnStop() { }
-        protected virtual void OnDestroy() { }
         protected virtual void OnSaveInstanceState(Bundle outState) { }
         protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { }
@@ -272,7 +263,6 @@ namespace Android.App
         public void SetContentView(int layout) => SetContentView(LayoutInflater.Inflate(layout, null));
         public void SetContentView(View view) { conteudo = view; }
         public T FindViewById<T>(int id) where T : View => conteudo?.FindViewById<T>(id);
-        public void RunOnUiThread(Action acao) => Ui.Post(acao);
 
         public void SetResult(Result resultado) => SetResult(resultado, null);
         public void SetResult(Result resultado, Intent dados) { codigoResultado = resultado; dadosResultado = dados; }
@@ -292,7 +282,6 @@ namespace Android.App
             bool eraTopo = Screens.Atual == this;
             Screens.Pilha.Remove(this);
             Ui.Loop.Abandonados += Screens.Dialogos.RemoveAll(d => d.Dono == this);
-            OnPause(); OnStop(); OnDestroy();
             var topo = Screens.Atual;
             if (!eraTopo || topo == null) return;
             if (chamador == topo && codigoPedido >= 0)
@@ -357,7 +346,7 @@ namespace Android.App
     }
 
     /// <summary>A dialog; the device host shows it and taps its buttons by text.</summary>
-    public class AlertDialog : Java.Lang.Object, IDialogInterface
+    public class AlertDialog : Java.Lang.Object
     {
         internal Activity Dono;
         public string Titulo { get; internal set; }
@@ -373,9 +362,6 @@ namespace Android.App
             if (!Screens.Dialogos.Contains(this)) Screens.Dialogos.Add(this);
         }
         public void Dismiss() => Screens.Dialogos.Remove(this);
-        public void SetCancelable(bool sim) => Cancelavel = sim;
-        public void SetTitle(string titulo) => Titulo = titulo;
-        public void SetMessage(string mensagem) => Mensagem = mensagem;
 
         /// <summary>Taps the button with that text (the device host's "answer").</summary>
         public void Tocar(string texto)
@@ -395,8 +381,6 @@ namespace Android.App
             public Builder SetCancelable(bool sim) { d.Cancelavel = sim; return this; }
             public Builder SetPositiveButton(string texto, EventHandler<DialogClickEventArgs> acao) { d.Botoes.Add((-1, texto, acao)); return this; }
             public Builder SetNegativeButton(string texto, EventHandler<DialogClickEventArgs> acao) { d.Botoes.Add((-2, texto, acao)); return this; }
-            public Builder SetNeutralButton(string texto, EventHandler<DialogClickEventArgs> acao) { d.Botoes.Add((-3, texto, acao)); return this; }
-            public AlertDialog Create() => d;
             public AlertDialog Show() { d.Show(); return d; }
         }
     }

@@ -70,7 +70,6 @@ namespace Android.Host
         /// <summary>Runs the action on the UI thread, then pumps until the app is idle.</summary>
         public static void Run(Action acao)
         {
-            SynchronizationContext.SetSynchronizationContext(Loop);
             Post(acao);
             Settle();
         }

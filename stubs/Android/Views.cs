@@ -49,7 +49,7 @@ namespace Android.Host
                     ?? throw new InvalidOperationException("App assembly with a Resource class not loaded");
                 return app;
             }
-            set { app = value; layouts = null; ids = null; }
+            set { if (value == app) return; app = value; layouts = null; ids = null; }
         }
 
         static bool EhResource(Type t) => t.Name == "Resource" && t.Namespace != "Android" && t.GetNestedType("Layout") != null;
@@ -142,17 +142,16 @@ namespace Android.Views
         internal virtual bool Tecla(KeyEvent evento)
         {
             if (KeyPress == null) return false;
-            var e = new KeyEventArgs(true, evento.KeyCode, evento);
+            var e = new KeyEventArgs(true, evento.KeyCode);
             KeyPress(this, e);
             return e.Handled;
         }
 
         public class KeyEventArgs : EventArgs
         {
-            public KeyEventArgs(bool handled, Keycode codigo, KeyEvent evento) { Handled = handled; KeyCode = codigo; Event = evento; }
+            public KeyEventArgs(bool handled, Keycode codigo) { Handled = handled; KeyCode = codigo; }
             public bool Handled { get; set; }
             public Keycode KeyCode { get; }
-            public KeyEvent Event { get; }
         }
     }
 

@@ -39,10 +39,9 @@ namespace Android.Widget
             set { texto = value ?? ""; }
         }
         public string Hint { get; set; }
-        public float TextSize { get; set; }
         public Android.Text.InputTypes InputType { get; set; }
         public void Append(string mais) => Text += mais;
-        /// <summary>The text colour set by the app (the device host shows it).</summary>
+        /// <summary>The text colour set by the app.</summary>
         public Android.Graphics.Color? CorTexto { get; private set; }
         public void SetTextColor(Android.Graphics.Color cor) => CorTexto = cor;
     }
@@ -80,9 +79,6 @@ namespace Android.Widget
         public abstract int Count { get; }
         public virtual long GetItemId(int position) => position;
         public abstract View GetView(int position, View convertView, ViewGroup parent);
-        public virtual bool HasStableIds => false;
-        public event EventHandler Mudou;
-        public void NotifyDataSetChanged() => Mudou?.Invoke(this, EventArgs.Empty);
     }
 
     public abstract class BaseAdapter<T> : BaseAdapter
@@ -96,16 +92,11 @@ namespace Android.Widget
         readonly Context contexto;
         readonly int layout;
         readonly IList<T> itens;
-        public ArrayAdapter(Context contexto, int layout) : this(contexto, layout, new List<T>()) { }
         public ArrayAdapter(Context contexto, int layout, IList<T> itens) { this.contexto = contexto; this.layout = layout; this.itens = itens; }
         public ArrayAdapter(Context contexto, int layout, T[] itens) : this(contexto, layout, itens.ToList()) { }
         public override int Count => itens.Count;
         public override T this[int position] => itens[position];
         public T GetItem(int position) => itens[position];
-        public void Add(T item) { itens.Add(item); NotifyDataSetChanged(); }
-        public void Insert(T item, int indice) { itens.Insert(indice, item); NotifyDataSetChanged(); }
-        public void Remove(T item) { itens.Remove(item); NotifyDataSetChanged(); }
-        public void Clear() { itens.Clear(); NotifyDataSetChanged(); }
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
             var v = LayoutInflater.From(contexto).Inflate(layout, parent);
@@ -113,11 +104,6 @@ namespace Android.Widget
             t.Text = itens[position]?.ToString();
             return v;
         }
-    }
-
-    public class ArrayAdapter : ArrayAdapter<object>
-    {
-        public ArrayAdapter(Context contexto, int layout, IList<object> itens) : base(contexto, layout, itens) { }
     }
 
     public abstract class AdapterView : ViewGroup
@@ -218,7 +204,6 @@ namespace Android.Widget
         public abstract View GetGroupView(int groupPosition, bool isExpanded, View convertView, ViewGroup parent);
         public abstract View GetChildView(int groupPosition, int childPosition, bool isLastChild, View convertView, ViewGroup parent);
         public abstract bool IsChildSelectable(int groupPosition, int childPosition);
-        public void NotifyDataSetChanged() { }
     }
 
     public class ExpandableListView : ListView

@@ -33,7 +33,6 @@ static class Program
     {
         string pasta = args.SkipWhile(a => a != "--device").Skip(1).FirstOrDefault() ?? "device";
         Device.Folder = pasta;
-        Directory.CreateDirectory(Device.Folder);
         Assembly app = typeof(ColetorAndroid.Resource).Assembly;
         Recursos.AppAssembly = app;
         Type inicial = app.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);

@@ -2,7 +2,6 @@
 // the connection and its transaction. The SQL Server connection string (Data Source=host[,port];
 // Initial Catalog=db;User ID=u;Password=p) is read and opened on MariaDB; server errors come out as SqlException.
 using System.Data.Common;
-using System.Linq;
 using MySql.Data.MySqlClient;
 
 namespace System.Data.SqlClient
@@ -14,18 +13,17 @@ namespace System.Data.SqlClient
         public SqlConnection(string connectionString)
         {
             var sqlServer = new DbConnectionStringBuilder { ConnectionString = connectionString };
-            string Valor(params string[] chaves) =>
-                chaves.Where(sqlServer.ContainsKey).Select(c => Convert.ToString(sqlServer[c])).FirstOrDefault() ?? "";
+            string Valor(string chave) => sqlServer.TryGetValue(chave, out object valor) ? Convert.ToString(valor) : "";
 
-            // "host,port" (SQL Server's form) or "host"; a "tcp:" prefix is accepted as SQL Server does.
-            string[] servidor = Valor("Data Source", "Server", "Address").Replace("tcp:", "").Split(',');
+            // "host,port" (SQL Server's form) or "host".
+            string[] servidor = Valor("Data Source").Split(',');
             var mariaDb = new MySqlConnectionStringBuilder
             {
                 Server = servidor[0].Trim(),
                 Port = servidor.Length > 1 ? uint.Parse(servidor[1].Trim()) : 3306,
-                Database = Valor("Initial Catalog", "Database"),
-                UserID = Valor("User ID", "UID", "User"),
-                Password = Valor("Password", "PWD"),
+                Database = Valor("Initial Catalog"),
+                UserID = Valor("User ID"),
+                Password = Valor("Password"),
             };
             Conexao = new MySqlConnection(mariaDb.ConnectionString);
         }
