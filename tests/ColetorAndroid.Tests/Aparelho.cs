@@ -18,6 +18,12 @@ namespace ColetorAndroid.Tests
         public static Activity Iniciar(Type activity)
         {
             Novo();
+            return Abrir(activity);
+        }
+
+        /// <summary>Starts the activity on this device, as the launcher does.</summary>
+        public static Activity Abrir(Type activity)
+        {
             Ui.Run(() => Application.Context.StartActivity(activity));
             return Screens.Atual;
         }
@@ -32,6 +38,8 @@ namespace ColetorAndroid.Tests
 
         public static T View<T>(int id) where T : View =>
             Screens.Atual.FindViewById<T>(id) ?? throw new Exception("no view " + id + " on " + Screens.Atual.GetType().Name);
+
+        public static void ClicarLinha(int lista, int linha, bool longo = false) => Ui.Run(() => View<ListView>(lista).ClicarLinha(linha, longo));
 
         public static void Tocar(int id) => Ui.Run(() => Assert.True(View<View>(id).PerformClick()));
 

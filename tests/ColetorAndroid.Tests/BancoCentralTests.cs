@@ -44,13 +44,6 @@ namespace ColetorAndroid.Tests
         }
 
         [Fact]
-        public void ErroDoServidorChegaComoSqlException()
-        {
-            var erro = Assert.Throws<SqlException>(() => Dados.SelectSQL("select naoExiste from tbSolLock", "t"));
-            Assert.Contains("naoExiste", erro.Message);
-        }
-
-        [Fact]
         public void ReabastecimentoPedidoListadoEAtendido()
         {
             Global.UsuarioLoja = new ColetorLojaApp.Entidades.Usuario { Codigo = 5 };

@@ -44,12 +44,14 @@ namespace ColetorAndroid.Tests
         }
 
         /// <summary>A user of the central database with its password factor, access to the branch and the given functions.</summary>
-        public static void Usuario(int codigo, string conta, string senha, bool acessoFilial = true)
+        public static void Usuario(int codigo, string conta, string senha, bool acessoFilial = true, params int[] funcoes)
         {
-            Sql($"delete from tbSolUsuario where cdUsuario = {codigo}; delete from tbSolUsuarioFilial where cdUsuario = {codigo}");
+            Sql($"delete from tbSolUsuario where cdUsuario = {codigo}; delete from tbSolUsuarioFilial where cdUsuario = {codigo}; delete from tbSolUsuarioFuncao where cdUsuario = {codigo}");
             Sql($"insert into tbSolUsuario (cdUsuario, nmUsuario, Conta, Senha) values ({codigo}, 'Usuário {codigo}', '{conta}', {Rotinas.SenhaFator(conta, senha)})");
             if (acessoFilial)
                 Sql($"insert into tbSolUsuarioFilial (cdUsuario, cdPessoaFilial) values ({codigo}, {Filial})");
+            foreach (int funcao in funcoes)
+                Sql($"insert into tbSolUsuarioFuncao (cdSistema, cdUsuario, cdEmpresa, cdFuncao) values (9, {codigo}, {Empresa}, {funcao})");
         }
     }
 }

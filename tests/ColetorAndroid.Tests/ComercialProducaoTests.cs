@@ -25,12 +25,10 @@ namespace ColetorAndroid.Tests
         {
             Novo();
             BancoTeste.Configurar();
-            BancoTeste.Usuario(Usuario, "T71", "1");
+            BancoTeste.Usuario(Usuario, "T71", "1", funcoes: new[] { 46, 256, 523, 533, 925, 929 });
             Global.UsuarioLormetia = new Usuario { Codigo = Usuario, Nome = "T71" };
             Global.cdOperador = Usuario;
             Global.NmOperador = "T71";
-            BancoTeste.Sql($"delete from tbSolUsuarioFuncao where cdUsuario = {Usuario}; insert into tbSolUsuarioFuncao (cdSistema, cdUsuario, cdEmpresa, cdFuncao) values " +
-                $"(9, {Usuario}, 10, 46), (9, {Usuario}, 10, 256), (9, {Usuario}, 10, 523), (9, {Usuario}, 10, 533), (9, {Usuario}, 10, 925), (9, {Usuario}, 10, 929)");
             BancoTeste.Sql($"delete from tbSetorProducao where cdSetorProducao in ({Setor}, {SetorPeso}); insert into tbSetorProducao (cdSetorProducao, nmSetorProducao, cdCentroCusto, inSoProduzMenorOuIgual, cdPessoaFilial) " +
                 $"values ({Setor}, 'SETOR T71', 1, 0, 1), ({SetorPeso}, 'SETOR PESO T71', 1, 1, 1)");
             BancoTeste.Produto(7101, EanFarinha, "FARINHA T71", 5);
@@ -44,7 +42,7 @@ namespace ColetorAndroid.Tests
             BancoTeste.Sql("delete from tbSolLock where cdLock = 256");
         }
 
-        static void Menu(int botao) { Ui.Run(() => Application.Context.StartActivity(typeof(MenuComercial))); Tocar(botao); }
+        static void Menu(int botao) { Aparelho.Abrir(typeof(MenuComercial)); Tocar(botao); }
         static void Entrar(string texto) => Ui.Run(() => { ((EditText)Screens.Dialogos.Last().Conteudo).Text = texto; Screens.Dialogos.Last().Tocar("OK"); });
         static int Linha(int lista, string texto)
         {
@@ -93,7 +91,7 @@ namespace ColetorAndroid.Tests
         public void SetorSoProduzMenorOuIgualRecusaPesoAcimaDosIngredientes()
         {
             Global.ObjsIntent = new() { { "setor", new SetorProducao { CdSetorProducao = SetorPeso, InSoProduzMenorOuIgual = true } }, { "solicitacao", new SetorProducaoSolicitacao() } };
-            Ui.Run(() => Application.Context.StartActivity(typeof(ProducaoPorSetorSaida)));
+            Aparelho.Abrir(typeof(ProducaoPorSetorSaida));
             Ler(Id.editTextEAN, EanFarinha.ToString()); Ler(Id.editTextQtde, "2");
             Tocar(Id.btnFinaliza);
             Ler(Id.editTextEAN, EanBolo.ToString()); Ler(Id.editTextQtde, "5");
@@ -126,7 +124,7 @@ namespace ColetorAndroid.Tests
             Tocar(Id.btnNovo);
             Assert.StartsWith("Não foi possível salvar.", Dialogo);
             Responder("OK");
-            Ui.Run(() => View<ListView>(Id.listViewProdutos).ClicarLinha(0, true));
+            Aparelho.ClicarLinha(Id.listViewProdutos, 0, true);
             Responder("SIM");
             Ler(Id.editTextParametro1, "9107010");
             Ler(Id.editTextParametro2, EanBolo.ToString());
@@ -151,12 +149,12 @@ namespace ColetorAndroid.Tests
             string chave = $"'{1:000000}{lote:0000000000000}'";
             BancoTeste.Sql($"insert into tbSolLock (cdLock, Chave, cdUsuario) values (256, {chave}, 99)");
             Menu(Id.btn06);
-            Ui.Run(() => View<ListView>(Id.listViewProdutos).ClicarLinha(Linha(Id.listViewProdutos, "LOTE TRAVA T71"), false));
+            Aparelho.ClicarLinha(Id.listViewProdutos, Linha(Id.listViewProdutos, "LOTE TRAVA T71"));
             Assert.Contains("em uso pelo usuário 99", Dialogo);
             Responder("OK");
 
             BancoTeste.Sql("delete from tbSolLock where cdLock = 256");
-            Ui.Run(() => View<ListView>(Id.listViewProdutos).ClicarLinha(Linha(Id.listViewProdutos, "LOTE TRAVA T71"), false));
+            Aparelho.ClicarLinha(Id.listViewProdutos, Linha(Id.listViewProdutos, "LOTE TRAVA T71"));
             Assert.IsType<ProducaoPorLoteUmaSaida>(Screens.Atual);
             Assert.Equal(1, View<ListView>(Id.listViewProdutos).Adapter.Count);
             Assert.Equal(Usuario, Convert.ToInt32(Valor($"select cdUsuario from tbSolLock where cdLock = 256 and Chave = {chave}")));

@@ -24,7 +24,7 @@ namespace ColetorAndroid.Tests
             Dorsal(sgbd);
             BancoTeste.Usuario(1101, "GARCOM", "123");
             Global.UsuarioDorsal = null;
-            Ui.Run(() => Android.App.Application.Context.StartActivity(typeof(ConfiguraBancoDorsal)));
+            Aparelho.Abrir(typeof(ConfiguraBancoDorsal));
             Aparelho.Digitar(Resource.Id.editTextConta, "GARCOM");
             Aparelho.Digitar(Resource.Id.editTextSenhaOperador, "124");
             Aparelho.Tocar(Resource.Id.btnOk);
@@ -69,7 +69,7 @@ namespace ColetorAndroid.Tests
             Global.cdOperador = 1101;
             Global.NmOperador = "GARCOM";
 
-            Aparelho.Iniciar(typeof(ColetorComanda));
+            Aparelho.Abrir(typeof(ColetorComanda));
             Assert.Equal("Operador: 1101 - GARCOM", Aparelho.View<TextView>(Resource.Id.textViewOperador).Text);
             Aparelho.Ler(Resource.Id.editTextComanda, "77");
             Assert.Empty(Linhas(Resource.Id.listViewProdutos));
@@ -81,7 +81,7 @@ namespace ColetorAndroid.Tests
             Aparelho.Digitar(Resource.Id.editTextPropedadeLayourAgregarDesconto, "queijo xt pastel");
             Aparelho.Tocar(Resource.Id.buttonRotinaExecuta);
             Assert.Equal(new[] { string.Format("PASTEL QJ XT\n\tPreço: R$ {0:N2}\n\ta partir de 6: R$ {1:N2}", 8.5m, 7m) }, Linhas(Resource.Id.listViewMenu));
-            Ui.Run(() => Aparelho.View<ListView>(Resource.Id.listViewMenu).ClicarLinha(0, false));
+            Aparelho.ClicarLinha(Resource.Id.listViewMenu, 0);
             Aparelho.Tocar(Resource.Id.buttonRotinaProximo);
 
             Assert.IsType<ColetorComanda>(Screens.Atual);
@@ -93,7 +93,7 @@ namespace ColetorAndroid.Tests
             Assert.Equal("Produto não encontrado ou sem preço!", Aparelho.Dialogo);
             Aparelho.Responder("OK");
 
-            Ui.Run(() => Aparelho.View<ListView>(Resource.Id.listViewProdutos).ClicarLinha(0, true));
+            Aparelho.ClicarLinha(Resource.Id.listViewProdutos, 0, true);
             Aparelho.Responder("SIM");
             Assert.Equal(new[] { string.Format("PASTEL QJ XT | {0:N3} x R$ {1:N2}", 1m, 8.5m), string.Format("SUCO XT | {0:N3} x R$ {1:N2}", 1m, 6m) },
                 Linhas(Resource.Id.listViewProdutos));

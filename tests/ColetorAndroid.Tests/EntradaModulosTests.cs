@@ -16,7 +16,7 @@ namespace ColetorAndroid.Tests
         /// <summary>Opens the module's entry with its Banco file already written, and logs in.</summary>
         static void Entrar(Type entrada, string conta, string senha)
         {
-            Ui.Run(() => Application.Context.StartActivity(entrada));
+            Aparelho.Abrir(entrada);
             Aparelho.Digitar(Resource.Id.editTextConta, conta);
             Aparelho.Digitar(Resource.Id.editTextSenhaOperador, senha);
             Aparelho.Tocar(Resource.Id.btnOk);
@@ -42,7 +42,7 @@ namespace ColetorAndroid.Tests
             Assert.Equal("BancoLoja.txt gravado!", Aparelho.Dialogo);
             Assert.DoesNotContain("coletor!@#$coletor", File.ReadAllText(Path.Combine(Device.FilesDir, "BancoLoja.txt")));
             Aparelho.Responder("OK");
-            Ui.Run(() => Application.Context.StartActivity(typeof(ConfiguraBancoLoja)));
+            Aparelho.Abrir(typeof(ConfiguraBancoLoja));
             Assert.Equal(BancoTeste.Nome, Aparelho.View<EditText>(Resource.Id.editTextBanco).Text);
         }
 
@@ -52,7 +52,6 @@ namespace ColetorAndroid.Tests
             Aparelho.Novo();
             BancoTeste.Configurar("BancoLoja.txt");
             BancoTeste.Usuario(801, "lojista", "s3nha");
-            BancoTeste.Sql("delete from tbSolUsuarioFuncao where cdUsuario = 801");
             Entrar(typeof(ConfiguraBancoLoja), "lojista", "s3nha");
             Assert.IsType<MenuLoja>(Screens.Atual);
             Assert.False(Global.UsuarioLoja.UsuarioOffLine);
@@ -78,8 +77,7 @@ namespace ColetorAndroid.Tests
         {
             Aparelho.Novo();
             BancoTeste.Configurar("Banco.txt");
-            BancoTeste.Usuario(802, "comprador", "1");
-            BancoTeste.Sql("delete from tbSolUsuarioFuncao where cdUsuario = 802; insert into tbSolUsuarioFuncao (cdSistema, cdUsuario, cdEmpresa, cdFuncao) values (9, 802, 10, 523)");
+            BancoTeste.Usuario(802, "comprador", "1", funcoes: new[] { 523 });
             Entrar(typeof(ConfiguraBancoComercial), "comprador", "1");
             Assert.IsType<MenuComercial>(Screens.Atual);
             Assert.True(Aparelho.View<Button>(Resource.Id.btn05).Enabled);
@@ -127,7 +125,7 @@ namespace ColetorAndroid.Tests
             Aparelho.Novo();
             BancoTeste.Configurar("BancoLoja.txt");
             BancoTeste.Sql("delete from tbColetor where cdColetor = 77");
-            Ui.Run(() => Application.Context.StartActivity(typeof(ConfiguraColetor)));
+            Aparelho.Abrir(typeof(ConfiguraColetor));
             Aparelho.Digitar(Resource.Id.editTextCodigoCaptador, "77");
             Aparelho.Tocar(Resource.Id.buttonOkConfigColetor);
             Assert.Equal("Selecione ao menos um coletor", Aparelho.Dialogo);
@@ -146,7 +144,7 @@ namespace ColetorAndroid.Tests
         {
             Aparelho.Novo();
             BancoTeste.Configurar("Banco.txt");
-            Ui.Run(() => Application.Context.StartActivity(typeof(Base.Configuracoes)));
+            Aparelho.Abrir(typeof(Base.Configuracoes));
             Aparelho.Tocar(Resource.Id.btnAlterarFilial);
             Ui.Run(() => ((EditText)Screens.Dialogos.Last().Conteudo).Text = "3");
             Aparelho.Responder("OK");

@@ -39,7 +39,7 @@ namespace ColetorAndroid.Tests
             Global.UsuarioLoja = new Usuario { Codigo = 1, Nome = "LOJISTA", Filial = new Filial { Codigo = BancoTeste.Filial }, UsuarioOffLine = offline };
             Global.cdOperador = 1;
             Global.NmOperador = "LOJISTA";
-            Aparelho.Iniciar(typeof(EtiquetaEletronica));
+            Aparelho.Abrir(typeof(EtiquetaEletronica));
         }
 
         /// <summary>The person types the label, then the product and BUSCAR: the search binds at once.</summary>

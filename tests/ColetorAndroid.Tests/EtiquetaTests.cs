@@ -109,7 +109,7 @@ namespace ColetorAndroid.Tests
         {
             const string endereco = "00:11:22:AA:BB:CC";
             Device.PairDevice("PP10B", endereco);
-            Ui.Run(() => Application.Context.StartActivity(typeof(Chamador)));
+            Aparelho.Abrir(typeof(Chamador));
             var chamador = (Chamador)Screens.Atual;
             Ui.Run(() => chamador.StartActivityForResult(typeof(BlueToothListActivity), 1));
             var lista = Aparelho.View<ListView>(Resource.Id.devicelist);

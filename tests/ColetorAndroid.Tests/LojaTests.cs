@@ -99,7 +99,7 @@ namespace ColetorAndroid.Tests
             BancoTeste.Sql("insert into tbMovimentacaoSolicitacao (cdPessoaFilial, cdCentroCusto, cdEstoqueTipo, cdEstoqueTipoDestino, dtMovimentacaoSolicitacao) values (1, 1, 1, 2, NOW())");
             BancoTeste.Sql("insert into tbMovimentacaoSolicitacaoItem (cdPessoaFilial, cdMovimentacaoSolicitacao, cdMovimentacaoSolicitacaoItem, cdEmpresaProduto, cdProduto, cdEmbalagem, qtEmbalagem, qtItem, qtVolumes, qtLiberada) " +
                            "values (1, LAST_INSERT_ID(), 1, 10, 9906, 'UN', 1, 2, 2, 2)");
-            Aparelho.Iniciar(typeof(Auditoria));
+            Aparelho.Abrir(typeof(Auditoria));
             var negocio = new NAuditoriaEstoque();
 
             var adapter = Aparelho.View<ExpandableListView>(Resource.Id.lvExp).ExpandableListAdapter;
@@ -157,7 +157,7 @@ namespace ColetorAndroid.Tests
             const long ean = 7890000099073;
             BancoTeste.Produto(9907, ean, "RODO TESTE", 12.30m);
             BancoTeste.Sql("update tbSuperProdutoVenda set vlPromocao = 11.00, dtInicioPromocao = '2020-01-01', dtFimPromocao = '2099-12-31' where cdEmpresa = 10 and cdSuperProduto = 9907");
-            Aparelho.Iniciar(typeof(MenuLoja));
+            Aparelho.Abrir(typeof(MenuLoja));
             Aparelho.Tocar(Resource.Id.btnAuditoriaPreco);
 
             Aparelho.Tocar(Resource.Id.buttonSalvar);

@@ -24,14 +24,11 @@ namespace ColetorAndroid.Tests
         static void Iniciar(bool offline = false)
         {
             Aparelho.Novo();
-            string dados = Path.Combine(Device.Folder, "data");
-            Directory.CreateDirectory(dados);
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", dados);
             BancoTeste.Configurar();
             Global.cdOperador = 1;
             Global.NmOperador = "TESTE";
             Global.UsuarioLormetia = new Usuario { Codigo = 1, UsuarioOffLine = offline };
-            Ui.Run(() => Application.Context.StartActivity(typeof(MenuPedidos)));
+            Aparelho.Abrir(typeof(MenuPedidos));
         }
 
         /// <summary>Two clients on a price table with factor 1.1, a condition, a seller, two products (the second in boxes of 12).</summary>
@@ -115,7 +112,7 @@ namespace ColetorAndroid.Tests
             Aparelho.Digitar(Resource.Id.editTextQtde, "1,5");
             Aparelho.Ler(Resource.Id.editTextEAN, Ean2.ToString());
             Aparelho.Ler(Resource.Id.editTextEAN, Ean1.ToString());
-            Ui.Run(() => Aparelho.View<ListView>(Resource.Id.listViewProdutos).ClicarLinha(2, true));
+            Aparelho.ClicarLinha(Resource.Id.listViewProdutos, 2, true);
             Aparelho.Responder("SIM");
             Assert.Equal(2, Aparelho.View<ListView>(Resource.Id.listViewProdutos).Adapter.Count);
             Aparelho.Tocar(Resource.Id.btnFinaliza);
@@ -125,7 +122,7 @@ namespace ColetorAndroid.Tests
             Assert.Equal((8002, 801, -1, 71.5m, 2m, BancoTeste.Filial, false), (pedido.cdPessoaComercial, pedido.cdCondicao, pedido.cdVendedor, pedido.vlTotal, pedido.qtItens, pedido.cdPessoaFilial, pedido.Sincronizado));
             Assert.StartsWith(" <PENDENTE> PEDIDO TESTE", Linha(Resource.Id.listViewPedidos, 0));
 
-            Ui.Run(() => Aparelho.View<ListView>(Resource.Id.listViewPedidos).ClicarLinha(0, false));
+            Aparelho.ClicarLinha(Resource.Id.listViewPedidos, 0);
             Assert.IsType<PedidoDetalhe>(Screens.Atual);
             Assert.Equal("<PENDENTE> PEDIDO TESTE", Aparelho.View<TextView>(Resource.Id.textViewTitulo).Text);
             Assert.StartsWith(" FEIJAO PEDIDO (CX-12)", Linha(Resource.Id.listViewProdutos, 1));

@@ -23,7 +23,7 @@ namespace ColetorAndroid.Tests
             BancoTeste.Sql("replace into tbEmbalagemSuperProduto (cdEmpresa, cdSuperProduto, cdEmbalagem, qtEmbalagem) values (10, 9810, 'UN', 1), (10, 9811, 'UN', 1)");
             BancoTeste.Sql("replace into tbCentroCusto (cdCentroCusto, nmCentroCusto, inMorto) values (981, '  TESTE CC', 0); replace into tbEstoqueTipo values (981, 'LOJA TESTE'), (982, 'AVARIA TESTE')");
             BancoTeste.Sql("replace into tbEstoqueTipoCentroCustoTransferenciaSaida values (981, 981); replace into tbEstoqueTipoCentroCustoTransferencia values (981, 982)");
-            Ui.Run(() => Application.Context.StartActivity(typeof(TransferenciaEstoque)));
+            Aparelho.Abrir(typeof(TransferenciaEstoque));
             Assert.Equal("  TESTE CC", Aparelho.View<Spinner>(Resource.Id.SPN_CentroCusto).Linha(0).Todos().OfType<TextView>().First().Text);
             Aparelho.Digitar(Resource.Id.editTeste, "para avaria");
             Aparelho.Tocar(Resource.Id.buttonOk);

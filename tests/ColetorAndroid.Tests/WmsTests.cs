@@ -20,7 +20,7 @@ namespace ColetorAndroid.Tests
             BancoTeste.Sql("delete from tbWmsCargaUma where cdWmsCarga = 4401; delete from tbWmsEndereco where Bairro = 'T01'; delete from tbSolLog where iDocTipo = 254");
             BancoTeste.Sql("insert into tbWmsCargaUma (cdPessoaFilial, cdWmsCargaUma, cdWmsCarga, Bairro, Endereco, cdProduto) values (1, 123, 4401, 'T01', '0101', 9), (1, 124, 4401, 'T01', '0102', 9)");
             BancoTeste.Sql("insert into tbWmsEndereco (cdPessoaFilial, Bairro, Endereco, inPega, inBloqueadoSistema, qtEstoque, cdWmsCargaUma, cdProduto) values (1, 'T01', '0101', 0, 2, 5, 123, 9)");
-            Ui.Run(() => Application.Context.StartActivity(typeof(ExcluirUMAPreArmazenada)));
+            Aparelho.Abrir(typeof(ExcluirUMAPreArmazenada));
             var carga = Aparelho.View<EditText>(Resource.Id.editTextCarga);
             var uma = Aparelho.View<EditText>(Resource.Id.editTextUma);
             Assert.True(carga.Enabled && !uma.Enabled);
