@@ -70,6 +70,11 @@ namespace ColetorAndroid.Tests
             Assert.IsType<MenuLoja>(Screens.Atual);
             Assert.True(Global.UsuarioLoja.UsuarioOffLine);
             Assert.False(Aparelho.View<Button>(Resource.Id.btnEtiquetaEletronica).Enabled); // só online
+
+            // Sem Usuario.xml ninguém entra offline, nem com o usuário da sessão anterior na memória.
+            File.Delete(Path.Combine(Device.FilesDir, "Usuario.xml"));
+            Entrar(typeof(ConfiguraBancoLoja), "outro", "x");
+            Assert.Equal("Conta ou senha inválida.", Aparelho.Dialogo);
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Android.Host;
 using Android.Widget;
@@ -51,6 +52,10 @@ namespace ColetorAndroid.Tests
 
             var lida = negocio.RecuperarColetorLeituraDoArquivo();
             Assert.Equal(new[] { 2.5m, 1m }, lida.ColetorLeituraItem.Select(i => i.QtLeitura));
+            // Num aparelho com ponto decimal o "2,5" gravado volta 2,5, não 25.
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            Assert.Equal(2.5m, negocio.RecuperarColetorLeituraDoArquivo().ColetorLeituraItem[0].QtLeitura);
+            CultureInfo.CurrentCulture = Ui.Localidade;
             negocio.Adicionar(lida);
 
             Assert.False(Dados.ExisteTrans());

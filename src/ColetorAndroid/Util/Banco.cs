@@ -42,7 +42,7 @@ namespace ColetorAndroid.Util
             {
                 if (File.Exists(Caminho))
                 {
-                    FileStream file = File.OpenRead(Caminho);
+                    using FileStream file = File.OpenRead(Caminho);
                     int tamanhoArquivo = Convert.ToInt32(file.Length);
                     byte[] bytes = new byte[tamanhoArquivo];
                     file.Read(bytes, 0, tamanhoArquivo);
@@ -79,7 +79,8 @@ namespace ColetorAndroid.Util
             }
             catch
             {
-                if (separador == "!@#$")
+                // Only a file without "!@#$" is read again in the old "#" format; any other error is the real one.
+                if (separador == "!@#$" && !File.ReadAllText(Caminho).Contains(separador))
                     return LerArquivo("#");
                 else
                     throw;

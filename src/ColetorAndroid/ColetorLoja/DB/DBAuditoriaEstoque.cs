@@ -18,9 +18,10 @@ namespace ColetorAndroid.ColetorLoja.DB
         {
             try
             {
-                // The company code 10 is fixed in the query rather than taken from Banco. The
-                // result is cached in DtbClassificacao for RecuperarClassificacao.
-                DtbClassificacao = Dal.Dados.SelectSQL("Select cdClassificacaoProduto, nmClassificacaoProduto, cdClassificacaoProdutoPai from tbClassificacaoProduto where cdEmpresa = 10 order by cdOrdem", "tbClassificacao");
+                // The company comes from Banco, as for the products. The result is cached in
+                // DtbClassificacao for RecuperarClassificacao.
+                DtbClassificacao = Dal.Dados.SelectSQL("Select cdClassificacaoProduto, nmClassificacaoProduto, cdClassificacaoProdutoPai from tbClassificacaoProduto where cdEmpresa = @cdEmpresa order by cdOrdem", "tbClassificacao",
+                    new[] { new SqlParameter("@cdEmpresa", Banco.CdEmpresa) });
                 return DtbClassificacao;
             }
             catch (Exception ex)
@@ -162,7 +163,7 @@ AND (tbSuperProduto.cdClassificacaoProduto IN ({0}))",
                     DescCartaoFidelidade = Convert.ToDecimal(row["prDescCartaoFidelidade"]),
                     PromocaoFidelidade = Convert.ToDecimal(row["PromocaoFidelidade"]),
                     AtacadoQtde1 = Convert.ToInt32(row["AtacadoQtde"]),
-                    PromocaoFidelidadeFilial = decimal.Zero,
+                    PromocaoFidelidadeFilial = Convert.ToDecimal(row["PromocaoFidelidadeFilial"]),
                     AtacadoDesconto1 = Convert.ToDecimal(row["AtacadoDesconto"]),
                     AtacadoPreco1 = decimal.Zero
                 };

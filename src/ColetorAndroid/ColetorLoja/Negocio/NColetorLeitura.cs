@@ -4,6 +4,7 @@ using ColetorAndroid.ColetorLoja.Entidades;
 using ColetorAndroid.ColetorLoja.DB;
 using System.Xml.Linq;
 using System.IO;
+using System.Globalization;
 
 namespace ColetorAndroid.ColetorLoja.Negocio
 {
@@ -103,10 +104,9 @@ namespace ColetorAndroid.ColetorLoja.Negocio
 
                             coletorLeituraItem.CdEAN = Convert.ToInt64(itM.Attribute("cdEAN").Value);
                             coletorLeituraItem.NmProduto = itM.Attribute("NmProduto").Value;
-                            // The dot is changed to a comma before parsing, which suits a culture
-                            // that uses the comma as decimal separator. Under a dot-decimal
-                            // culture this changes the value read.
-                            coletorLeituraItem.QtLeitura = Convert.ToDecimal(itM.Attribute("qtLeitura").Value.Replace(".", ","));
+                            // The file may hold "2.5" or "2,5" (AlterarItemNoArquivo writes by the
+                            // device culture): the comma becomes a dot and the value is read invariantly.
+                            coletorLeituraItem.QtLeitura = Convert.ToDecimal(itM.Attribute("qtLeitura").Value.Replace(",", "."), CultureInfo.InvariantCulture);
 
                             // A missing date is skipped so that items without it still load.
                             try

@@ -91,7 +91,8 @@ namespace ColetorAndroid.ColetorLoja.Negocio
         {
             try
             {
-           
+                // A user from an earlier session does not count: without the file nobody logs in.
+                Global.UsuarioLoja = null;
                 if (File.Exists(ArquivoUsuario))
                 {
 
