@@ -74,6 +74,10 @@ namespace ColetorAndroid.Tests
             Banco.LerArquivoBanco("BancoLoja.txt");
             Assert.Equal(("127.0.0.1", BancoTeste.Nome, "coletor", "coletor", 10, 1, Global.TipoSGBD.SQLServer),
                 (Banco.Servidor, Banco.NmBanco, Banco.Usuario, Banco.Senha, Banco.CdEmpresa, Banco.CdEmpresaFilial, Banco.SGBD));
+            // Uma porta MySQL mal digitada: o erro é o da conexão, e o que foi lido fica como está no arquivo.
+            Banco.SGBD = Global.TipoSGBD.MySQL; Banco.Servidor = "127.0.0.1:porta"; Banco.GravarArquivo();
+            Assert.Throws<FormatException>(() => Banco.LerArquivoBanco("BancoLoja.txt"));
+            Assert.Equal(("127.0.0.1:porta", "coletor"), (Banco.Servidor, Banco.Usuario));
             Assert.Throws<Exception>(() => Banco.LerArquivoBanco("BancoDorsal.txt"));
         }
 
