@@ -1,9 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Android.App;
 using Android.Graphics;
 using Android.Host;
+using Android.OS;
 using Android.Views;
 using Android.Widget;
 using ColetorAndroid.ColetorComercial.Classes;
@@ -114,17 +116,18 @@ namespace ColetorAndroid.Tests
             Tocar(Id.btnNovo);
 
             Assert.IsType<ProducaoPorLoteUmaEntrada>(Screens.Atual);
-            // Outro coletor esvazia a UMA de saída e ela é lida também como entrada: a UMA repetida faz a
-            // primeira gravação falhar; o operador tira a linha e o lote, ainda novo, é gravado inteiro.
+            // Outro coletor esvazia a UMA de saída e ela é lida também como entrada: fica uma linha só,
+            // a de entrada; a linha tirada pelo operador não é gravada.
             BancoTeste.Sql("update tbWmsCargaUma set cdProduto = null where cdWmsCargaUma = 9107001");
             Ler(Id.editTextParametro1, "9107001");
             Ler(Id.editTextParametro2, EanBolo.ToString());
             Entrar("1");
             Ler(Id.editTextParametro3, "2");
-            Tocar(Id.btnNovo);
-            Assert.StartsWith("Não foi possível salvar.", Dialogo);
-            Responder("OK");
-            Aparelho.ClicarLinha(Id.listViewProdutos, 0, true);
+            Ler(Id.editTextParametro1, "9107010");
+            Ler(Id.editTextParametro2, EanBolo.ToString());
+            Entrar("1");
+            Ler(Id.editTextParametro3, "3");
+            Aparelho.ClicarLinha(Id.listViewProdutos, 1, true);
             Responder("SIM");
             Ler(Id.editTextParametro1, "9107010");
             Ler(Id.editTextParametro2, EanBolo.ToString());
@@ -137,8 +140,8 @@ namespace ColetorAndroid.Tests
 
             long lote = Convert.ToInt64(Valor("select max(cdWmsCargaUmaProducaoLote) from tbWmsCargaUmaProducaoLote where nmWmsCargaUmaProducaoLote = 'LOTE NOVO T71'"));
             Assert.Equal($"Lote {lote} salvo com sucesso!", salvo);
-            var itens = Dados.SelectSQL($"select cdWmsCargaUma, cdProduto, qtItem, inEntrada from tbWmsCargaUmaProducaoLoteItem where cdWmsCargaUmaProducaoLote = {lote} order by inEntrada", "t");
-            Assert.Equal("9107001:7101:4:False 9107010:7103:6:True", string.Join(" ", itens.Rows.Cast<System.Data.DataRow>().Select(r => $"{r[0]}:{r[1]}:{(decimal)r[2]:0}:{r[3]}")));
+            var itens = Dados.SelectSQL($"select cdWmsCargaUma, cdProduto, qtItem, inEntrada from tbWmsCargaUmaProducaoLoteItem where cdWmsCargaUmaProducaoLote = {lote} order by cdWmsCargaUma", "t");
+            Assert.Equal("9107001:7103:2:True 9107010:7103:6:True", string.Join(" ", itens.Rows.Cast<System.Data.DataRow>().Select(r => $"{r[0]}:{r[1]}:{(decimal)r[2]:0}:{r[3]}")));
         }
 
         [Fact]
@@ -179,6 +182,9 @@ namespace ColetorAndroid.Tests
             Device.CameraImage = Imagem("codigo.png", Util.Rotinas.GerarImagenEAN(400, 120, "7107"));
             Ui.Run(() => Screens.Atual.DispatchKeyEvent(new KeyEvent(KeyEventActions.Down, Keycode.Camera)));
             Assert.IsType<TirarSalvaFoto>(Screens.Atual);
+            // Android recria a tela (falta de memória): guarda o estado, destrói e cria outra, que segue na mesma nota.
+            Ui.Run(() => { var t = Screens.Atual; typeof(TirarSalvaFoto).GetMethod("OnSaveInstanceState", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(t, new object[] { new Bundle() }); t.Finish(); });
+            Aparelho.Abrir(typeof(TirarSalvaFoto));
 
             var foto = Bitmap.CreateBitmap(60, 40, Bitmap.Config.Argb8888);
             new Canvas(foto).DrawColor(Color.Black);

@@ -131,16 +131,16 @@ namespace ColetorAndroid.ColetorComercial.Classes
 
         /// <summary>
         /// A unit found in umasNoBanco is removed from it after updating, so whatever remains at
-        /// the end is what AtualizaItens deletes; a unit present in both lists is updated twice and
-        /// the last write decides inEntrada.
+        /// the end is what AtualizaItens deletes; a unit present in both lists is written by the
+        /// outbound pass and updated by the inbound one, so the last write decides inEntrada.
         /// </summary>
         private void InsereOuAtualizaItemNoBanco(List<string> umasNoBanco, ProducaoLoteUmaItem item, bool inEntrada)
         {
             SqlParameter[] pars = this.MontaParametrosItem(item, inEntrada);
 
             // The code is formatted the same way as in AtualizaItens so the string comparison
-            // matches.
-            if (umasNoBanco.Contains(string.Format("{0}", item.CdWmsCargaUma)))
+            // matches; an inbound unit that is also outbound already has its row from that pass.
+            if (umasNoBanco.Contains(string.Format("{0}", item.CdWmsCargaUma)) || (inEntrada && UmasSaida.Any(i => i.CdWmsCargaUma == item.CdWmsCargaUma)))
             {
                 Dados.ComandoSQL("UPDATE tbWmsCargaUmaProducaoLoteItem SET cdProduto = @cdProduto, cdEmpresaProduto = @cdEmpresaProduto, cdEmbalagem = @cdEmbalagem, qtEmbalagem = @qtEmbalagem, qtItem = @qtItem, " +
                 "qtVolumes = @qtVolumes, inEntrada = @inEntrada WHERE cdPessoaFilial = @cdPessoaFilial AND cdWmsCargaUmaProducaoLote = @cdWmsCargaUmaProducaoLote AND cdWmsCargaUma = @cdWmsCargaUma ", pars);

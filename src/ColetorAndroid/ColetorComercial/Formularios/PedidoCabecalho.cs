@@ -97,8 +97,9 @@ namespace ColetorAndroid.ColetorComercial.Formularios
                 {
                     // Preselects the client's own payment condition. SetSelection fires
                     // SpnCondicao_ItemSelected, which sets condicaoSelecionada again from the
-                    // adapter; the user can still change it afterwards.
-                    condicaoSelecionada = listaCondicoes.FirstOrDefault(c => c.CdCondicao == clienteSelecionado.cdCondicao);
+                    // adapter; the user can still change it afterwards. A condition missing from
+                    // the list keeps the one shown.
+                    condicaoSelecionada = listaCondicoes.FirstOrDefault(c => c.CdCondicao == clienteSelecionado.cdCondicao) ?? condicaoSelecionada;
                     int index = listaCondicoes.IndexOf(condicaoSelecionada);
                     spnCondicao.SetSelection(index);
                 }

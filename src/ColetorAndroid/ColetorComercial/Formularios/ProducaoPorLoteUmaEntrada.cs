@@ -467,10 +467,10 @@ namespace ColetorAndroid.ColetorComercial.Formularios
                         SelecionaEditText(this, editTextQtde);
                         return;
                     }
-                    // Swaps '.' for ',' before a culture-dependent parse, so "1.5" reads as one
-                    // and a half only when the device culture uses a comma as its decimal
-                    // separator. Quantities must fall strictly between 0 and 999999.
-                    bool ok = decimal.TryParse(editTextQtde.Text.Replace(".", ","), out decimal _qtde);
+                    // Swaps ',' for '.' before an invariant parse, so "1.5" and "1,5" both read as
+                    // one and a half whatever the device culture. Quantities must fall strictly
+                    // between 0 and 999999.
+                    bool ok = decimal.TryParse(editTextQtde.Text.Replace(",", "."), NumberStyles.Number, CultureInfo.InvariantCulture, out decimal _qtde);
                     if (!ok || _qtde <= 0 || _qtde >= 999999)
                     {
                         await Rotinas.ShowDialog(this, "Quantidade inválida", ShowDialogResult.OK, ShowDialogResult.NONE, "Coletor");

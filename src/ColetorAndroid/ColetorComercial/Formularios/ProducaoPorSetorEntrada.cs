@@ -208,9 +208,9 @@ namespace ColetorAndroid.ColetorComercial.Formularios
                     if (solicitacao.ItemProduzido != null) { solicitacao.ItemProduzido.QtItem = 0; }
                     if (string.IsNullOrEmpty(editTextQtde.Text)) { SelecionaEditText(this, editTextQtde); return; }
 
-                    // Dots become commas before parsing with the current culture, so both
+                    // Commas become dots before parsing with the invariant culture, so both
                     // separators are accepted. Only values strictly between 0 and 999999 pass.
-                    if (!Decimal.TryParse(editTextQtde.Text.Replace(".", ","), out qtItem) || qtItem <= 0 || qtItem >= 999999)
+                    if (!Decimal.TryParse(editTextQtde.Text.Replace(",", "."), NumberStyles.Number, CultureInfo.InvariantCulture, out qtItem) || qtItem <= 0 || qtItem >= 999999)
                     {
                         await ShowDialog(this, "Quantidade inválida", ShowDialogResult.OK, ShowDialogResult.NONE, "Coletor");
                         SelecionaEditText(this, editTextQtde);

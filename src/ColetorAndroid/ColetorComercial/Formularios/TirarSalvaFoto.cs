@@ -140,7 +140,8 @@ namespace ColetorAndroid.ColetorComercial.Formularios
         }
         /// <summary>
         /// Ignores cancelled results. The image is decoded first and then rotated; a rotation
-        /// failure still shows the unrotated image, while a load failure deletes the reserved uri.
+        /// failure still shows the unrotated image, while a load failure deletes the reserved uri
+        /// and reserves a fresh one for the next capture.
         /// </summary>
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Android.App.Result resultCode, Intent data)
         {
@@ -152,9 +153,9 @@ namespace ColetorAndroid.ColetorComercial.Formularios
                 {
                     // Carrega a imagem
                     if (requestCode == 0) // Tirar foto
-                        fotoBitmap = BitmapFactory.DecodeStream(ContentResolver.OpenInputStream(uri));
+                        using (var foto = ContentResolver.OpenInputStream(uri)) fotoBitmap = BitmapFactory.DecodeStream(foto);
                     else if (requestCode == 1) // Escolher foto
-                        fotoBitmap = BitmapFactory.DecodeStream(ContentResolver.OpenInputStream(data.Data));
+                        using (var foto = ContentResolver.OpenInputStream(data.Data)) fotoBitmap = BitmapFactory.DecodeStream(foto);
 
                     // Rotaciona a imagem
                     try
@@ -163,9 +164,9 @@ namespace ColetorAndroid.ColetorComercial.Formularios
                         // consumed the first one.
                         ExifInterface ei = null;
                         if (requestCode == 0) // Tirar foto
-                            ei = new ExifInterface(ContentResolver.OpenInputStream(uri));
+                            using (var foto = ContentResolver.OpenInputStream(uri)) ei = new ExifInterface(foto);
                         else if (requestCode == 1) // Escolher foto
-                            ei = new ExifInterface(ContentResolver.OpenInputStream(data.Data));
+                            using (var foto = ContentResolver.OpenInputStream(data.Data)) ei = new ExifInterface(foto);
 
                         // Missing orientation tags default to Normal, leaving an identity matrix
                         // and an unrotated copy.
@@ -193,14 +194,14 @@ namespace ColetorAndroid.ColetorComercial.Formularios
                 {
                     Toast.MakeText(this, "Erro ao carregar a foto: " + ex.Message, ToastLength.Long).Show();
                     ContentResolver.Delete(uri, null, null);
+                    uri = ContentResolver.Insert(MediaStore.Images.Media.ExternalContentUri, new ContentValues());
                 }
 
             }
         }
 
         /// <summary>
-        /// Stores the bitmap and uri in Global.ObjsIntent so OnCreate can restore them; cdNota is
-        /// not included.
+        /// Stores the bitmap, uri and cdNota in Global.ObjsIntent so OnCreate can restore them.
         /// </summary>
         protected override async void OnSaveInstanceState(Bundle outState)
         {
@@ -209,6 +210,7 @@ namespace ColetorAndroid.ColetorComercial.Formularios
                 var objsGlobal = new Dictionary<string, object>();
                 objsGlobal.Add("foto", fotoBitmap);
                 objsGlobal.Add("uri", uri);
+                objsGlobal.Add("cdNota", cdNota);
                 Global.ObjsIntent = objsGlobal;
                 base.OnSaveInstanceState(outState);
             }

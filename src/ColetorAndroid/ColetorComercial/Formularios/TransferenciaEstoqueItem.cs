@@ -14,6 +14,7 @@ using Keycode = Android.Views.Keycode;
 using View = Android.Views.View;
 using ColetorAndroid.ColetorComercial.Classes;
 using System.Data;
+using System.Globalization;
 
 namespace ColetorAndroid.ColetorComercial.Formularios
 {
@@ -185,10 +186,9 @@ namespace ColetorAndroid.ColetorComercial.Formularios
                 { Rotinas.ChamaFocoParaEditText(this, editTextQtde); return; }
                 else
                 {
-                    // Both "." and "," are accepted by turning dots into commas before parsing,
-                    // since parsing follows the device culture. The valid range is above 0 and
-                    // below 999999.
-                    if (!Decimal.TryParse(editTextQtde.Text.Replace(".", ","), out QtItem) || QtItem <= 0 || QtItem >= 999999)
+                    // Both "." and "," are accepted by turning commas into dots before parsing
+                    // with the invariant culture. The valid range is above 0 and below 999999.
+                    if (!Decimal.TryParse(editTextQtde.Text.Replace(",", "."), NumberStyles.Number, CultureInfo.InvariantCulture, out QtItem) || QtItem <= 0 || QtItem >= 999999)
                     { await Rotinas.ShowDialog(this, "Quantidade inválida"); Rotinas.ChamaFocoParaEditText(this, editTextQtde); return; }
                 }
 
@@ -200,7 +200,7 @@ namespace ColetorAndroid.ColetorComercial.Formularios
                     // The EAN must parse as a whole number. It is inserted into the SQL text as a
                     // number, not as a quoted string.
                     if (!Int64.TryParse(editTextEAN.Text, out ean))
-                    { await Rotinas.ShowDialog(this, "EAN inválido"); Rotinas.ChamaFocoParaEditText(this, editTextQtde); return; }
+                    { await Rotinas.ShowDialog(this, "EAN inválido"); Rotinas.ChamaFocoParaEditText(this, editTextEAN); return; }
                 }
 
                 // Average cost is taken for the branch and for _cdEstoqueTipo. That value is
@@ -222,7 +222,7 @@ namespace ColetorAndroid.ColetorComercial.Formularios
             "tbProdutoVenda");
 
                 if (dtP.Rows.Count == 0)
-                { await Rotinas.ShowDialog(this, "EAN não encontrado"); Rotinas.ChamaFocoParaEditText(this, editTextQtde); return; }
+                { await Rotinas.ShowDialog(this, "EAN não encontrado"); Rotinas.ChamaFocoParaEditText(this, editTextEAN); return; }
 
                 string msg = "Digite a quantidade de itens na caixa.";
                 cdEmb = "UN";
@@ -287,14 +287,14 @@ namespace ColetorAndroid.ColetorComercial.Formularios
                     if (largura == ShowDialogResult.YES)
                     {
                         itemJaColetado.QtItem += QtItem;
-                        // The sum and replace paths convert the quantity without the minimum of 1.
-                        // A fractional quantity below 0.5 can therefore add or set zero volumes.
-                        itemJaColetado.QtVolumes += Convert.ToInt32(QtItem);
+                        // The sum and replace paths count volumes as a new item does, at least 1,
+                        // so a fractional quantity below 0.5 still adds or sets one volume.
+                        itemJaColetado.QtVolumes += Math.Max(1, Convert.ToInt32(QtItem));
                     }
                     else
                     {
                         itemJaColetado.QtItem = QtItem;
-                        itemJaColetado.QtVolumes = Convert.ToInt32(QtItem);
+                        itemJaColetado.QtVolumes = Math.Max(1, Convert.ToInt32(QtItem));
                     }
                 }
 
