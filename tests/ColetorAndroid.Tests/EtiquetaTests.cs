@@ -28,11 +28,11 @@ namespace ColetorAndroid.Tests
             Global.UsuarioLoja = new Usuario { Codigo = 7, Filial = new Filial { Codigo = Filial } };
             BancoTeste.Produto(9907, Ean, "DETERGENTE TESTE", 12.34m);
             // Layout 9901 (60 x 40 mm): preço em (2, 14) mm, código de barras em (2, 18) mm com 30 x 9 mm.
-            // Layout 9902 (50 x 30 mm), o de atacado: preço da faixa 1 (campo 61) em (2, 20) mm.
+            // Layout 9902 (50 x 30 mm), o de atacado: preços das faixas 1 e 2 (campos 61 e 86) em (2, 20) mm.
             BancoTeste.Sql("replace into tbLayOut (cdLayOut, nmLayOut, DistVertical, DistHorizontal) values (9901, 'TESTE', 40, 60), (9902, 'TESTE ATACADO', 30, 50)");
             BancoTeste.Sql("delete from tbLayOutCampo where cdLayOut in (9901, 9902)");
             BancoTeste.Sql("insert into tbLayOutCampo (cdLayOut, cdCampo, PosicaoX, PosicaoY, Largura, Altura, Alinhamento, nmFonte, TamanhoFonte, inNegrito) values " +
-                           "(9901, 0, 2, 14, 28, 10, 0, 'sans-serif', 24, 1), (9901, 4, 2, 18, 30, 9, 0, 'sans-serif', 8, 0), (9902, 61, 2, 20, 28, 8, 0, 'sans-serif', 24, 1)");
+                           "(9901, 0, 2, 14, 28, 10, 0, 'sans-serif', 24, 1), (9901, 4, 2, 18, 30, 9, 0, 'sans-serif', 8, 0), (9902, 61, 2, 20, 28, 8, 0, 'sans-serif', 24, 1), (9902, 86, 2, 20, 28, 8, 0, 'sans-serif', 24, 1)");
             BancoTeste.Sql($"delete from tbSolParametro where cdEmpresa = 10 and cdPessoaFilial = {Filial}");
             BancoTeste.Sql($"insert into tbSolParametro values (10, {Filial}, 'LayoutEtiquetaBlueTooth', '9901'), (10, {Filial}, 'LayoutEtiquetaBlueToothAtacado1', '9902')");
         }
@@ -52,9 +52,20 @@ namespace ColetorAndroid.Tests
         }
 
         [Fact]
-        public void ProdutoComPrecoDeAtacadoUsaOLayoutDeAtacado()
+        public void LogoNoTamanhoDoLayout()
         {
-            BancoTeste.Sql("update tbSuperProduto set AtacadoQtde = 6, AtacadoPreco = 11.5 where cdEmpresa = 10 and cdSuperProduto = 9907");
+            // Logo de 20 x 5 mm em (2, 30) mm: um PNG de um ponto preto esticado a 160 x 40 pontos.
+            BancoTeste.Sql("update tbLayOut set Logo = X'89504e470d0a1a0a0000000d49484452000000010000000108000000003a7e9b550000000a49444154789c636000000002000148afa4710000000049454e44ae426082', " +
+                "LogoLargura = 20, LogoAltura = 5, LogoDistHorizontal = 2, LogoDistVertical = 30 where cdLayOut = 9901");
+            Assert.Equal(160 * 40, Escuros(new NEtiquetaCartaz().GerarEtiqueta(Ean, 8, 8), 0, 220, 480, 320));
+        }
+
+        [Theory]
+        [InlineData("AtacadoQtde = 6, AtacadoPreco = 11.5")]
+        [InlineData("AtacadoQtde2 = 6, AtacadoPreco2 = 11.5")]  // só a faixa 2: sem quantidade nem desconto da faixa 1
+        public void ProdutoComPrecoDeAtacadoUsaOLayoutDeAtacado(string faixa)
+        {
+            BancoTeste.Sql($"update tbSuperProduto set {faixa} where cdEmpresa = 10 and cdSuperProduto = 9907");
             var etiqueta = new NEtiquetaCartaz().GerarEtiqueta(Ean, 8, 8);
 
             Assert.Equal((400, 240), (etiqueta.Width, etiqueta.Height));

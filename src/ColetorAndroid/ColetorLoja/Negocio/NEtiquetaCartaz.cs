@@ -184,7 +184,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
             // get pixels. For example, PosicaoX 50 at 8 p/mm becomes 400 px. Fields missing any
             // position, size, font or alignment value are left out by the WHERE clause, so they
             // are never placed.
-            string strSQL = string.Format("Select tbLayOutCampo.cdCampo, tbLayOutCampo.PosicaoX * {0} AS PosicaoX, tbLayOutCampo.PosicaoY * {1}  AS PosicaoY, tbLayOutCampo.nmFonte, tbLayOutCampo.TamanhoFonte,  tbLayOutCampo.inNegrito, tbLayOutCampo.inItalico, tbLayOutCampo.Largura * {2} AS Largura, tbLayOutCampo.Alinhamento, tbLayOutCampo.Altura * {3} AS Altura, tbLayOutCampo.Texto, tbLayOutCampo.inBorda, tbLayOutCampo.inReverso, tbLayOutCampo.CorFonte, tbLayOutCampo.CorFundo, tbLayOut.qtPorPagina, tbLayOut.qtColunas, tbLayOut.Logo, tbLayOut.LogoAltura * {4} LogoAltura, tbLayOut.LogoLargura, tbLayOut.LogoDistVertical * {5} AS LogoDistVertical, tbLayOut.LogoDistHorizontal * {6} AS LogoDistHorizontal, tbLayOut.DistVertical * {7} AS DistVertical, tbLayOut.DistHorizontal * {8} AS DistHorizontal FROM tbLayOut INNER JOIN tbLayOutCampo On tbLayOut.cdLayOut = tbLayOutCampo.cdLayOut WHERE (Not (tbLayOutCampo.PosicaoX Is NULL)) And (Not (tbLayOutCampo.PosicaoY Is NULL)) And (Not (tbLayOutCampo.nmFonte Is NULL)) And  (Not (tbLayOutCampo.TamanhoFonte Is NULL)) And (Not (tbLayOutCampo.Largura Is NULL)) And (Not (tbLayOutCampo.Alinhamento Is NULL)) And  (Not (tbLayOutCampo.Altura Is NULL)) And (tbLayOut.cdLayOut = {9})", DensidadeHorizontal, DensidadeVertical, DensidadeHorizontal, DensidadeHorizontal, DensidadeHorizontal, DensidadeVertical, DensidadeHorizontal, DensidadeHorizontal, DensidadeHorizontal, cdLayOut);
+            string strSQL = string.Format("Select tbLayOutCampo.cdCampo, tbLayOutCampo.PosicaoX * {0} AS PosicaoX, tbLayOutCampo.PosicaoY * {1}  AS PosicaoY, tbLayOutCampo.nmFonte, tbLayOutCampo.TamanhoFonte,  tbLayOutCampo.inNegrito, tbLayOutCampo.inItalico, tbLayOutCampo.Largura * {2} AS Largura, tbLayOutCampo.Alinhamento, tbLayOutCampo.Altura * {3} AS Altura, tbLayOutCampo.Texto, tbLayOutCampo.inBorda, tbLayOutCampo.inReverso, tbLayOutCampo.CorFonte, tbLayOutCampo.CorFundo, tbLayOut.qtPorPagina, tbLayOut.qtColunas, tbLayOut.Logo, tbLayOut.LogoAltura * {4} LogoAltura, tbLayOut.LogoLargura, tbLayOut.LogoDistVertical * {5} AS LogoDistVertical, tbLayOut.LogoDistHorizontal * {6} AS LogoDistHorizontal, tbLayOut.DistVertical * {7} AS DistVertical, tbLayOut.DistHorizontal * {8} AS DistHorizontal FROM tbLayOut INNER JOIN tbLayOutCampo On tbLayOut.cdLayOut = tbLayOutCampo.cdLayOut WHERE (Not (tbLayOutCampo.PosicaoX Is NULL)) And (Not (tbLayOutCampo.PosicaoY Is NULL)) And (Not (tbLayOutCampo.nmFonte Is NULL)) And  (Not (tbLayOutCampo.TamanhoFonte Is NULL)) And (Not (tbLayOutCampo.Largura Is NULL)) And (Not (tbLayOutCampo.Alinhamento Is NULL)) And  (Not (tbLayOutCampo.Altura Is NULL)) And (tbLayOut.cdLayOut = {9})", DensidadeHorizontal, DensidadeVertical, DensidadeHorizontal, DensidadeVertical, DensidadeVertical, DensidadeVertical, DensidadeHorizontal, DensidadeVertical, DensidadeHorizontal, cdLayOut);
             DataTable dtbLayOut = Dados.SelectSQL(strSQL, "tbLayout");
 
             if (dtbLayOut.Rows.Count > 0) {
@@ -253,7 +253,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
                     int idx = campos.Length + 1;
                     Array.Resize(ref campos, idx);
 
-                    campos[idx - 1].Largura = (int)dtbLayOut.Rows[0]["LogoLargura"];
+                    campos[idx - 1].Largura = (int)dtbLayOut.Rows[0]["LogoLargura"] * DensidadeHorizontal;
                     campos[idx - 1].Altura = (int)dtbLayOut.Rows[0]["LogoAltura"];
                     campos[idx - 1].PosicaoX = (int)dtbLayOut.Rows[0]["LogoDistHorizontal"];
                     campos[idx - 1].PosicaoY = (int)dtbLayOut.Rows[0]["LogoDistVertical"];
@@ -330,7 +330,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
 
                 // A sale quantity above 1 appends it to the name. For example, qtVenda 6 gives
                 // "NAME X6".
-                String produtoTexto = Rotinas.NZ(drw["Produto"], null) + ((Convert.ToInt32(drw["qtVenda"]) > 1) ? "X" + string.Format("{0:###,###.####}", Convert.ToInt32(drw["qtVenda"])) :"");
+                String produtoTexto = Rotinas.NZ(drw["Produto"], null) + ((Convert.ToInt32(Rotinas.NZ(drw["qtVenda"], 1)) > 1) ? "X" + string.Format("{0:###,###.####}", Convert.ToInt32(Rotinas.NZ(drw["qtVenda"], 1))) :"");
                 campos[(int)CamposEtiqueta.Produto].TextoCampo = produtoTexto;
             }
                         
@@ -389,7 +389,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
 
             // vlPrecoUnidade stays undivided. The wholesale and tax comparisons below use this
             // per-kg or per-unit value, not the 100 g figure.
-            vlPrecoUnidade = (decimal)Rotinas.NZ(drw["Preco"], 0);
+            vlPrecoUnidade = (decimal)Rotinas.NZ(drw["Preco"], 0m);
 
             string strUnidade = "";
             string strUnidadeMedida = Rotinas.NZ(drw["cdUnidadeMedida"], "UN").ToString();
@@ -535,14 +535,18 @@ namespace ColetorAndroid.ColetorLoja.Negocio
                 {
                     // With no stored tier 1 price, one is derived from the regular price and the
                     // discount percentage, rounded to cents. For example, 10.00 at 15% gives
-                    // round(850) / 100 = 8.50. A missing PrecoNormal or AtacadoDesconto throws and
-                    // ends the whole wholesale block.
-                    vlPrecoAtacado = Math.Round(Convert.ToDecimal(drw["PrecoNormal"]) * (100 - Convert.ToDecimal(drw["AtacadoDesconto"])), 0) / 100;
+                    // round(850) / 100 = 8.50. A missing AtacadoDesconto counts as no discount, so
+                    // the derived price is not below the regular one and the tier is not printed.
+                    // The tax and per-unit values of tier 1 were worked out above from the stored
+                    // price, so they are worked out again from the derived one.
+                    vlPrecoAtacado = Math.Round(Convert.ToDecimal(drw["PrecoNormal"]) * (100 - Convert.ToDecimal(Rotinas.NZ(drw["AtacadoDesconto"], 0))), 0) / 100;
+                    vlPrecoAtacadoQtd1Tributos = (vlPrecoAtacado * Convert.ToDecimal(Rotinas.NZ(drw["prTotalTributos"], 0))) / 100;
+                    vlPrecoAtacadoQtd1 = vlPrecoUnidade > 0 ? vlPrecoUnidad * vlPrecoAtacado / vlPrecoUnidade : 0;
                 }
 
                 // The total is the tier price times the minimum quantity. For example, 8.50 × 6 =
                 // 51.00.
-                decimal vlPrecoAtacado1Total = (decimal)(vlPrecoAtacado * Convert.ToDecimal(drw["AtacadoQtde"]));
+                decimal vlPrecoAtacado1Total = (decimal)(vlPrecoAtacado * Convert.ToDecimal(Rotinas.NZ(drw["AtacadoQtde"], 0)));
 
                 
                 // A tier is printed only if it has a positive quantity and a price strictly
