@@ -78,6 +78,22 @@ namespace ColetorAndroid.Tests
             Assert.Empty(servidor.Vinculos);
         }
 
+        [Theory]
+        [InlineData("ELGIN")]
+        [InlineData("HANSHOW")]
+        public void ServidorForaDoArMostraOErroESoltaATela(string sistema)
+        {
+            Abrir(sistema);
+            servidor.Dispose();
+            Aparelho.Digitar(Resource.Id.editTextEtiquetaEletronica, "5001");
+            Aparelho.Tocar(Resource.Id.btnMeio);
+            Aparelho.Responder("OK");
+            Vincular("5001");
+            Assert.Contains("127.0.0.1:" + servidor.Porta, Aparelho.Dialogo);
+            Aparelho.Responder("OK");
+            Assert.True(Aparelho.View<Button>(Resource.Id.btnOk).Enabled && Aparelho.View<EditText>(Resource.Id.editTextEAN).Enabled);
+        }
+
         [Fact]
         public void HanshowVinculaPeloEnterDoLeitor()
         {

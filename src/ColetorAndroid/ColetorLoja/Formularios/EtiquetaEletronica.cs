@@ -222,18 +222,30 @@ namespace ColetorAndroid.ColetorLoja.Formularios
             {
                 case "ELGIN":
                     {
-                        // If the vendor call throws, TravaControles(false) is skipped and the
-                        // controls stay disabled. The exception goes up to the caller's catch.
+                        // If the vendor call throws, the finally still enables the controls and
+                        // the exception goes up to the caller's catch, which shows it.
                         TravaControles(true);
-                        await VinculaEtiquetaElgin();
-                        TravaControles(false);
+                        try
+                        {
+                            await VinculaEtiquetaElgin();
+                        }
+                        finally
+                        {
+                            TravaControles(false);
+                        }
                     }
                     break;
                 case "HANSHOW":
                     {
                         TravaControles(true);
-                        await VinculaEtiquetaHanshow();
-                        TravaControles(false);
+                        try
+                        {
+                            await VinculaEtiquetaHanshow();
+                        }
+                        finally
+                        {
+                            TravaControles(false);
+                        }
                     }
                     break;
                 default:
@@ -257,8 +269,14 @@ namespace ColetorAndroid.ColetorLoja.Formularios
                 case "ELGIN":
                     {
                         TravaControles(true);
-                        await DesvinculaEtiquetaElgin();
-                        TravaControles(false);
+                        try
+                        {
+                            await DesvinculaEtiquetaElgin();
+                        }
+                        finally
+                        {
+                            TravaControles(false);
+                        }
                     }
                     break;
                 default:
@@ -300,9 +318,9 @@ namespace ColetorAndroid.ColetorLoja.Formularios
                         if (returnResult.resultCode == 1001)
                         {
                             // Picks this label's own result out of the batch reply. If no entry
-                            // matches, FirstOrDefault gives null and the next line throws.
+                            // matches, FirstOrDefault gives null and the label counts as rejected.
                             BindDataResultElgin res = returnResult.data.Where(x => x.eslId == etiqElgin.eslId).FirstOrDefault();
-                            if (res.resultCode == 1001)
+                            if (res?.resultCode == 1001)
                             {
                                 await Rotinas.ShowDialog(this, "Etiqueta vinculada com sucesso!", ShowDialogResult.OK, ShowDialogResult.NONE, "Coletor");
                                 editTextEtiquetaEletronica.Text = string.Empty;
@@ -434,11 +452,17 @@ namespace ColetorAndroid.ColetorLoja.Formularios
             if (!bindResponse.IsSuccessStatusCode)
             {
                 // On a non-success status the body is parsed as ResponseErrorMessage. A body that
-                // is not JSON, or that deserializes to null, throws here, and the caller's catch
-                // shows the raw exception message instead.
+                // is empty or not JSON gives no server message, and the failure is shown without it.
                 var bindResponseBody = await bindResponse.Content.ReadAsStringAsync();
-                var bindResponseErrorMessage = JsonConvert.DeserializeObject<ResponseErrorMessage>(bindResponseBody);
-                await Rotinas.ShowDialog(this, "Não foi possível vincular a etiqueta! | " + bindResponseErrorMessage.Message + " ", ShowDialogResult.OK, ShowDialogResult.NONE, "Coletor");
+                ResponseErrorMessage bindResponseErrorMessage = null;
+                try
+                {
+                    bindResponseErrorMessage = JsonConvert.DeserializeObject<ResponseErrorMessage>(bindResponseBody);
+                }
+                catch (JsonException)
+                {
+                }
+                await Rotinas.ShowDialog(this, "Não foi possível vincular a etiqueta! | " + bindResponseErrorMessage?.Message + " ", ShowDialogResult.OK, ShowDialogResult.NONE, "Coletor");
                 editTextEtiquetaEletronica.RequestFocus();
                 editTextEtiquetaEletronica.Text = string.Empty;
                 return;
