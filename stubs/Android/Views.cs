@@ -142,16 +142,17 @@ namespace Android.Views
         internal virtual bool Tecla(KeyEvent evento)
         {
             if (KeyPress == null) return false;
-            var e = new KeyEventArgs(true, evento.KeyCode);
+            var e = new KeyEventArgs(true, evento.KeyCode, evento);
             KeyPress(this, e);
             return e.Handled;
         }
 
         public class KeyEventArgs : EventArgs
         {
-            public KeyEventArgs(bool handled, Keycode codigo) { Handled = handled; KeyCode = codigo; }
+            public KeyEventArgs(bool handled, Keycode codigo, KeyEvent evento) { Handled = handled; KeyCode = codigo; Event = evento; }
             public bool Handled { get; set; }
             public Keycode KeyCode { get; }
+            public KeyEvent Event { get; }
         }
     }
 

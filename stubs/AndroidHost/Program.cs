@@ -92,6 +92,7 @@ static class Program
                 var c = Achar(p[1]);
                 c.RequestFocus();
                 tela.DispatchKeyEvent(new KeyEvent(KeyEventActions.Down, Keycode.Enter));
+                tela.DispatchKeyEvent(new KeyEvent(KeyEventActions.Up, Keycode.Enter));
                 break;
             case "scan": tela.DispatchKeyEvent(new KeyEvent(KeyEventActions.Down, Keycode.Camera)); break;
             case "pick": ((Spinner)Achar(p[1])).SetSelection(int.Parse(p[2])); break;

@@ -45,13 +45,14 @@ namespace ColetorAndroid.Tests
 
         public static void Digitar(int id, string texto) => Ui.Run(() => { var c = View<TextView>(id); c.RequestFocus(); c.Text = texto; });
 
-        /// <summary>A scanner types the code into the field and presses Enter.</summary>
+        /// <summary>A scanner types the code into the field and presses Enter (key down, then up).</summary>
         public static void Ler(int id, string codigo) => Ui.Run(() =>
         {
             var c = View<EditText>(id);
             c.RequestFocus();
             c.Text = codigo;
             Screens.Atual.DispatchKeyEvent(new KeyEvent(KeyEventActions.Down, Keycode.Enter));
+            Screens.Atual.DispatchKeyEvent(new KeyEvent(KeyEventActions.Up, Keycode.Enter));
         });
 
         /// <summary>The visible dialog's message; it fails when no dialog is shown.</summary>

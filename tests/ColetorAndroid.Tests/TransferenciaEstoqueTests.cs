@@ -29,13 +29,13 @@ namespace ColetorAndroid.Tests
             Aparelho.Tocar(Resource.Id.buttonOk);
             Assert.IsType<TransferenciaEstoqueItem>(Screens.Atual);
 
-            // O aparelho está em pt-BR: "1.5" e "2,25" valem 1,5 e 2,25.
+            // O aparelho está em pt-BR: "1.5" e "2,25" valem 1,5 e 2,25. O segundo EAN vem do leitor (Enter): uma pergunta só.
             foreach (var (qtde, ean) in new[] { ("1.5", "7890000098103"), ("2,25", "7890000098110") })
             {
                 Aparelho.Digitar(Resource.Id.editTextTransfEstQtdeEmbalagem, qtde);
-                Aparelho.Digitar(Resource.Id.editTextTransfEstEAN, ean);
-                Aparelho.Tocar(Resource.Id.btnOkTransfEst);
-                Ui.Run(() => ((EditText)Screens.Dialogos.Last().Conteudo).Text = "1");
+                if (qtde == "1.5") { Aparelho.Digitar(Resource.Id.editTextTransfEstEAN, ean); Aparelho.Tocar(Resource.Id.btnOkTransfEst); }
+                else Aparelho.Ler(Resource.Id.editTextTransfEstEAN, ean);
+                Ui.Run(() => ((EditText)Screens.Dialogos.Single().Conteudo).Text = "1");
                 Aparelho.Responder("OK");
             }
             Assert.Equal(2, Aparelho.View<ListView>(Resource.Id.listViewItensTransfEst).Adapter.Count);

@@ -169,7 +169,7 @@ namespace ColetorAndroid.ColetorComercial.Formularios
 
         private void EditTextEAN_KeyPress(object sender, View.KeyEventArgs e)
         {
-            if (e.KeyCode == Keycode.Enter)
+            if (e.KeyCode == Keycode.Enter && e.Event.Action == Android.Views.KeyEventActions.Down)
             { BotaoOK(); }
             else
             { e.Handled = false; }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using Android.App;
 using Android.OS;
 using Android.Widget;
@@ -133,7 +134,7 @@ namespace ColetorAndroid.ColetorComercial.Formularios
                     if (string.IsNullOrEmpty(editTextQtde.Text)) { SelecionaEditText(this, editTextQtde); return; }
 
                     // Parsed as ProducaoPorSetorEntrada parses the produced quantity.
-                    if (!Decimal.TryParse(editTextQtde.Text.Replace(".", ","), out decimal qtItem) || qtItem <= 0 || qtItem >= 999999)
+                    if (!Decimal.TryParse(editTextQtde.Text.Replace(",", "."), NumberStyles.Number, CultureInfo.InvariantCulture, out decimal qtItem) || qtItem <= 0 || qtItem >= 999999)
                     {
                         await ShowDialog(this, "Quantidade inválida", ShowDialogResult.OK, ShowDialogResult.NONE, "Coletor");
                         SelecionaEditText(this, editTextQtde);

@@ -388,9 +388,9 @@ namespace ColetorAndroid.ColetorComercial.Formularios
 
         private void EditTextEAN_KeyPress(object sender, View.KeyEventArgs e)
         {
-            // Enter submits the code. Other keys are left unhandled so the field still receives
-            // typing.
-            if (e.KeyCode == Keycode.Enter)
+            // Enter submits the code once, on key down. Other keys are left unhandled so the field
+            // still receives typing.
+            if (e.KeyCode == Keycode.Enter && e.Event.Action == Android.Views.KeyEventActions.Down)
             { BotaoOK(); }
             else
             { e.Handled = false; }
