@@ -57,6 +57,8 @@ namespace Android.Bluetooth
             IsConnected = true;
         }
 
+        public void Close() => IsConnected = false;
+
         sealed class Saida : Stream
         {
             readonly BluetoothSocket s;

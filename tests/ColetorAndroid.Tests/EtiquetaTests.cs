@@ -129,7 +129,7 @@ namespace ColetorAndroid.Tests
             Assert.Same(chamador, Screens.Atual);
             Assert.Equal(endereco, chamador.Endereco);
 
-            new BematechPP10B(chamador.Endereco).GerarEtiqueta(Ean, chamador);
+            using (var impressora = new BematechPP10B(chamador.Endereco)) impressora.GerarEtiqueta(Ean, chamador);
 
             // ESC @, LF, GS * 8 8, uma linha raster (GS v 0, 60 bytes de 8 pontos) por linha de
             // pontos da etiqueta de 480 x 320, ESC J 30.

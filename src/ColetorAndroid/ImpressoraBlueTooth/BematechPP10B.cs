@@ -34,6 +34,8 @@ namespace ColetorAndroid.ImpressoraBlueTooth
             }
             catch (Exception e)
             {
+                // A printer that does not answer leaves no link open.
+                socket?.Close();
                 throw e;
             }
         }

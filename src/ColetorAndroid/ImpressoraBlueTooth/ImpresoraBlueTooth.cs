@@ -18,7 +18,7 @@ namespace ColetorAndroid.ImpressoraBlueTooth
     /// Base for the supported printers: builds the label bitmap, converts it to raster commands and
     /// writes them to the RFCOMM socket that each subclass opens.
     /// </summary>
-    public abstract class ImpresoraBlueTooth
+    public abstract class ImpresoraBlueTooth : IDisposable
     {
         protected BluetoothSocket socket;
 
@@ -346,5 +346,8 @@ namespace ColetorAndroid.ImpressoraBlueTooth
         protected abstract void PrintText(string text);
 
         protected ImpresoraBlueTooth() { }
+
+        /// <summary>Closes the RFCOMM link that the constructor opened.</summary>
+        public void Dispose() => socket?.Close();
     }
 }
