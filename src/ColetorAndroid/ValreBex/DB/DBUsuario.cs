@@ -22,9 +22,9 @@ namespace ColetorAndroid.ValreBex.DB
             try
             {
                 int intSenha;
-                // The account is upper-cased before deriving the password factor, so the same
-                // letters in any case give the same value.
-                intSenha = Rotinas.SenhaFator(conta.ToUpper(), senha);
+                // The account is trimmed and upper-cased before deriving the password factor, as
+                // it is for the query, so the same letters in any case give the same value.
+                intSenha = Rotinas.SenhaFator(conta.Trim().ToUpper(), senha);
 
                 DataTable dt;
                 switch (Banco.SGBD)

@@ -163,9 +163,9 @@ namespace ColetorAndroid.ValreBex.Formularios
                 await Rotinas.ShowDialog(this, "Digite um texto para pesquisa!", ShowDialogResult.OK);
                 return;
             }
-            // Replaces the previous result list; the earlier selection stays in itemSelecionado
-            // until another row is tapped, so Selecionar can still return an item no longer
-            // listed.
+            // Replaces the previous result list and drops the earlier selection, so Selecionar
+            // returns only a row tapped in this list.
+            itemSelecionado = null;
             listaSugestao = dbComanda.BuscaEANsPorNome(Banco.CdEmpresa, Banco.CdEmpresaFilial, nome);
             // An empty result still rebuilds the list so rows from a previous search do not stay
             // visible.
