@@ -5,7 +5,6 @@ using ColetorAndroid.Base;
 using ColetorAndroid.ColetorComercial.DB;
 using ColetorAndroid.Dal;
 using ColetorAndroid.Enumeradores;
-using ColetorAndroid.Modelo;
 using ColetorAndroid.Util;
 using System.Data;
 using System.Linq;

@@ -12,7 +12,6 @@ using Android.Widget;
 using ColetorAndroid.Base;
 using ColetorAndroid.Dal;
 using ColetorAndroid.Enumeradores;
-using ColetorAndroid.Formularios;
 using ColetorAndroid.Util;
 using System.Timers;
 using ColetorAndroid.ColetorComercial.Classes;

@@ -15,8 +15,6 @@ using ColetorAndroid.Api;
 using ColetorAndroid.ColetorLoja.Entidades.EtiquetaEletronicaHanshow;
 using System.Net.Http;
 using ColetorAndroid.Models;
-using ColetorAndroid.Interfaces;
-using ColetorAndroid.Services;
 using System.Linq;
 using System.Threading.Tasks;
 using ColetorLojaApp.Entidades;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
-using ColetorAndroid.Andoid.Negocio;
 using ColetorAndroid.ColetorLoja.DB;
 using ColetorAndroid.ColetorLoja.Entidades;
 using ColetorAndroid.Util;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ColetorAndroid.Andoid.Negocio;
 using ColetorAndroid.ColetorLoja.DB;
 
 namespace ColetorAndroid.ColetorLoja.Negocio

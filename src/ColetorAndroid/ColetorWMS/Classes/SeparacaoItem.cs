@@ -1,6 +1,4 @@
 using System;
-using ColetorAndroid.WMS.DB;
-using ColetorAndroid.WMS.Classes;
 
 namespace ColetorAndroid.ColetorWMS.Classes
 {

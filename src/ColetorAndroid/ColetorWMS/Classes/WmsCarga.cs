@@ -1,7 +1,5 @@
 using System;
-using ColetorAndroid.WMS.Classes;
 using ColetorAndroid.Util;
-using ColetorAndroid.WMS.DB;
 
 namespace ColetorAndroid.ColetorWMS.Classes
 {
