@@ -24,7 +24,7 @@ namespace ColetorAndroid.ValreBex.Entidades
         /// </summary>
         public SeparacaoDavItemListAdapter(Activity currentContext,
             List<DAVItem> PedidoItemList,
-            int cdLayout = 17367062,
+            int cdLayout = Android.Resource.Layout.SimpleListItemActivated1,
             bool MostraSoNome = false
             )
         {
