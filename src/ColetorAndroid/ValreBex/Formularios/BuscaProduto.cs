@@ -59,9 +59,9 @@ namespace ColetorAndroid.ValreBex.Formularios
             btnOk = FindViewById<Button>(Resource.Id.buttonRotinaExecuta);
             btnCancela = FindViewById<Button>(Resource.Id.buttonRotinaCancela);
             btnFinaliza = FindViewById<Button>(Resource.Id.buttonRotinaProximo);
-            ((TextView)btnCancela).Text = "Cancela";
-            ((TextView)btnFinaliza).Text = "Selecionar";
-            ((TextView)btnOk).Text = "Buscar";
+            btnCancela.Text = "Cancela";
+            btnFinaliza.Text = "Selecionar";
+            btnOk.Text = "Buscar";
 
             textViewOperador = FindViewById<TextView>(Resource.Id.textViewUsuario);
             textViewVersao = FindViewById<TextView>(Resource.Id.textViewControleColetorVersao);
