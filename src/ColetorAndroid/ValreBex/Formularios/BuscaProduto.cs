@@ -90,7 +90,7 @@ namespace ColetorAndroid.ValreBex.Formularios
             btnOk.Click += BtnOk_Click;
             btnCancela.Click += BtnCancela_Click;
             btnFinaliza.Click += BtnFinaliza_Click;
-            listViewProdutos.ItemClick += ListViewProdutos_ItemClick1;
+            listViewProdutos.ItemClick += ListViewProdutos_ItemClick;
 
 
             dbComanda = new DBComanda();
@@ -103,7 +103,7 @@ namespace ColetorAndroid.ValreBex.Formularios
         /// Tapping a row both marks it checked in the single-choice list and records it as the item
         /// to return.
         /// </summary>
-        private void ListViewProdutos_ItemClick1(object sender, AdapterView.ItemClickEventArgs e)
+        private void ListViewProdutos_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
 
 
