@@ -201,19 +201,19 @@ namespace ColetorAndroid.ValreBex.DB
                 // Null columns count as zero. For quantity 6 and price 4.5, the line reads "a
                 // partir de 6: R$ 4,50", with N2 formatted by the current culture.
                 if (Convert.ToInt32(Rotinas.NZ(dr["AtacadoQtde"], 0)) > 0 &&
-                    Convert.ToDecimal(Rotinas.NZ(dr["AtacadoPreco"], 0)) > (Decimal)0)
+                    Convert.ToDecimal(Rotinas.NZ(dr["AtacadoPreco"], 0)) > 0)
                 {
                     item.txValores += $"\n\ta partir de {Convert.ToInt32(Rotinas.NZ(dr["AtacadoQtde"], 0))}: " +
                         $"R$ {(Convert.ToDecimal(Rotinas.NZ(dr["AtacadoPreco"], 0))):N2}";
                 }
                 if (Convert.ToInt32(Rotinas.NZ(dr["AtacadoQtde2"], 0)) > 0 &&
-                    Convert.ToDecimal(Rotinas.NZ(dr["AtacadoPreco2"], 0)) > (Decimal)0)
+                    Convert.ToDecimal(Rotinas.NZ(dr["AtacadoPreco2"], 0)) > 0)
                 {
                     item.txValores += $"\n\ta partir de {Convert.ToInt32(Rotinas.NZ(dr["AtacadoQtde2"], 0))}: " +
                         $"R$ {(Convert.ToDecimal(Rotinas.NZ(dr["AtacadoPreco2"], 0))):N2}";
                 }
                 if (Convert.ToInt32(Rotinas.NZ(dr["AtacadoQtde3"], 0)) > 0 &&
-                    Convert.ToDecimal(Rotinas.NZ(dr["AtacadoPreco3"], 0)) > (Decimal)0)
+                    Convert.ToDecimal(Rotinas.NZ(dr["AtacadoPreco3"], 0)) > 0)
                 {
                     item.txValores += $"\n\ta partir de {Convert.ToInt32(Rotinas.NZ(dr["AtacadoQtde3"], 0))}: " +
                         $"R$ {(Convert.ToDecimal(Rotinas.NZ(dr["AtacadoPreco3"], 0))):N2}";
@@ -302,7 +302,7 @@ namespace ColetorAndroid.ValreBex.DB
 
             // Returns null when the EAN is not found, has no linked product, or has a price of
             // zero or less, so callers must check for null.
-            if (item != null && item.CdProdutoPedido > 0 && item.VlProduto > (decimal)0)
+            if (item != null && item.CdProdutoPedido > 0 && item.VlProduto > 0)
             {
 
                 ComandaItem c = new ComandaItem()
