@@ -305,7 +305,7 @@ namespace ColetorAndroid.ValreBex.DB
             if (item != null && item.CdProdutoPedido > 0 && item.VlProduto > 0)
             {
 
-                ComandaItem c = new ComandaItem()
+                return new ComandaItem()
                 {
                     CdFilial = cdFilial,
                     CdProduto = item.CdEAN,
@@ -313,8 +313,6 @@ namespace ColetorAndroid.ValreBex.DB
                     Valor = item.VlProduto,
                     Qtde = item.QtPedido
                 };
-
-                return c;
             }
             else
                 return null;
