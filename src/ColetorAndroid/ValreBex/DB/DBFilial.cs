@@ -14,11 +14,11 @@ namespace ColetorAndroid.ValreBex.DB
         /// The argument is matched against cdFilial, so callers pass a branch code; returns null
         /// when no row matches.
         /// </summary>
-        public ColetorAndroid.ValreBex.Entidades.Filial RecuperaFilial(Int32 cdPessoa)
+        public ColetorAndroid.ValreBex.Entidades.Filial RecuperaFilial(Int32 cdFilial)
         {
             try
             {
-                var dt = Dados.SelectSQL(string.Format("select * from tbFilial where cdFilial = {0}", cdPessoa), "Filial");
+                var dt = Dados.SelectSQL(string.Format("select * from tbFilial where cdFilial = {0}", cdFilial), "Filial");
                 if (dt.Rows.Count > 0)
                 {
                     ColetorAndroid.ValreBex.Entidades.Filial filial = new ColetorAndroid.ValreBex.Entidades.Filial();
