@@ -89,7 +89,7 @@ namespace ColetorAndroid.Util
         }
         public static Boolean AlteraFilial(int cdFilialNova)
         {
-            string Servidor_old = "";
+            string servidorLoja = "";
 
             Caminho = diretorio + "/Banco.txt";
 
@@ -97,7 +97,7 @@ namespace ColetorAndroid.Util
             {
                 try
                 {
-                    Servidor_old = Dal.Dados.SelectSQL(
+                    servidorLoja = Dal.Dados.SelectSQL(
                          string.Format(@"Select valor from
                                          tbSolParametro where nmParametro = 'DiretorioCupomPDV' AND
                                          cdEmpresa = {0} AND
@@ -121,7 +121,7 @@ namespace ColetorAndroid.Util
 
             if (Util.Banco.LerArquivo())
             {
-                Servidor = Servidor_old;
+                Servidor = servidorLoja;
                 CdEmpresaFilial = cdFilialNova;
                 GravarArquivo();
             }
