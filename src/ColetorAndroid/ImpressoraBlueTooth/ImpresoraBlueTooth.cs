@@ -140,9 +140,7 @@ namespace ColetorAndroid.ImpressoraBlueTooth
             Bitmap grayBitmap = ToGrayscale(rszBitmap);
 
             byte[] src = this.ThresholdToBWPic(grayBitmap);
-            byte[] chart = EachLinePixToCmd(src, width, nMode);
-
-            return chart;
+            return EachLinePixToCmd(src, width, nMode);
         }
 
         protected Bitmap ResizeImage(Bitmap bitmap, int w, int h)
@@ -156,8 +154,7 @@ namespace ColetorAndroid.ImpressoraBlueTooth
             Matrix matrix = new Matrix();
             matrix.PostScale(scaleWidth, scaleHeight);
 
-            Bitmap resizedBitmap = Bitmap.CreateBitmap(bitmap, 0, 0, width, height, matrix, true);
-            return resizedBitmap;
+            return Bitmap.CreateBitmap(bitmap, 0, 0, width, height, matrix, true);
         }
 
         protected Bitmap ToGrayscale(Bitmap bmpOriginal)
