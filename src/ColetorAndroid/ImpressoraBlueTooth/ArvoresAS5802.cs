@@ -63,11 +63,11 @@ namespace ColetorAndroid.ImpressoraBlueTooth
                 var nMode = 0;
                 if (mBitmap != null)
                 {
-                    byte[] beginprint = POS_PrintBMP(mBitmap, nPaperWidth, nMode);
+                    byte[] command = POS_PrintBMP(mBitmap, nPaperWidth, nMode);
 
                     this.SendDataByte(ESC_Init);
                     this.SendDataByte(LF);
-                    this.SendDataByte(beginprint);
+                    this.SendDataByte(command);
                     // After feeding, this model cuts the paper (m=0x42, n=1) and resets the
                     // printer for the next job.
                     this.SendDataByte(POS_Set_PrtAndFeedPaper(30));

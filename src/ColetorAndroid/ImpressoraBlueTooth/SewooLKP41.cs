@@ -63,13 +63,13 @@ namespace ColetorAndroid.ImpressoraBlueTooth
                 var nMode = 0;
                 if (mBitmap != null)
                 {
-                    byte[] printandfeed = POS_PrintBMP(mBitmap, nPaperWidth, nMode);
+                    byte[] command = POS_PrintBMP(mBitmap, nPaperWidth, nMode);
 
                     this.SendDataByte(ESC_Init);
                     this.SendDataByte(LF);
                     // Only this model sends GS / 0x48 between the reset and the raster rows.
                     this.SendDataByte(GS_m);
-                    this.SendDataByte(printandfeed);
+                    this.SendDataByte(command);
                     this.SendDataByte(POS_Set_PrtAndFeedPaper(30));
                 }
             }
