@@ -30,8 +30,7 @@ namespace ColetorAndroid.ColetorWMS.Classes
         /// </summary>
         public override string ToString()
         {
-            string nm = Nome;
-            return nm;
+            return Nome;
         }
 
         #endregion
