@@ -11,7 +11,7 @@ namespace ColetorAndroid.ColetorWMS.Classes
         {
             // Arguments are placed out of order: {3} is the name on the first line, then packing,
             // stock at the address and pending restock quantity.
-            return string.Format("{3}\nEmb.: {0} - Est.: {1:###,###,##0.###} - Pend.: {2:###,###,##0.###}", Embalagem, Convert.ToDecimal( QtdeEstoqueEndereco),Convert.ToDecimal(QtdeReabastecimento),this.Nome);
+            return string.Format("{3}\nEmb.: {0} - Est.: {1:###,###,##0.###} - Pend.: {2:###,###,##0.###}", Embalagem, QtdeEstoqueEndereco, QtdeReabastecimento, this.Nome);
         }
     }
 }
