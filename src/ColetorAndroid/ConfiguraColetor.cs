@@ -29,9 +29,9 @@ namespace ColetorAndroid
             CheckBox checkBoxDorsal = FindViewById<CheckBox>(Resource.Id.checkBoxValreBex);
             Button btnOk = FindViewById<Button>(Resource.Id.buttonOkConfigColetor);
             Button btnCancela = FindViewById<Button>(Resource.Id.buttonCancelaConfiguracaoColetor);
-            TextView tv = FindViewById<TextView>(Resource.Id.versaoColetor);
+            TextView textViewVersao = FindViewById<TextView>(Resource.Id.versaoColetor);
             // This appends to the label text set in the layout instead of replacing it.
-            tv.Text += Rotinas.VersaoColetor;
+            textViewVersao.Text += Rotinas.VersaoColetor;
 
             // If reading the device id fails, the screen still opens with the field empty and
             // shows the error message.
