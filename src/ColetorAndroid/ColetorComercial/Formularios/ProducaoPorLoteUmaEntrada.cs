@@ -306,7 +306,7 @@ namespace ColetorAndroid.ColetorComercial.Formularios
 
                     // Converts the scanned UMA code using the "996" prefix. A result of zero or
                     // less is rejected.
-                    long uma = Rotinas.ConverteCodigo12(editTextUMA.Text, "996");
+                    long uma = Rotinas.ConverteCodigo12(editTextUMA.Text, Rotinas.MascaraCodigo12.UMA);
                     if (uma <= 0)
                     {
                         await Rotinas.ShowDialog(this, "UMA inválida.", ShowDialogResult.OK, ShowDialogResult.NONE, "Coletor");
