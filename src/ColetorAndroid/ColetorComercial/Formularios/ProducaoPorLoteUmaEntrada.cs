@@ -62,7 +62,7 @@ namespace ColetorAndroid.ColetorComercial.Formularios
             editTextQtde = FindViewById<EditText>(Resource.Id.editTextParametro3);
 
             listViewProdutos = FindViewById<ListView>(Resource.Id.listViewProdutos);
-            listViewProdutos.ItemLongClick += ListViewIngredientes_ItemLongClick;
+            listViewProdutos.ItemLongClick += ListViewProdutos_ItemLongClick;
 
             textViewTitulo = FindViewById<TextView>(Resource.Id.textViewTitulo);
             // Expects the batch to be handed over through the global intent store. Later handlers
@@ -124,7 +124,7 @@ namespace ColetorAndroid.ColetorComercial.Formularios
         /// Long-pressing an item removes it from the batch after confirmation and rebuilds the
         /// adapter.
         /// </summary>
-        private async void ListViewIngredientes_ItemLongClick(object sender, AdapterView.ItemLongClickEventArgs e)
+        private async void ListViewProdutos_ItemLongClick(object sender, AdapterView.ItemLongClickEventArgs e)
         {
             try
             {
