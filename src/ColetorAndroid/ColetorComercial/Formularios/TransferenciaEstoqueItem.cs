@@ -283,8 +283,8 @@ namespace ColetorAndroid.ColetorComercial.Formularios
                 }
                 else
                 {
-                    var largura = await Rotinas.ShowDialog(this, "Produto/Emb já coletado com o mesmo motivo, deseja somar ? \nYES = Soma \nNO = Substitui", ShowDialogResult.YES, ShowDialogResult.NO);
-                    if (largura == ShowDialogResult.YES)
+                    var resposta = await Rotinas.ShowDialog(this, "Produto/Emb já coletado com o mesmo motivo, deseja somar ? \nYES = Soma \nNO = Substitui", ShowDialogResult.YES, ShowDialogResult.NO);
+                    if (resposta == ShowDialogResult.YES)
                     {
                         itemJaColetado.QtItem += QtItem;
                         // The sum and replace paths count volumes as a new item does, at least 1,
@@ -369,10 +369,10 @@ namespace ColetorAndroid.ColetorComercial.Formularios
                 {
                     if (iniciarLeitor)
                     {
-                        string c = await Rotinas.Scanner();
+                        string leitura = await Rotinas.Scanner();
                         // A null scan result becomes an empty string, so BotaoOK just refocuses
                         // the EAN field.
-                        editTextEAN.Text = Rotinas.NZ(c, string.Empty).ToString();
+                        editTextEAN.Text = Rotinas.NZ(leitura, string.Empty).ToString();
                         BotaoOK();
                     }
                 }
