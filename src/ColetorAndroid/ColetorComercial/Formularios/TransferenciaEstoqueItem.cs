@@ -331,17 +331,16 @@ namespace ColetorAndroid.ColetorComercial.Formularios
                 // On first load, items saved by an earlier session are restored, so collection
                 // survives leaving the screen.
                 var db = new AcessoDados<ProdutoTransferenciaEstoque>();
-                var l = await db.GetItemsAsync();
-                listaProdutos = l.ToList();
+                listaProdutos = (await db.GetItemsAsync()).ToList();
 
-                var db1 = new AcessoDados<ObjetoParaSalvarDB>();
-                var l1 = await db1.GetItemsAsync();
+                var dbObjSalvarDB = new AcessoDados<ObjetoParaSalvarDB>();
+                var objetosSalvos = await dbObjSalvarDB.GetItemsAsync();
                 // The stock type comes from the locally saved key "cdEstoqueTipo". A missing key
                 // gives 0, and a value that cannot be converted leaves the field unchanged.
-                var Novo = l1.FirstOrDefault(p => p.Chave == "cdEstoqueTipo");
+                var estoqueTipoSalvo = objetosSalvos.FirstOrDefault(p => p.Chave == "cdEstoqueTipo");
                 try
                 {
-                    _cdEstoqueTipo = Convert.ToInt32(Novo?.Valor ?? "0");
+                    _cdEstoqueTipo = Convert.ToInt32(estoqueTipoSalvo?.Valor ?? "0");
                 }
                 catch { };
             }
