@@ -478,10 +478,9 @@ namespace ColetorAndroid.ColetorComercial.Formularios
         {
             try
             {
-                object obj =
+                return Convert.ToDecimal(
                     Dados.SelectSQL(
-                        $"select dbo.fnPesoProdutoEmGramas({cdEmpresa}, {cdProduto}, '{cdEmbalagem?.Replace("'", "''")}', {qtEmbalagem.ToString(CultureInfo.InvariantCulture)})");
-                return Convert.ToDecimal(obj);
+                        $"select dbo.fnPesoProdutoEmGramas({cdEmpresa}, {cdProduto}, '{cdEmbalagem?.Replace("'", "''")}', {qtEmbalagem.ToString(CultureInfo.InvariantCulture)})"));
             }
             catch
             {
