@@ -272,8 +272,7 @@ namespace ColetorAndroid.ColetorComercial.Formularios
             Int64 codigo = Convert.ToInt64(texto.Replace(".", "").Replace("-", "").Replace("/", ""));
             var repListasClientes = new AcessoDados<Cliente>();
             var queryListasClientes = await repListasClientes.GetItemsAsync();
-            var combinedQuery = queryListasClientes.Where(p => p.CpfCnpj == codigo).ToList();
-            return combinedQuery;
+            return queryListasClientes.Where(p => p.CpfCnpj == codigo).ToList();
         }
 
         private Boolean DadosValidos()
