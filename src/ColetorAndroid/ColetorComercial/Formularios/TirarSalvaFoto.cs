@@ -101,11 +101,10 @@ namespace ColetorAndroid.ColetorComercial.Formularios
         {
             if (fotoBitmap != null)
             {
-                Bitmap mybitmap = fotoBitmap;
                 using (var stream = new MemoryStream())
                 {
                     // PNG is lossless, so the quality argument 100 is ignored by the encoder.
-                    mybitmap.Compress(Bitmap.CompressFormat.Png, 100, stream);
+                    fotoBitmap.Compress(Bitmap.CompressFormat.Png, 100, stream);
                     Dados.TransSQL();
                     try
                     {
