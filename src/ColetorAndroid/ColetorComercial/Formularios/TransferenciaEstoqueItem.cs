@@ -283,8 +283,8 @@ namespace ColetorAndroid.ColetorComercial.Formularios
                 }
                 else
                 {
-                    var largura = await Rotinas.ShowDialog(this, "Produto/Emb já coletado com o mesmo motivo, deseja somar ? \nYES = Soma \nNO = Substitui", ShowDialogResult.YES, ShowDialogResult.NO);
-                    if (largura == ShowDialogResult.YES)
+                    var resposta = await Rotinas.ShowDialog(this, "Produto/Emb já coletado com o mesmo motivo, deseja somar ? \nYES = Soma \nNO = Substitui", ShowDialogResult.YES, ShowDialogResult.NO);
+                    if (resposta == ShowDialogResult.YES)
                     {
                         itemJaColetado.QtItem += QtItem;
                         // The sum and replace paths count volumes as a new item does, at least 1,
@@ -331,17 +331,16 @@ namespace ColetorAndroid.ColetorComercial.Formularios
                 // On first load, items saved by an earlier session are restored, so collection
                 // survives leaving the screen.
                 var db = new AcessoDados<ProdutoTransferenciaEstoque>();
-                var l = await db.GetItemsAsync();
-                listaProdutos = l.ToList();
+                listaProdutos = (await db.GetItemsAsync()).ToList();
 
-                var db1 = new AcessoDados<ObjetoParaSalvarDB>();
-                var l1 = await db1.GetItemsAsync();
+                var dbObjSalvarDB = new AcessoDados<ObjetoParaSalvarDB>();
+                var objetosSalvos = await dbObjSalvarDB.GetItemsAsync();
                 // The stock type comes from the locally saved key "cdEstoqueTipo". A missing key
                 // gives 0, and a value that cannot be converted leaves the field unchanged.
-                var Novo = l1.FirstOrDefault(p => p.Chave == "cdEstoqueTipo");
+                var estoqueTipoSalvo = objetosSalvos.FirstOrDefault(p => p.Chave == "cdEstoqueTipo");
                 try
                 {
-                    _cdEstoqueTipo = Convert.ToInt32(Novo?.Valor ?? "0");
+                    _cdEstoqueTipo = Convert.ToInt32(estoqueTipoSalvo?.Valor ?? "0");
                 }
                 catch { };
             }
@@ -369,10 +368,10 @@ namespace ColetorAndroid.ColetorComercial.Formularios
                 {
                     if (iniciarLeitor)
                     {
-                        string c = await Rotinas.Scanner();
+                        string leitura = await Rotinas.Scanner();
                         // A null scan result becomes an empty string, so BotaoOK just refocuses
                         // the EAN field.
-                        editTextEAN.Text = Rotinas.NZ(c, string.Empty).ToString();
+                        editTextEAN.Text = Rotinas.NZ(leitura, string.Empty).ToString();
                         BotaoOK();
                     }
                 }
