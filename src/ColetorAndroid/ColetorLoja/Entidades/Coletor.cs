@@ -66,21 +66,21 @@ namespace ColetorAndroid.ColetorLoja.Entidades
         /// </summary>
         public override string ToString()
         {
-            var stringBuilder = $"EAN: {CdEAN} - QTD: {QtLeitura:###,###,##0.###}";
+            var texto = $"EAN: {CdEAN} - QTD: {QtLeitura:###,###,##0.###}";
 
             if (!string.IsNullOrEmpty(NmProduto))
             {
-                stringBuilder = $"{ NmProduto}\n{ stringBuilder }";
+                texto = $"{ NmProduto}\n{ texto }";
             }
 
             // DtInformada is kept as text; an empty or unparseable value silently drops the DATA
             // line instead of throwing.
             if (DateTime.TryParse(DtInformada, out DateTime dtInformada))
             {
-                stringBuilder = $"{stringBuilder}\nDATA: {dtInformada:dd/MM/yyyy}";
+                texto = $"{texto}\nDATA: {dtInformada:dd/MM/yyyy}";
             }
 
-            return stringBuilder;
+            return texto;
         }
     }
 
@@ -120,7 +120,7 @@ namespace ColetorAndroid.ColetorLoja.Entidades
         /// </summary>
         public override string ToString()
         {
-            var query =
+            var texto =
                  $"Forn: {Fornecedor}" +
                  $"\nDivisão: {Divisao}" +
                  $"\nTroca: {TipoTroca}";
@@ -131,34 +131,32 @@ namespace ColetorAndroid.ColetorLoja.Entidades
             {
                 if (!string.IsNullOrEmpty(TipoPeriodo))
                 {
-                    query += $"\nFrequência: {TipoPeriodo}";
+                    texto += $"\nFrequência: {TipoPeriodo}";
                 }
 
-                var (dtInicio, dtFim) = (DtInicio, DtFim);
-
-                query += $"\nVigência: {dtInicio:dd/MM/yy} - {dtFim:dd/MM/yy}";
+                texto += $"\nVigência: {DtInicio:dd/MM/yy} - {DtFim:dd/MM/yy}";
             }
             
             // Each optional trailing field is skipped when null or empty, so no empty label lines
             // appear.
             if (!string.IsNullOrEmpty(NmCompraTipo))
             {
-                query += $"\nAbast.: {NmCompraTipo}";
+                texto += $"\nAbast.: {NmCompraTipo}";
             }
 
             if (!string.IsNullOrEmpty(TxtDetalhamento))
             {
-                query += $"\nDet.: {TxtDetalhamento}";
+                texto += $"\nDet.: {TxtDetalhamento}";
             }
 
             if (!string.IsNullOrEmpty(TxtInfoAdicional))
             {
-                query += $"\nInfo.Adc.: {TxtInfoAdicional}";
+                texto += $"\nInfo.Adc.: {TxtInfoAdicional}";
             }
 
-            query += "\n";
+            texto += "\n";
 
-            return query;
+            return texto;
         }
     }
 }
