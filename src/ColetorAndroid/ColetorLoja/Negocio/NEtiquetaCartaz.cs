@@ -376,7 +376,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
             decimal vlPrecoAtacadoQtd2Tributos = 0;
             decimal vlPrecoAtacadoQtd3Tributos = 0;
             decimal vlPrecoUnidade = 0;
-            decimal vlPrecoUnidad = 0;
+            decimal vlPrecoPorUnidade = 0;
 
             try
             {
@@ -405,14 +405,14 @@ namespace ColetorAndroid.ColetorLoja.Negocio
                         strUnidade = "1 Lt = ";
                         // This is the price per litre. For example, 5.00 for 500 ml gives 5.00 /
                         // 500 × 1000 = 10.00, shown as "1 Lt = 10,00".
-                        vlPrecoUnidad = (vlPrecoUnidade / PesoLiquido) * 1000;
+                        vlPrecoPorUnidade = (vlPrecoUnidade / PesoLiquido) * 1000;
                         vlPrecoAtacadoQtd1 = (vlPrecoAtacado / PesoLiquido) * 1000;
                         vlPrecoAtacadoQtd2 = (vlPrecoAtacado2 / PesoLiquido) * 1000;
                         vlPrecoAtacadoQtd3 = (vlPrecoAtacado3 / PesoLiquido) * 1000;
                         break;
                     case "G":
                         strUnidade = "1 Kg = ";
-                        vlPrecoUnidad = (vlPrecoUnidade / PesoLiquido) * 1000;
+                        vlPrecoPorUnidade = (vlPrecoUnidade / PesoLiquido) * 1000;
                         vlPrecoAtacadoQtd1 = (vlPrecoAtacado / PesoLiquido) * 1000;
                         vlPrecoAtacadoQtd2 = (vlPrecoAtacado2 / PesoLiquido) * 1000;
                         vlPrecoAtacadoQtd3 = (vlPrecoAtacado3 / PesoLiquido) * 1000;
@@ -420,7 +420,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
                     case "CM":
                         strUnidade = "1 Mt = ";
                         // Centimetres are scaled to a metre, so ×100 rather than ×1000.
-                        vlPrecoUnidad = (vlPrecoUnidade / PesoLiquido) * 100;
+                        vlPrecoPorUnidade = (vlPrecoUnidade / PesoLiquido) * 100;
                         vlPrecoAtacadoQtd1 = (vlPrecoAtacado / PesoLiquido) * 100;
                         vlPrecoAtacadoQtd2 = (vlPrecoAtacado2 / PesoLiquido) * 100;
                         vlPrecoAtacadoQtd3 = (vlPrecoAtacado3 / PesoLiquido) * 100;
@@ -432,7 +432,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
                         if (PesoLiquido > 100)
                         {
                             strUnidade = "1000 " + strUnidadeMedida + " = ";
-                            vlPrecoUnidad = (vlPrecoUnidade / PesoLiquido) * 1000;
+                            vlPrecoPorUnidade = (vlPrecoUnidade / PesoLiquido) * 1000;
                             vlPrecoAtacadoQtd1 = (vlPrecoAtacado / PesoLiquido) * 1000;
                             vlPrecoAtacadoQtd2 = (vlPrecoAtacado2 / PesoLiquido) * 1000;
                             vlPrecoAtacadoQtd3 = (vlPrecoAtacado3 / PesoLiquido) * 1000;
@@ -440,7 +440,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
                         }
                         else {
                             strUnidade = "1 " + strUnidadeMedida + " = ";
-                            vlPrecoUnidad = vlPrecoUnidade / PesoLiquido;
+                            vlPrecoPorUnidade = vlPrecoUnidade / PesoLiquido;
                             vlPrecoAtacadoQtd1 = vlPrecoAtacado / PesoLiquido;
                             vlPrecoAtacadoQtd2 = vlPrecoAtacado2 / PesoLiquido;
                             vlPrecoAtacadoQtd3 = vlPrecoAtacado3 / PesoLiquido;
@@ -449,7 +449,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
                 }
                 // Only the regular price is written here. The per-unit values for the wholesale
                 // tiers are written only if their tier is shown.
-                campos[(int)CamposEtiqueta.PrecoPorUnidade].TextoCampo = strUnidade + vlPrecoUnidad.ToString("N2");
+                campos[(int)CamposEtiqueta.PrecoPorUnidade].TextoCampo = strUnidade + vlPrecoPorUnidade.ToString("N2");
             }
             try
             {
@@ -541,7 +541,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
                     // price, so they are worked out again from the derived one.
                     vlPrecoAtacado = Math.Round(Convert.ToDecimal(drw["PrecoNormal"]) * (100 - Convert.ToDecimal(Rotinas.NZ(drw["AtacadoDesconto"], 0))), 0) / 100;
                     vlPrecoAtacadoQtd1Tributos = (vlPrecoAtacado * Convert.ToDecimal(Rotinas.NZ(drw["prTotalTributos"], 0))) / 100;
-                    vlPrecoAtacadoQtd1 = vlPrecoUnidade > 0 ? vlPrecoUnidad * vlPrecoAtacado / vlPrecoUnidade : 0;
+                    vlPrecoAtacadoQtd1 = vlPrecoUnidade > 0 ? vlPrecoPorUnidade * vlPrecoAtacado / vlPrecoUnidade : 0;
                 }
 
                 // The total is the tier price times the minimum quantity. For example, 8.50 × 6 =
