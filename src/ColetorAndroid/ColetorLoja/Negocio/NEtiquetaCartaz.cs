@@ -891,20 +891,20 @@ namespace ColetorAndroid.ColetorLoja.Negocio
             // The photo or logo is decoded in full before scaling.
             Bitmap bitmap = BitmapFactory.DecodeByteArray(imagem, 0, imagem.Length);
 
-            int bitmap2Width = bitmap.Width;
-            int bitmap2Height = bitmap.Height;
+            int bitmapWidth = bitmap.Width;
+            int bitmapHeight = bitmap.Height;
 
             // Width and height are scaled separately, so the aspect ratio is not kept. For
             // example, 400×200 into 200×200 gives factors of 0.5 and 1.0.
-            float scaleWidth = ((float)width) / bitmap2Width;
-            float scaleHeight = ((float)height) / bitmap2Height;
+            float scaleWidth = ((float)width) / bitmapWidth;
+            float scaleHeight = ((float)height) / bitmapHeight;
 
 
             Matrix matrix = new Matrix();
             matrix.PostScale(scaleWidth, scaleHeight);
 
             // The last argument, true, turns on bilinear filtering while scaling.
-            Bitmap bitmapResult = Bitmap.CreateBitmap(bitmap, 0, 0, bitmap2Width, bitmap2Height, matrix, true);
+            Bitmap bitmapResult = Bitmap.CreateBitmap(bitmap, 0, 0, bitmapWidth, bitmapHeight, matrix, true);
             return bitmapResult;
 
         }
