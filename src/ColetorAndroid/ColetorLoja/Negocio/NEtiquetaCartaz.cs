@@ -546,7 +546,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
 
                 // The total is the tier price times the minimum quantity. For example, 8.50 × 6 =
                 // 51.00.
-                decimal vlPrecoAtacado1Total = (decimal)(vlPrecoAtacado * Convert.ToDecimal(Rotinas.NZ(drw["AtacadoQtde"], 0)));
+                decimal vlPrecoAtacado1Total = vlPrecoAtacado * Convert.ToDecimal(Rotinas.NZ(drw["AtacadoQtde"], 0));
 
                 
                 // A tier is printed only if it has a positive quantity and a price strictly
@@ -584,7 +584,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
 
                 //Atacado2                
                 decimal AtacadoQtd2 = Convert.ToDecimal(Rotinas.NZ(drw["AtacadoQtde2"], 0));
-                decimal vlPrecoAtacado2Total = (decimal)(vlPrecoAtacado2 * AtacadoQtd2);
+                decimal vlPrecoAtacado2Total = vlPrecoAtacado2 * AtacadoQtd2;
                 // The same rule as tier 1 applies here, but the price is never derived from a
                 // discount.
                 if (AtacadoQtd2 > 0 && (vlPrecoAtacado2 > 0 && vlPrecoAtacado2 < vlPrecoUnidade))
@@ -615,7 +615,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
 
                 //Atacado3
                 int AtacadoQtd3 = Convert.ToInt32(Rotinas.NZ(drw["AtacadoQtde3"], 0));
-                decimal vlPrecoAtacado3Total = (decimal)(vlPrecoAtacado3 * AtacadoQtd3);
+                decimal vlPrecoAtacado3Total = vlPrecoAtacado3 * AtacadoQtd3;
                 // The same rule applies to tier 3.
                 if (AtacadoQtd3 > 0 && (vlPrecoAtacado3 > 0 && vlPrecoAtacado3 < vlPrecoUnidade))
                 {
@@ -699,7 +699,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
                     // below them. For example, product 1234 at 12.34 gives 1234001234, padded to
                     // 14 digits as "00001234001234". A price of 10000.00 or more would reach the
                     // product digits.
-                    long ean = Convert.ToInt64((decimal)((Convert.ToInt64(Rotinas.NZ(drw["cdSuperProduto"], 0)) * 1000000) + (vlPrecoUnidade * 100)));
+                    long ean = Convert.ToInt64((Convert.ToInt64(Rotinas.NZ(drw["cdSuperProduto"], 0)) * 1000000) + (vlPrecoUnidade * 100));
 
                     campos[(int)CamposEtiqueta.CodigoImagemProdutoPreco].Imagem = GerarImagenEAN(campos[(int)CamposEtiqueta.CodigoImagemProdutoPreco].Largura, campos[(int)CamposEtiqueta.CodigoImagemProdutoPreco].Altura, string.Format("{0:00000000000000}", ean));
                     // The size is enlarged only after the barcode bitmap was generated from the
