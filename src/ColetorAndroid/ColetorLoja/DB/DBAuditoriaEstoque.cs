@@ -46,13 +46,11 @@ namespace ColetorAndroid.ColetorLoja.DB
 
                 if (rows.Length > 0)
                 {
-                    ColetorLojaApp.Entidades.Classificacao classificacao = new ColetorLojaApp.Entidades.Classificacao()
+                    return new ColetorLojaApp.Entidades.Classificacao()
                     {
                         Codigo = Convert.ToInt32(rows[0]["cdClassificacaoProduto"]),
                         Nome = rows[0]["nmClassificacaoProduto"].ToString()
                     };
-
-                    return classificacao;
                 }
             }
 

@@ -230,13 +230,12 @@ namespace ColetorAndroid.ColetorLoja.Negocio
             {
                 if (classificacoes != null)
                 {
-                    var retorno = from cl in classificacoes
-                                  select new XElement(
-                                             "Classificacao",
-                                             new XAttribute("Codigo", cl.Codigo),
-                                             new XAttribute("Nome", cl.Nome),
-                                             ConverterParaXElement(cl.Classificacoes));
-                    return retorno;
+                    return from cl in classificacoes
+                           select new XElement(
+                                      "Classificacao",
+                                      new XAttribute("Codigo", cl.Codigo),
+                                      new XAttribute("Nome", cl.Nome),
+                                      ConverterParaXElement(cl.Classificacoes));
                 }
                 else
                 {

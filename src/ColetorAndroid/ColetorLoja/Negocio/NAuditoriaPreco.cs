@@ -23,9 +23,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
             try
             {
                 var db = new DBAuditoriaPreco();
-                var retorno = db.RecuperaProduto(cdEan);
-
-                return retorno;
+                return db.RecuperaProduto(cdEan);
             }
             catch (Exception ex)
             {
@@ -38,9 +36,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
             try
             {
                 var db = new DBAuditoriaPreco();
-                var retorno = db.RecuperarSuperProduto(cdSuperProduto);
-
-                return retorno;
+                return db.RecuperarSuperProduto(cdSuperProduto);
             }
             catch (Exception ex)
             {

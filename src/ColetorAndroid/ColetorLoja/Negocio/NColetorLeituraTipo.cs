@@ -73,20 +73,16 @@ namespace ColetorAndroid.ColetorLoja.Negocio
 	        {
                 if (File.Exists(ArquivoColetorLeituraTipo))
                 {
-                    List<Entidades.ColetorLeituraTipo> listaColetorLeituraTipo = new List<Entidades.ColetorLeituraTipo>();
-
                     XDocument xdoc = XDocument.Load(ArquivoColetorLeituraTipo);
                     // A missing attribute throws NullReferenceException, and a code outside the
                     // Int16 range throws OverflowException.
-                    listaColetorLeituraTipo = xdoc.Element("Tipos").Elements("ColetorLeituraTipo").Select(x => new Entidades.ColetorLeituraTipo
+                    return xdoc.Element("Tipos").Elements("ColetorLeituraTipo").Select(x => new Entidades.ColetorLeituraTipo
                     {
                         CdColetorLeituraTipo = Convert.ToInt16(x.Attribute("CdColetorLeituraTipo").Value.ToString()),
                         NmColetorLeituraTipo = x.Attribute("NmColetorLeituraTipo").Value.ToString(),
                         InRepeteProduto = Convert.ToBoolean(x.Attribute("InRepeteProduto").Value.ToString()),
                         InData = Convert.ToBoolean(x.Attribute("InData").Value.ToString())
                     }).ToList();
-
-                    return listaColetorLeituraTipo;
                 }
                 else
                 {

@@ -15,9 +15,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
             try
             {
                 DBColetorReabastecimento dbColetorReabastecimento = new DBColetorReabastecimento();
-                List<Entidades.ColetorReabastecimento> listaColetorReabastecimento = dbColetorReabastecimento.Buscar();
-
-                return listaColetorReabastecimento;
+                return dbColetorReabastecimento.Buscar();
             }
             catch (Exception ex)
             {

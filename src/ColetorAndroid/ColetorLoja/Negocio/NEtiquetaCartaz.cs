@@ -128,8 +128,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
             {
                 DBEtiquetaCartaz dbEtiqCartaz = new DBEtiquetaCartaz();
                 DataTable dtbDadosEtiqueta = dbEtiqCartaz.RetornaDadosEtiqueta(ean);
-                Bitmap img = ImpressaoEtiquetaGondola(dtbDadosEtiqueta, DensidadeVertical, DensidadeHorizontal);
-                return img;
+                return ImpressaoEtiquetaGondola(dtbDadosEtiqueta, DensidadeVertical, DensidadeHorizontal);
             }
             catch (Exception ex)
             {
@@ -270,9 +269,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
 
                 // The label size is already in pixels, because the query multiplied it by the
                 // density.
-                Bitmap imagem = GeraImagemEtiqueta(campos, WidthLabel, HeigthLabel, DensidadeVertical);
-
-                return imagem;
+                return GeraImagemEtiqueta(campos, WidthLabel, HeigthLabel, DensidadeVertical);
 
             }
             else
@@ -904,8 +901,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
             matrix.PostScale(scaleWidth, scaleHeight);
 
             // The last argument, true, turns on bilinear filtering while scaling.
-            Bitmap bitmapResult = Bitmap.CreateBitmap(bitmap, 0, 0, bitmapWidth, bitmapHeight, matrix, true);
-            return bitmapResult;
+            return Bitmap.CreateBitmap(bitmap, 0, 0, bitmapWidth, bitmapHeight, matrix, true);
 
         }
 
