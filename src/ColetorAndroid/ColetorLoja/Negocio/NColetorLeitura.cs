@@ -98,20 +98,20 @@ namespace ColetorAndroid.ColetorLoja.Negocio
                             coletorLeitura.ColetorLeituraTipo.InData = Convert.ToBoolean(coletorLeituraElement.Attribute("InData").Value);
                         }
                         catch { }
-                        foreach (var itM in coletorLeituraElement.Elements("Item"))
+                        foreach (var itemElement in coletorLeituraElement.Elements("Item"))
                         {
                             var coletorLeituraItem = new ColetorLeituraItem();
 
-                            coletorLeituraItem.CdEAN = Convert.ToInt64(itM.Attribute("cdEAN").Value);
-                            coletorLeituraItem.NmProduto = itM.Attribute("NmProduto").Value;
+                            coletorLeituraItem.CdEAN = Convert.ToInt64(itemElement.Attribute("cdEAN").Value);
+                            coletorLeituraItem.NmProduto = itemElement.Attribute("NmProduto").Value;
                             // The file may hold "2.5" or "2,5" (AlterarItemNoArquivo writes by the
                             // device culture): the comma becomes a dot and the value is read invariantly.
-                            coletorLeituraItem.QtLeitura = Convert.ToDecimal(itM.Attribute("qtLeitura").Value.Replace(",", "."), CultureInfo.InvariantCulture);
+                            coletorLeituraItem.QtLeitura = Convert.ToDecimal(itemElement.Attribute("qtLeitura").Value.Replace(",", "."), CultureInfo.InvariantCulture);
 
                             // A missing date is skipped so that items without it still load.
                             try
                             {
-                                coletorLeituraItem.DtInformada = itM.Attribute("dtInformada").Value;
+                                coletorLeituraItem.DtInformada = itemElement.Attribute("dtInformada").Value;
                             }
                             catch { }
                             coletorLeitura.ColetorLeituraItem.Add(coletorLeituraItem);
