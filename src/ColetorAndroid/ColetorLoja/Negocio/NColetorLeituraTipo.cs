@@ -78,10 +78,10 @@ namespace ColetorAndroid.ColetorLoja.Negocio
                     // Int16 range throws OverflowException.
                     return xdoc.Element("Tipos").Elements("ColetorLeituraTipo").Select(x => new Entidades.ColetorLeituraTipo
                     {
-                        CdColetorLeituraTipo = Convert.ToInt16(x.Attribute("CdColetorLeituraTipo").Value.ToString()),
-                        NmColetorLeituraTipo = x.Attribute("NmColetorLeituraTipo").Value.ToString(),
-                        InRepeteProduto = Convert.ToBoolean(x.Attribute("InRepeteProduto").Value.ToString()),
-                        InData = Convert.ToBoolean(x.Attribute("InData").Value.ToString())
+                        CdColetorLeituraTipo = Convert.ToInt16(x.Attribute("CdColetorLeituraTipo").Value),
+                        NmColetorLeituraTipo = x.Attribute("NmColetorLeituraTipo").Value,
+                        InRepeteProduto = Convert.ToBoolean(x.Attribute("InRepeteProduto").Value),
+                        InData = Convert.ToBoolean(x.Attribute("InData").Value)
                     }).ToList();
                 }
                 else
