@@ -40,7 +40,7 @@ namespace ColetorAndroid.ColetorLoja.DB
                 Nome = usuario["nmUsuario"].ToString(),
                 Conta = usuario["Conta"].ToString(),
                 Senha = senha,
-                Filial = (Filial)new DBFilial().RecuperaFilial(Banco.CdEmpresaFilial) ?? new Filial { Codigo = Banco.CdEmpresaFilial }
+                Filial = new DBFilial().RecuperaFilial(Banco.CdEmpresaFilial) ?? new Filial { Codigo = Banco.CdEmpresaFilial }
             };
             return true;
         }
