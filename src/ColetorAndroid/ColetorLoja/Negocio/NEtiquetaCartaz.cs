@@ -257,8 +257,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
                     campos[idx - 1].PosicaoX = (int)dtbLayOut.Rows[0]["LogoDistHorizontal"];
                     campos[idx - 1].PosicaoY = (int)dtbLayOut.Rows[0]["LogoDistVertical"];
                     byte[] bImagemLogo = (byte[])dtbLayOut.Rows[0]["Logo"];
-                    Bitmap Logo = ConvertBytesToBitMapAndResize(bImagemLogo, campos[idx - 1].Largura, campos[idx - 1].Altura);
-                    campos[idx - 1].Imagem = Logo;
+                    campos[idx - 1].Imagem = ConvertBytesToBitMapAndResize(bImagemLogo, campos[idx - 1].Largura, campos[idx - 1].Altura);
 
                 }
 
@@ -327,8 +326,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
 
                 // A sale quantity above 1 appends it to the name. For example, qtVenda 6 gives
                 // "NAME X6".
-                String produtoTexto = Rotinas.NZ(drw["Produto"], null) + ((Convert.ToInt32(Rotinas.NZ(drw["qtVenda"], 1)) > 1) ? "X" + string.Format("{0:###,###.####}", Convert.ToInt32(Rotinas.NZ(drw["qtVenda"], 1))) :"");
-                campos[(int)CamposEtiqueta.Produto].TextoCampo = produtoTexto;
+                campos[(int)CamposEtiqueta.Produto].TextoCampo = Rotinas.NZ(drw["Produto"], null) + ((Convert.ToInt32(Rotinas.NZ(drw["qtVenda"], 1)) > 1) ? "X" + string.Format("{0:###,###.####}", Convert.ToInt32(Rotinas.NZ(drw["qtVenda"], 1))) :"");
             }
                         
            // The code text and its barcode are filled only when the product has exactly one code.
@@ -719,9 +717,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
                     if (dtbFoto.Rows.Count > 0 && Rotinas.NZ(dtbFoto.Rows[0]["Foto"], null) != null)
                     {
                         byte[] bFoto = (byte[])dtbFoto.Rows[0]["Foto"];
-                        Bitmap imgFoto = ConvertBytesToBitMapAndResize(bFoto, campos[(int)CamposEtiqueta.Foto].Largura, campos[(int)CamposEtiqueta.Foto].Altura);
-
-                        campos[(int)CamposEtiqueta.Foto].Imagem = imgFoto;
+                        campos[(int)CamposEtiqueta.Foto].Imagem = ConvertBytesToBitMapAndResize(bFoto, campos[(int)CamposEtiqueta.Foto].Largura, campos[(int)CamposEtiqueta.Foto].Altura);
                     }
                 }
                 
