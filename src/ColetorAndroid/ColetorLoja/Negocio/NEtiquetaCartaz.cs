@@ -128,8 +128,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
             {
                 DBEtiquetaCartaz dbEtiqCartaz = new DBEtiquetaCartaz();
                 DataTable dtbDadosEtiqueta = dbEtiqCartaz.RetornaDadosEtiqueta(ean);
-                Bitmap img = ImpressaoEtiquetaGondola(dtbDadosEtiqueta, DensidadeVertical, DensidadeHorizontal);
-                return img;
+                return ImpressaoEtiquetaGondola(dtbDadosEtiqueta, DensidadeVertical, DensidadeHorizontal);
             }
             catch (Exception ex)
             {
@@ -258,8 +257,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
                     campos[idx - 1].PosicaoX = (int)dtbLayOut.Rows[0]["LogoDistHorizontal"];
                     campos[idx - 1].PosicaoY = (int)dtbLayOut.Rows[0]["LogoDistVertical"];
                     byte[] bImagemLogo = (byte[])dtbLayOut.Rows[0]["Logo"];
-                    Bitmap Logo = ConvertBytesToBitMapAndResize(bImagemLogo, campos[idx - 1].Largura, campos[idx - 1].Altura);
-                    campos[idx - 1].Imagem = Logo;
+                    campos[idx - 1].Imagem = ConvertBytesToBitMapAndResize(bImagemLogo, campos[idx - 1].Largura, campos[idx - 1].Altura);
 
                 }
 
@@ -270,9 +268,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
 
                 // The label size is already in pixels, because the query multiplied it by the
                 // density.
-                Bitmap imagem = GeraImagemEtiqueta(campos, WidthLabel, HeigthLabel, DensidadeVertical);
-
-                return imagem;
+                return GeraImagemEtiqueta(campos, WidthLabel, HeigthLabel, DensidadeVertical);
 
             }
             else
@@ -330,8 +326,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
 
                 // A sale quantity above 1 appends it to the name. For example, qtVenda 6 gives
                 // "NAME X6".
-                String produtoTexto = Rotinas.NZ(drw["Produto"], null) + ((Convert.ToInt32(Rotinas.NZ(drw["qtVenda"], 1)) > 1) ? "X" + string.Format("{0:###,###.####}", Convert.ToInt32(Rotinas.NZ(drw["qtVenda"], 1))) :"");
-                campos[(int)CamposEtiqueta.Produto].TextoCampo = produtoTexto;
+                campos[(int)CamposEtiqueta.Produto].TextoCampo = Rotinas.NZ(drw["Produto"], null) + ((Convert.ToInt32(Rotinas.NZ(drw["qtVenda"], 1)) > 1) ? "X" + string.Format("{0:###,###.####}", Convert.ToInt32(Rotinas.NZ(drw["qtVenda"], 1))) :"");
             }
                         
            // The code text and its barcode are filled only when the product has exactly one code.
@@ -376,7 +371,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
             decimal vlPrecoAtacadoQtd2Tributos = 0;
             decimal vlPrecoAtacadoQtd3Tributos = 0;
             decimal vlPrecoUnidade = 0;
-            decimal vlPrecoUnidad = 0;
+            decimal vlPrecoPorUnidade = 0;
 
             try
             {
@@ -405,14 +400,14 @@ namespace ColetorAndroid.ColetorLoja.Negocio
                         strUnidade = "1 Lt = ";
                         // This is the price per litre. For example, 5.00 for 500 ml gives 5.00 /
                         // 500 × 1000 = 10.00, shown as "1 Lt = 10,00".
-                        vlPrecoUnidad = (vlPrecoUnidade / PesoLiquido) * 1000;
+                        vlPrecoPorUnidade = (vlPrecoUnidade / PesoLiquido) * 1000;
                         vlPrecoAtacadoQtd1 = (vlPrecoAtacado / PesoLiquido) * 1000;
                         vlPrecoAtacadoQtd2 = (vlPrecoAtacado2 / PesoLiquido) * 1000;
                         vlPrecoAtacadoQtd3 = (vlPrecoAtacado3 / PesoLiquido) * 1000;
                         break;
                     case "G":
                         strUnidade = "1 Kg = ";
-                        vlPrecoUnidad = (vlPrecoUnidade / PesoLiquido) * 1000;
+                        vlPrecoPorUnidade = (vlPrecoUnidade / PesoLiquido) * 1000;
                         vlPrecoAtacadoQtd1 = (vlPrecoAtacado / PesoLiquido) * 1000;
                         vlPrecoAtacadoQtd2 = (vlPrecoAtacado2 / PesoLiquido) * 1000;
                         vlPrecoAtacadoQtd3 = (vlPrecoAtacado3 / PesoLiquido) * 1000;
@@ -420,7 +415,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
                     case "CM":
                         strUnidade = "1 Mt = ";
                         // Centimetres are scaled to a metre, so ×100 rather than ×1000.
-                        vlPrecoUnidad = (vlPrecoUnidade / PesoLiquido) * 100;
+                        vlPrecoPorUnidade = (vlPrecoUnidade / PesoLiquido) * 100;
                         vlPrecoAtacadoQtd1 = (vlPrecoAtacado / PesoLiquido) * 100;
                         vlPrecoAtacadoQtd2 = (vlPrecoAtacado2 / PesoLiquido) * 100;
                         vlPrecoAtacadoQtd3 = (vlPrecoAtacado3 / PesoLiquido) * 100;
@@ -432,7 +427,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
                         if (PesoLiquido > 100)
                         {
                             strUnidade = "1000 " + strUnidadeMedida + " = ";
-                            vlPrecoUnidad = (vlPrecoUnidade / PesoLiquido) * 1000;
+                            vlPrecoPorUnidade = (vlPrecoUnidade / PesoLiquido) * 1000;
                             vlPrecoAtacadoQtd1 = (vlPrecoAtacado / PesoLiquido) * 1000;
                             vlPrecoAtacadoQtd2 = (vlPrecoAtacado2 / PesoLiquido) * 1000;
                             vlPrecoAtacadoQtd3 = (vlPrecoAtacado3 / PesoLiquido) * 1000;
@@ -440,7 +435,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
                         }
                         else {
                             strUnidade = "1 " + strUnidadeMedida + " = ";
-                            vlPrecoUnidad = vlPrecoUnidade / PesoLiquido;
+                            vlPrecoPorUnidade = vlPrecoUnidade / PesoLiquido;
                             vlPrecoAtacadoQtd1 = vlPrecoAtacado / PesoLiquido;
                             vlPrecoAtacadoQtd2 = vlPrecoAtacado2 / PesoLiquido;
                             vlPrecoAtacadoQtd3 = vlPrecoAtacado3 / PesoLiquido;
@@ -449,7 +444,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
                 }
                 // Only the regular price is written here. The per-unit values for the wholesale
                 // tiers are written only if their tier is shown.
-                campos[(int)CamposEtiqueta.PrecoPorUnidade].TextoCampo = strUnidade + vlPrecoUnidad.ToString("N2");
+                campos[(int)CamposEtiqueta.PrecoPorUnidade].TextoCampo = strUnidade + vlPrecoPorUnidade.ToString("N2");
             }
             try
             {
@@ -541,12 +536,12 @@ namespace ColetorAndroid.ColetorLoja.Negocio
                     // price, so they are worked out again from the derived one.
                     vlPrecoAtacado = Math.Round(Convert.ToDecimal(drw["PrecoNormal"]) * (100 - Convert.ToDecimal(Rotinas.NZ(drw["AtacadoDesconto"], 0))), 0) / 100;
                     vlPrecoAtacadoQtd1Tributos = (vlPrecoAtacado * Convert.ToDecimal(Rotinas.NZ(drw["prTotalTributos"], 0))) / 100;
-                    vlPrecoAtacadoQtd1 = vlPrecoUnidade > 0 ? vlPrecoUnidad * vlPrecoAtacado / vlPrecoUnidade : 0;
+                    vlPrecoAtacadoQtd1 = vlPrecoUnidade > 0 ? vlPrecoPorUnidade * vlPrecoAtacado / vlPrecoUnidade : 0;
                 }
 
                 // The total is the tier price times the minimum quantity. For example, 8.50 × 6 =
                 // 51.00.
-                decimal vlPrecoAtacado1Total = (decimal)(vlPrecoAtacado * Convert.ToDecimal(Rotinas.NZ(drw["AtacadoQtde"], 0)));
+                decimal vlPrecoAtacado1Total = vlPrecoAtacado * Convert.ToDecimal(Rotinas.NZ(drw["AtacadoQtde"], 0));
 
                 
                 // A tier is printed only if it has a positive quantity and a price strictly
@@ -584,7 +579,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
 
                 //Atacado2                
                 decimal AtacadoQtd2 = Convert.ToDecimal(Rotinas.NZ(drw["AtacadoQtde2"], 0));
-                decimal vlPrecoAtacado2Total = (decimal)(vlPrecoAtacado2 * AtacadoQtd2);
+                decimal vlPrecoAtacado2Total = vlPrecoAtacado2 * AtacadoQtd2;
                 // The same rule as tier 1 applies here, but the price is never derived from a
                 // discount.
                 if (AtacadoQtd2 > 0 && (vlPrecoAtacado2 > 0 && vlPrecoAtacado2 < vlPrecoUnidade))
@@ -615,7 +610,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
 
                 //Atacado3
                 int AtacadoQtd3 = Convert.ToInt32(Rotinas.NZ(drw["AtacadoQtde3"], 0));
-                decimal vlPrecoAtacado3Total = (decimal)(vlPrecoAtacado3 * AtacadoQtd3);
+                decimal vlPrecoAtacado3Total = vlPrecoAtacado3 * AtacadoQtd3;
                 // The same rule applies to tier 3.
                 if (AtacadoQtd3 > 0 && (vlPrecoAtacado3 > 0 && vlPrecoAtacado3 < vlPrecoUnidade))
                 {
@@ -699,7 +694,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
                     // below them. For example, product 1234 at 12.34 gives 1234001234, padded to
                     // 14 digits as "00001234001234". A price of 10000.00 or more would reach the
                     // product digits.
-                    long ean = Convert.ToInt64((decimal)((Convert.ToInt64(Rotinas.NZ(drw["cdSuperProduto"], 0)) * 1000000) + (vlPrecoUnidade * 100)));
+                    long ean = Convert.ToInt64((Convert.ToInt64(Rotinas.NZ(drw["cdSuperProduto"], 0)) * 1000000) + (vlPrecoUnidade * 100));
 
                     campos[(int)CamposEtiqueta.CodigoImagemProdutoPreco].Imagem = GerarImagenEAN(campos[(int)CamposEtiqueta.CodigoImagemProdutoPreco].Largura, campos[(int)CamposEtiqueta.CodigoImagemProdutoPreco].Altura, string.Format("{0:00000000000000}", ean));
                     // The size is enlarged only after the barcode bitmap was generated from the
@@ -722,9 +717,7 @@ namespace ColetorAndroid.ColetorLoja.Negocio
                     if (dtbFoto.Rows.Count > 0 && Rotinas.NZ(dtbFoto.Rows[0]["Foto"], null) != null)
                     {
                         byte[] bFoto = (byte[])dtbFoto.Rows[0]["Foto"];
-                        Bitmap imgFoto = ConvertBytesToBitMapAndResize(bFoto, campos[(int)CamposEtiqueta.Foto].Largura, campos[(int)CamposEtiqueta.Foto].Altura);
-
-                        campos[(int)CamposEtiqueta.Foto].Imagem = imgFoto;
+                        campos[(int)CamposEtiqueta.Foto].Imagem = ConvertBytesToBitMapAndResize(bFoto, campos[(int)CamposEtiqueta.Foto].Largura, campos[(int)CamposEtiqueta.Foto].Altura);
                     }
                 }
                 
@@ -891,21 +884,20 @@ namespace ColetorAndroid.ColetorLoja.Negocio
             // The photo or logo is decoded in full before scaling.
             Bitmap bitmap = BitmapFactory.DecodeByteArray(imagem, 0, imagem.Length);
 
-            int bitmap2Width = bitmap.Width;
-            int bitmap2Height = bitmap.Height;
+            int bitmapWidth = bitmap.Width;
+            int bitmapHeight = bitmap.Height;
 
             // Width and height are scaled separately, so the aspect ratio is not kept. For
             // example, 400×200 into 200×200 gives factors of 0.5 and 1.0.
-            float scaleWidth = ((float)width) / bitmap2Width;
-            float scaleHeight = ((float)height) / bitmap2Height;
+            float scaleWidth = ((float)width) / bitmapWidth;
+            float scaleHeight = ((float)height) / bitmapHeight;
 
 
             Matrix matrix = new Matrix();
             matrix.PostScale(scaleWidth, scaleHeight);
 
             // The last argument, true, turns on bilinear filtering while scaling.
-            Bitmap bitmapResult = Bitmap.CreateBitmap(bitmap, 0, 0, bitmap2Width, bitmap2Height, matrix, true);
-            return bitmapResult;
+            return Bitmap.CreateBitmap(bitmap, 0, 0, bitmapWidth, bitmapHeight, matrix, true);
 
         }
 
