@@ -10,8 +10,6 @@ using System;
 using System.Globalization;
 using System.Linq;
 using ItemDoPedido = ColetorAndroid.ColetorComercial.Classes.PedidoItem;
-using Keycode = Android.Views.Keycode;
-using View = Android.Views.View;
 
 namespace ColetorAndroid.ColetorComercial.Formularios
 {
@@ -61,7 +59,6 @@ namespace ColetorAndroid.ColetorComercial.Formularios
             btnFinaliza.Click += BtnFinaliza_Click;
             btnSair.Click += BtnSair_Click;
             listViewProdutos.ItemLongClick += ListViewProdutos_ItemLongClick;
-            editTextEAN.KeyPress += EditTextEAN_KeyPress;
 
             editTextQtde.Text = "1";
             PreencheLista();
@@ -159,20 +156,13 @@ namespace ColetorAndroid.ColetorComercial.Formularios
 
         protected override async void LerCodigosDeBarras(bool iniciarLeitor)
         {
-            // The camera key reads the EAN into the field and goes the same way as OK.
-            if (iniciarLeitor && editTextEAN.IsFocused)
-            {
+            // Enter in the EAN field goes the same way as OK; the camera key first reads the EAN
+            // into the field.
+            if (!editTextEAN.IsFocused)
+                return;
+            if (iniciarLeitor)
                 editTextEAN.Text = Rotinas.NZ(await Rotinas.Scanner(), string.Empty).ToString();
-                BotaoOK();
-            }
-        }
-
-        private void EditTextEAN_KeyPress(object sender, View.KeyEventArgs e)
-        {
-            if (e.KeyCode == Keycode.Enter && e.Event.Action == Android.Views.KeyEventActions.Down)
-            { BotaoOK(); }
-            else
-            { e.Handled = false; }
+            BotaoOK();
         }
     }
 }
