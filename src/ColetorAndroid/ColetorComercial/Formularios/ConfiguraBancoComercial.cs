@@ -33,7 +33,7 @@ namespace ColetorAndroid.ColetorComercial.Formularios
                 Codigo = Convert.ToInt32(linha["cdUsuario"]),
                 Nome = linha["nmUsuario"].ToString(),
                 Conta = linha["Conta"].ToString(),
-                Senha = Rotinas.SenhaFator(conta.ToUpper(), senha).ToString(),
+                Senha = Rotinas.SenhaFator(conta, senha).ToString(),
                 UsuarioOffLine = false
             };
             await new AcessoDados<Usuario>().InsertOrUpdateItemAsync(usuario);
@@ -43,7 +43,7 @@ namespace ColetorAndroid.ColetorComercial.Formularios
 
         protected override async Task<bool> LoginOffline(string conta, string senha, SqlException erro)
         {
-            string fator = Rotinas.SenhaFator(conta.ToUpper(), senha).ToString();
+            string fator = Rotinas.SenhaFator(conta, senha).ToString();
             var usuario = (await new AcessoDados<Usuario>().GetItemsAsync())
                 .FirstOrDefault(u => string.Equals(u.Conta, conta, StringComparison.OrdinalIgnoreCase) && u.Senha == fator);
             if (usuario == null)

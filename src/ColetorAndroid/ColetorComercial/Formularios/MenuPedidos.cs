@@ -117,12 +117,13 @@ namespace ColetorAndroid.ColetorComercial.Formularios
         private static List<T> Lista<T>(DataTable dt) where T : new()
         {
             var lista = new List<T>();
+            var propriedades = dt.Columns.Cast<DataColumn>().ToDictionary(coluna => coluna, coluna => typeof(T).GetProperty(coluna.ColumnName));
             foreach (DataRow row in dt.Rows)
             {
                 var item = new T();
                 foreach (DataColumn coluna in dt.Columns)
                 {
-                    var propriedade = typeof(T).GetProperty(coluna.ColumnName);
+                    var propriedade = propriedades[coluna];
                     if (row[coluna] != DBNull.Value)
                         propriedade.SetValue(item, Convert.ChangeType(row[coluna], propriedade.PropertyType));
                 }

@@ -46,7 +46,7 @@ namespace ColetorAndroid.ColetorComercial.Formularios
         {
             try
             {
-                var pedido = (await new AcessoDados<Pedido>().GetItemsAsync()).First(p => p.Id == id);
+                var pedido = await new AcessoDados<Pedido>().GetItemAsync(p => p.Id == id);
                 textViewInfo.Text = pedido.Linha2;
                 listViewProdutos.Adapter = new PedidoItemListAdapter(this, pedido.Itens);
             }
