@@ -44,9 +44,10 @@ namespace Android.Bluetooth
     public sealed class BluetoothSocket : Java.Lang.Object
     {
         readonly BluetoothDevice device;
+        string saida;
         internal BluetoothSocket(BluetoothDevice device) { this.device = device; OutputStream = new Saida(this); }
 
-        public bool IsConnected { get; private set; }
+        public bool IsConnected => saida != null;
         public Stream OutputStream { get; }
 
         // Only a paired device answers; it is then taken to be in reach.
@@ -54,10 +55,10 @@ namespace Android.Bluetooth
         {
             if (!BluetoothAdapter.Pareado(device.Address))
                 throw new Java.IO.IOException("read failed, socket might closed or timeout, read ret: -1");
-            IsConnected = true;
+            saida = Device.PrinterOutput(device.Address);
         }
 
-        public void Close() => IsConnected = false;
+        public void Close() => saida = null;
 
         sealed class Saida : Stream
         {
@@ -67,7 +68,7 @@ namespace Android.Bluetooth
             public override void Write(byte[] buffer, int offset, int count)
             {
                 if (!s.IsConnected) throw new Java.IO.IOException("socket closed");
-                using var f = new FileStream(Device.PrinterOutput(s.device.Address), FileMode.Append, FileAccess.Write);
+                using var f = new FileStream(s.saida, FileMode.Append, FileAccess.Write);
                 f.Write(buffer, offset, count);
             }
 

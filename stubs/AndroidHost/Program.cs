@@ -47,15 +47,7 @@ static class Program
             Console.WriteLine("> " + linha);
             if (linha == "quit") break;
             if (linha == "help") { Console.WriteLine(Ajuda); continue; }
-            try
-            {
-                Ui.Run(() => Executar(linha));
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine("! " + ex.Message);
-                continue;
-            }
+            Ui.Run(() => Executar(linha));
             Mostrar();
         }
         return 0;
