@@ -39,25 +39,59 @@ namespace ColetorAndroid.Tests
         public static T View<T>(int id) where T : View =>
             Screens.Atual.FindViewById<T>(id) ?? throw new Exception("no view " + id + " on " + Screens.Atual.GetType().Name);
 
-        public static void ClicarLinha(int lista, int linha, bool longo = false) => Ui.Run(() => View<ListView>(lista).ClicarLinha(linha, longo));
+        // Views are looked up before Ui.Run: what fails inside it lands in Ui.Erros, as a crash on the
+        // device does, and would not fail the test.
+        public static void ClicarLinha(int lista, int linha, bool longo = false)
+        {
+            var v = View<ListView>(lista);
+            Ui.Run(() => v.ClicarLinha(linha, longo));
+        }
 
-        public static void Tocar(int id) => Ui.Run(() => Assert.True(View<View>(id).PerformClick()));
+        public static void Tocar(int id)
+        {
+            var v = View<View>(id);
+            bool clicou = false;
+            Ui.Run(() => clicou = v.PerformClick());
+            Assert.True(clicou);
+        }
 
-        public static void Digitar(int id, string texto) => Ui.Run(() => { var c = View<TextView>(id); c.RequestFocus(); c.Text = texto; });
+        public static void Digitar(int id, string texto)
+        {
+            var c = View<TextView>(id);
+            Ui.Run(() => { c.RequestFocus(); c.Text = texto; });
+        }
 
         /// <summary>A scanner types the code into the field and presses Enter (key down, then up).</summary>
-        public static void Ler(int id, string codigo) => Ui.Run(() =>
+        public static void Ler(int id, string codigo)
         {
             var c = View<EditText>(id);
-            c.RequestFocus();
-            c.Text = codigo;
-            Screens.Atual.DispatchKeyEvent(new KeyEvent(KeyEventActions.Down, Keycode.Enter));
-            Screens.Atual.DispatchKeyEvent(new KeyEvent(KeyEventActions.Up, Keycode.Enter));
-        });
+            Ui.Run(() =>
+            {
+                c.RequestFocus();
+                c.Text = codigo;
+                Screens.Atual.DispatchKeyEvent(new KeyEvent(KeyEventActions.Down, Keycode.Enter));
+                Screens.Atual.DispatchKeyEvent(new KeyEvent(KeyEventActions.Up, Keycode.Enter));
+            });
+        }
+
+        /// <summary>The text of a list's or spinner's row: its first TextView.</summary>
+        public static string TextoDaLinha(int lista, int linha) => View<AdapterView>(lista).Linha(linha).Todos().OfType<TextView>().First().Text;
+
+        /// <summary>Types into the visible dialog's field and taps OK.</summary>
+        public static void Informar(string texto)
+        {
+            var dialogo = Screens.Dialogos.LastOrDefault() ?? throw new Exception("no dialog");
+            Ui.Run(() => { ((EditText)dialogo.Conteudo).Text = texto; dialogo.Tocar("OK"); });
+        }
 
         /// <summary>The visible dialog's message; it fails when no dialog is shown.</summary>
         public static string Dialogo => Screens.Dialogos.LastOrDefault()?.Mensagem ?? throw new Exception("no dialog");
 
-        public static void Responder(string botao) => Ui.Run(() => Screens.Dialogos.Last().Tocar(botao));
+        public static void Responder(string botao)
+        {
+            var dialogo = Screens.Dialogos.LastOrDefault() ?? throw new Exception("no dialog");
+            Assert.Contains(botao, dialogo.Botoes.Select(b => b.Texto), StringComparer.OrdinalIgnoreCase);
+            Ui.Run(() => dialogo.Tocar(botao));
+        }
     }
 }

@@ -45,14 +45,12 @@ namespace ColetorAndroid.Tests
         }
 
         static void Menu(int botao) { Aparelho.Abrir(typeof(MenuComercial)); Tocar(botao); }
-        static void Entrar(string texto) => Ui.Run(() => { ((EditText)Screens.Dialogos.Last().Conteudo).Text = texto; Screens.Dialogos.Last().Tocar("OK"); });
         static int Linha(int lista, string texto)
         {
             var a = View<AdapterView>(lista);
             int n = a is Spinner s ? s.Adapter.Count : ((ListView)a).Adapter.Count;
-            return Enumerable.Range(0, n).First(i => Texto(a.Linha(i)).Contains(texto));
+            return Enumerable.Range(0, n).First(i => TextoDaLinha(lista, i).Contains(texto));
         }
-        static string Texto(View v) => v is TextView t ? t.Text : ((ViewGroup)v).Todos().OfType<TextView>().First().Text;
         static object Valor(string sql) => Dados.SelectSQL(sql);
 
         [Fact]
@@ -60,7 +58,9 @@ namespace ColetorAndroid.Tests
         {
             BancoTeste.Sql($"delete from tbEstoqueSolicitacaoProducaoItem where cdProduto in (7101, 7102); delete from tbEstoqueSolicitacaoProducao where cdSetorProducao = {Setor}");
             Menu(Id.btn05);
-            Ui.Run(() => View<Spinner>(Id.spnSetorProducao).SetSelection(Linha(Id.spnSetorProducao, "SETOR T71")));
+            var setor = View<Spinner>(Id.spnSetorProducao);
+            int linhaSetor = Linha(Id.spnSetorProducao, "SETOR T71");
+            Ui.Run(() => setor.SetSelection(linhaSetor));
             Digitar(Id.editTeste, "lote da manhã");
             Tocar(Id.btnOk);
             Assert.IsType<ProducaoPorSetorSaida>(Screens.Atual);
@@ -107,7 +107,7 @@ namespace ColetorAndroid.Tests
         {
             Menu(Id.btn06);
             Tocar(Id.btnNovo);
-            Entrar("LOTE NOVO T71");
+            Informar("LOTE NOVO T71");
             Assert.IsType<ProducaoPorLoteUmaSaida>(Screens.Atual);
             Ler(Id.editTextParametro1, "9107999");
             Assert.Equal("UMA não encontrada.", Dialogo);
@@ -121,17 +121,17 @@ namespace ColetorAndroid.Tests
             BancoTeste.Sql("update tbWmsCargaUma set cdProduto = null where cdWmsCargaUma = 9107001");
             Ler(Id.editTextParametro1, "9107001");
             Ler(Id.editTextParametro2, EanBolo.ToString());
-            Entrar("1");
+            Informar("1");
             Ler(Id.editTextParametro3, "2");
             Ler(Id.editTextParametro1, "9107010");
             Ler(Id.editTextParametro2, EanBolo.ToString());
-            Entrar("1");
+            Informar("1");
             Ler(Id.editTextParametro3, "3");
             Aparelho.ClicarLinha(Id.listViewProdutos, 1, true);
             Responder("SIM");
             Ler(Id.editTextParametro1, "9107010");
             Ler(Id.editTextParametro2, EanBolo.ToString());
-            Entrar("1");
+            Informar("1");
             Ler(Id.editTextParametro3, "6");
             Tocar(Id.btnNovo);
             string salvo = Dialogo;

@@ -151,8 +151,7 @@ namespace ColetorAndroid.Tests
             BancoTeste.Configurar("Banco.txt");
             Aparelho.Abrir(typeof(Base.Configuracoes));
             Aparelho.Tocar(Resource.Id.btnAlterarFilial);
-            Ui.Run(() => ((EditText)Screens.Dialogos.Last().Conteudo).Text = "3");
-            Aparelho.Responder("OK");
+            Aparelho.Informar("3");
             Assert.Contains("Banco.txt alterado!", Aparelho.Dialogo);
             Banco.LerArquivoBanco("Banco.txt");
             Assert.Equal(3, Banco.CdEmpresaFilial);

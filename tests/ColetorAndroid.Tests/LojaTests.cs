@@ -125,7 +125,7 @@ namespace ColetorAndroid.Tests
             Assert.Equal(new[] { "TESTE VASSOURAS" }, negocio.RecuperarClassificacoesDoArquivo().Single(c => c.Codigo == 9911).Classificacoes.Select(c => c.Nome));
             Aparelho.Tocar(Resource.Id.checkBoxClassificacoesSalvas);
             var salvas = Aparelho.View<Spinner>(Resource.Id.spnClassificacoes);
-            Assert.Contains("TESTE LIMPEZA", Enumerable.Range(0, salvas.Adapter.Count).Select(i => salvas.Linha(i).Todos().OfType<TextView>().First().Text));
+            Assert.Contains("TESTE LIMPEZA", Enumerable.Range(0, salvas.Adapter.Count).Select(i => Aparelho.TextoDaLinha(Resource.Id.spnClassificacoes, i)));
             Aparelho.Tocar(Resource.Id.checkBoxClassificacoesSalvas);
             Assert.Equal(0, salvas.Adapter.Count);
 

@@ -45,12 +45,6 @@ namespace ColetorAndroid.Tests
 
         static List<T> Local<T>() where T : new() => new AcessoDados<T>().GetItemsAsync().Result;
 
-        static string Linha(int lista, int n)
-        {
-            var v = Aparelho.View<ListView>(lista).Linha(n);
-            return (v.FindViewById<TextView>(Android.Resource.Id.Text1) ?? (TextView)v).Text;
-        }
-
         [Fact]
         public void AtualizaCadastrosSubstituiOsLocaisERegistraAsContagens()
         {
@@ -120,12 +114,12 @@ namespace ColetorAndroid.Tests
             Assert.IsType<Pedidos>(Screens.Atual);
             var pedido = Local<Pedido>().Single();
             Assert.Equal((8002, 801, -1, 71.5m, 2m, BancoTeste.Filial, false), (pedido.cdPessoaComercial, pedido.cdCondicao, pedido.cdVendedor, pedido.vlTotal, pedido.qtItens, pedido.cdPessoaFilial, pedido.Sincronizado));
-            Assert.StartsWith(" <PENDENTE> PEDIDO TESTE", Linha(Resource.Id.listViewPedidos, 0));
+            Assert.StartsWith(" <PENDENTE> PEDIDO TESTE", Aparelho.TextoDaLinha(Resource.Id.listViewPedidos, 0));
 
             Aparelho.ClicarLinha(Resource.Id.listViewPedidos, 0);
             Assert.IsType<PedidoDetalhe>(Screens.Atual);
             Assert.Equal("<PENDENTE> PEDIDO TESTE", Aparelho.View<TextView>(Resource.Id.textViewTitulo).Text);
-            Assert.StartsWith(" FEIJAO PEDIDO (CX-12)", Linha(Resource.Id.listViewProdutos, 1));
+            Assert.StartsWith(" FEIJAO PEDIDO (CX-12)", Aparelho.TextoDaLinha(Resource.Id.listViewProdutos, 1));
             Aparelho.Tocar(Resource.Id.btnSair);
             Assert.IsType<Pedidos>(Screens.Pilha.Single());
             Assert.Empty(Ui.Erros);
@@ -154,7 +148,7 @@ namespace ColetorAndroid.Tests
 
             Aparelho.Digitar(Resource.Id.editTextQtde, "1");
             Aparelho.Ler(Resource.Id.editTextEAN, "789");
-            Assert.StartsWith(" CAFE (UN)", Linha(Resource.Id.listViewProdutos, 0));
+            Assert.StartsWith(" CAFE (UN)", Aparelho.TextoDaLinha(Resource.Id.listViewProdutos, 0));
             Ui.Run(() => itens.ClicarLinha(0, true));
             Aparelho.Responder("SIM");
             Assert.Equal(0, Aparelho.View<ListView>(Resource.Id.listViewProdutos).Adapter.Count);

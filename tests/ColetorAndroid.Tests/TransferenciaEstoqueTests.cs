@@ -24,7 +24,7 @@ namespace ColetorAndroid.Tests
             BancoTeste.Sql("replace into tbCentroCusto (cdCentroCusto, nmCentroCusto, inMorto) values (981, '  TESTE CC', 0); replace into tbEstoqueTipo values (981, 'LOJA TESTE'), (982, 'AVARIA TESTE')");
             BancoTeste.Sql("replace into tbEstoqueTipoCentroCustoTransferenciaSaida values (981, 981); replace into tbEstoqueTipoCentroCustoTransferencia values (981, 982)");
             Aparelho.Abrir(typeof(TransferenciaEstoque));
-            Assert.Equal("  TESTE CC", Aparelho.View<Spinner>(Resource.Id.SPN_CentroCusto).Linha(0).Todos().OfType<TextView>().First().Text);
+            Assert.Equal("  TESTE CC", Aparelho.TextoDaLinha(Resource.Id.SPN_CentroCusto, 0));
             Aparelho.Digitar(Resource.Id.editTeste, "para avaria");
             Aparelho.Tocar(Resource.Id.buttonOk);
             Assert.IsType<TransferenciaEstoqueItem>(Screens.Atual);
